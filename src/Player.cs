@@ -126,3 +126,29 @@ public sealed class FreeCoinData{
 	public int coins_claimed;
 	public PlayerData player_data;
 }
+
+/// <summary>
+/// The player that the game state holds (IGameState.GetPlayer; the game's own is GamePlayer): who
+/// it is on the server, its level and the experience gained within that level. IsDirty marks a
+/// change that GameStateManager has yet to save. Saved as {"ID", "game_user_id", "level", "exp"}.
+/// </summary>
+public abstract class Player : EvbeDor.StateObject{
+	public string game_user_id;
+	public int level;
+	public int exp;
+	public bool IsDirty;
+
+	protected Player(EvbeDor.DictionaryExtended info) : base(info){
+		game_user_id = info.Get<string>("game_user_id");
+		level = System.Math.Max(1, info.Get<int>("level"));
+		exp = info.Get<int>("exp");
+	}
+
+	public override Dictionary<string, object> ToDict(){
+		Dictionary<string, object> result = base.ToDict();
+		result.Add("game_user_id", game_user_id);
+		result.Add("level", level);
+		result.Add("exp", exp);
+		return result;
+	}
+}

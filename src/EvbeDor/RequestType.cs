@@ -1,0 +1,9 @@
+// The HTTP method of an HttpTask.
+namespace EvbeDor
+{
+    public enum RequestType
+    {
+        GET,
+        POST
+    }
+}
