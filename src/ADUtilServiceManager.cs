@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using EvbeDor;
 using Raltero;
-using Ipfu;
 using UnityExtensions;
 using System.Collections;
 

@@ -178,6 +178,12 @@ public static class AnalyticsManager
         }
     }
 
+    // Team-track steps that callers name instead of numbering.
+    public static class SCREEN
+    {
+        public const int TUTORIAL = 16;
+    }
+
     public static void trackFirstTimeUserTeamExperience(int step, string step_name)
     {
         // Updated before logging, so the tracker moves even if the send fails.
@@ -324,7 +330,7 @@ public static class AnalyticsManager
         }
     }
 
-    public static void trackResourceEarning(TrackingConstants.EARN_EVENT eventEarned, TrackingConstants.RESOURCE_TYPE resourceType, int earnValue, bool bought)
+    public static void trackResourceEarning(TrackingConstants.EARN_EVENT eventEarned, TrackingConstants.RESOURCE_TYPE resourceType, int earnValue, bool bought = false)
     {
         // Passes isQuest false and mission null, so the level comes from the latest completed
         // quest node.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using EvbeDor;
-using UserDataExtensions;
 
 public class BundleContent : MonoBehaviour
 {

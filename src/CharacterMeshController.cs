@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using EvbeDor;
-using GalnovoThird;
 
 /// <summary>
 /// Holds one selected hero animator plus lazily loaded extra hero models. When activeAnimator is

@@ -32,7 +32,7 @@ public class DailyLogin
         // success or failure.
         Service.Get<PopupService>().ShowPolling(string.Empty);
 
-        HttpTask request = Service.Get<ServerService>().GetDailyLoginReward();
+        HttpTask request = Service.Get<ServerService>().GetDailyLoginReward(0);
         yield return request.UntilDone;
 
         Service.Get<PopupService>().HidePolling();

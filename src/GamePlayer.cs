@@ -454,6 +454,29 @@ public class GamePlayer : Player
 		EnergyChanged();
 	}
 
+	public void AddEnergy(int amount)
+	{
+		GetEnergy();
+		m_energy.amount += amount;
+		IsDirty = true;
+		EnergyChanged();
+	}
+
+	/// <summary>
+	/// Spends energy on a level; refused, with nothing spent, when there is not enough.
+	/// </summary>
+	public bool DeductEnergy(int amount)
+	{
+		if (GetEnergy() < amount)
+		{
+			return false;
+		}
+		m_energy.amount -= amount;
+		IsDirty = true;
+		EnergyChanged();
+		return true;
+	}
+
 	private void EnergyChanged()
 	{
 		if (OnEnergyAmountChanged != null)

@@ -430,6 +430,16 @@ public class GameUtility
         return GameLoader.Instance.GameStateManager;
     }
 
+    /// <summary>
+    /// The loot the enemies of the current battle's level can drop; empty without a battle or level.
+    /// </summary>
+    public static List<MMasterLoot> GetLootStatus()
+    {
+        BattleData data = Service.Get<BattleManager>().currentBattleData;
+        MLevelStats level = (data != null) ? data.GetLevelStats() : null;
+        return (level != null) ? level.GetLootItems() : new List<MMasterLoot>();
+    }
+
     public static uint GetUniqueID()
     {
         return GetGamePlayer().GetUniqueID;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using UnityExtensions;
 
 /// <summary>
 /// Top bar that finds its widgets by path under "TopHUD" in Start. It shows level progress, energy

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using EvbeDor;
-using UserDataExtensions;
 using UnityExtensions;
 
 public class HeroPowerScrollPanel : MonoBehaviour

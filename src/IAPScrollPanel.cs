@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using EvbeDor;
-using UserDataExtensions;
 using UnityExtensions;
 
 public class IAPScrollPanel : MonoBehaviour

@@ -25,7 +25,7 @@ public class LevelInfoHandler : MonoBehaviour
     private QuestService m_service;
 
     private bool m_launchShop;
-    private static EvbeDor.GalnovoAction su;
+    private static GalnovoAction su;
 
     readonly string STAR_ACTIVE = "star_yellow";
     readonly string STAR_INACTIVE = "star_blue";

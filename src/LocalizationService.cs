@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityExtensions;
 using JsonFx.Json;
 using EvbeDor;
-using Game;
 
 public class LocalizationService : CSingleton
 {

@@ -29,6 +29,11 @@ public class MLevelStats : MBaseObject {
 	public string unit_rewards;
 	public string evo_rewards;
 	public string loot;
+	public int money;
+	public string terrain;
+	public int start_point;
+	public string normal_bgm;
+	public string boss_bgm;
 
 	public MLevelStats() {
 	}
@@ -54,6 +59,11 @@ public class MLevelStats : MBaseObject {
 		unit_rewards = info.Get<string>("unit_rewards");
 		evo_rewards = info.Get<string>("evo_rewards");
 		loot = info.Get<string>("loot");
+		money = info.Get<int>("money");
+		terrain = info.Get<string>("terrain");
+		start_point = info.Get<int>("start_point");
+		normal_bgm = info.Get<string>("normal_bgm");
+		boss_bgm = info.Get<string>("boss_bgm");
 	}
 
 	public override Dictionary<string, object> ToDict() {
@@ -77,6 +87,11 @@ public class MLevelStats : MBaseObject {
 		dict.Add("unit_rewards", unit_rewards);
 		dict.Add("evo_rewards", evo_rewards);
 		dict.Add("loot", loot);
+		dict.Add("money", money);
+		dict.Add("terrain", terrain);
+		dict.Add("start_point", start_point);
+		dict.Add("normal_bgm", normal_bgm);
+		dict.Add("boss_bgm", boss_bgm);
 		return dict;
 	}
 
@@ -102,6 +117,15 @@ public class MLevelStats : MBaseObject {
 	public int RewardHeroPower { get { return reward_hero_power; } }
 	public int RewardSocialPoints { get { return reward_social_points; } }
 	public uint BossGroupId { get { return boss_group; } }
+	// Gold that each gold pickup in the level's battle adds.
+	public int Money { get { return money; } }
+
+	// The battle's terrain key (BattleAssetService) and its start point; null or empty names
+	// leave the battle its default terrain and music.
+	public string GetTerrain() { return terrain; }
+	public int GetStartPoint() { return start_point; }
+	public string GetNormalBattleSound() { return normal_bgm; }
+	public string GetBossBattleSound() { return boss_bgm; }
 
 	/// <summary>The mob group of each wave before the boss wave.</summary>
 	public List<uint> MobGroupIds {

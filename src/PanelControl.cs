@@ -120,10 +120,10 @@ public class PanelControl : MonoBehaviour {
 
 	void TutorialMode() {
 
-		// Relies on the enum order. Every step up to FUSION locks all five buttons and then
+		// Relies on the enum order. Every step up to EVOLVE locks all five buttons and then
 		// unlocks only what that step allows. Later steps unlock all five, so m_buttonObj needs at
 		// least five entries.
-		if(m_tutorial.CurrentTutorialStep <= TutorialService.TUTORIALSTEP.FUSION) {
+		if(m_tutorial.CurrentTutorialStep <= TutorialService.TUTORIALSTEP.EVOLVE) {
 			for(int i = 0; i < 5; ++i) {
 				SetButtonEnable(m_buttonObj[i], false);
 			}

@@ -317,6 +317,26 @@ public class PopupService : CSingleton
     }
 
     /// <summary>
+    /// Lists the units of a bundle as unit items (type 6), titled with the name of the bundle's
+    /// gacha (GachaService.BundleData) when it has one. The button closes it.
+    /// </summary>
+    public void ShowBundlePreviewNoBackground(List<uint> unitIds)
+    {
+        GameObject newPopup = CreatePopup("BundlePreview_NoBackground_Popup");
+        if (newPopup != null)
+        {
+            CustomReward[] units = new CustomReward[unitIds.Count];
+            for (int i = 0; i < unitIds.Count; i++)
+            {
+                units[i] = new CustomReward(6, new Unit(unitIds[i]));
+            }
+            Gacha gacha = Service.Get<GachaService>().BundleData;
+            GeneralPopupRewardHandler script = newPopup.GetComponentInChildren<GeneralPopupRewardHandler>();
+            script.Init(null, (gacha != null) ? gacha.BannerName : string.Empty, string.Empty, string.Empty, units);
+        }
+    }
+
+    /// <summary>
     /// Both unlock screens share one prefab and differ only in the flag passed to SetHero: false
     /// here, true in Screen1.
     /// </summary>
@@ -840,7 +860,7 @@ public class PopupService : CSingleton
     /// Like CreatePopup, but the layer and depth come from the GameLayer value. The result is not
     /// pushed on the stack, so the caller owns its lifetime.
     /// </summary>
-    private GameObject CreateUiLayerOnTargetLayer(string uilayerName, GameLayer targetLayer)
+    private GameObject CreateUiLayerOnTargetLayer(string uilayerName, BH6Constants.GameLayer targetLayer)
     {
         //For consistency, CreateUiLayer will always be shown
         GameObject newUilayer = Instantiate(Service.Get<AssetService>().LoadFromResource("UiLayers", uilayerName)) as GameObject;

@@ -4959,7 +4959,7 @@ public class PuzzleMain : MonoBehaviour {
 				eventDict.Add("event_mission_id", gp.event_mission_id);
 				eventDict.Add("event_type", gp.event_type);
 				eventDict.Add("current_wave", battleData.curr_wave);
-				EvbeDor.Service.Get<EvbeDor.ServerService>().EventProgress(eventDict);
+				EvbeDor.Service.Get<EvbeDor.ServerService>().EventProgress(eventDict, 0);
 			}
         }
     }

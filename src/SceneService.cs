@@ -329,7 +329,7 @@ public class SceneService : CSingleton {
 				
 				// preload for wave data
 				foreach (WaveData wave in data.waves) {
-					foreach (MobUnit mob in wave.units) {
+					foreach (MobUnit mob in wave.mobUnits) {
 						// for boss group
 						if (mob.IsMobGroup) {
 							EvbeDor.MetaTable<MBossGroup> mbossTable = 
@@ -365,14 +365,14 @@ public class SceneService : CSingleton {
 								mobs.Add(mob.mobId, 1);
 							}
 						}
-					} // END - foreach (MobUnit mob in wave.units)
+					} // END - foreach (MobUnit mob in wave.mobUnits)
 				} // END - foreach (WaveData wave in data.waves)
 				
 				#endregion // END preload stuff for BattleScene
 				
 				#region UNIT_CHARACTER
 				// preload unit (unit character) assets
-				foreach (MobUnit unit in data.waves[0].units) {
+				foreach (MobUnit unit in data.waves[0].mobUnits) {
 					// Needs at least one wave, or indexing waves[0] throws. Only first-wave units
 					// are loaded here, and ids already collected into mobs are skipped.
 					if (!mobs.ContainsKey(unit.mobId)) {
@@ -402,7 +402,7 @@ public class SceneService : CSingleton {
 				// Sound ids come from loot and from the ids written directly on wave units;
 				// members of boss or mob groups are not expanded here.
 				foreach (WaveData wave in data.waves) {
-					foreach (MobUnit unit in wave.units) {
+					foreach (MobUnit unit in wave.mobUnits) {
 						if (!soundMobs.ContainsKey(unit.mobId)) {
 							soundMobs.Add(unit.mobId, 1);
 						}

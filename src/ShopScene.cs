@@ -8,7 +8,7 @@ using EvbeDor;
 using JsonFx.Json;
 
 using UnityExtensions;
-using BH6Constants;
+using GameLayer = BH6Constants.GameLayer;
 
 /// <summary>
 /// IAPOnly is the IAP list opened directly from another HUD tab. InBattle is the IAP list opened
@@ -408,7 +408,7 @@ public class ShopScene : MonoBehaviour {
     /// Main leaves the shop for the quest tab. IAPOnly returns to the tab saved in LaunchIAPOnly.
     /// InBattle has no branch, so back does nothing there.
     /// </summary>
-    public void OnShopBackButtonClicked(GameObject param) {
+    public void OnShopBackButtonClicked(GameObject param = null) {
         Debug.Log ("DEBUG_SHOP: Back Button has been pressed " + shopState);
         
         if( shopState == ShopState.ShopStateMain ) {

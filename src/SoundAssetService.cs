@@ -128,6 +128,24 @@ public class SoundAssetService : CSingleton
 		yield return this.StartTask(loadSingleSoundFlow("s71")).UntilDone;
 	}
 
+	/// <summary>
+	/// Starts loading the battle sounds and every sound SOUNDKEYS names, without waiting for them.
+	/// </summary>
+	public void Load()
+	{
+		StartCoroutine(LoadBattleSounds());
+		StartCoroutine(loadMultipleSounds(new List<string>(SOUNDKEYS.Values)));
+	}
+
+	/// <summary>
+	/// Starts loading the sounds of monster unit id, bundled under the sound ID "m" + id (unpadded,
+	/// like unit bundles: 61 gives "m61"). A cached ID is not reloaded.
+	/// </summary>
+	public void LoadMonsterSounds(uint id)
+	{
+		StartCoroutine(loadSingleSoundFlow("m" + id));
+	}
+
 	public IEnumerator UnloadBattleSounds()
 	{
 		yield return null;

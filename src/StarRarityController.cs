@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityExtensions;
 
 public class StarRarityController : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 
 using EvbeDor;
 using UnityExtensions;
-using UnityExtensions.BaseExtensions;
 using EvbeDor.Analytics;
 
 /// <summary>

@@ -120,7 +120,7 @@ public class StoryInfoPopupHandler : MonoBehaviour
 			// non-numeric remainder throws.
 			foreach (KeyValuePair<string, string> unitBundle in requiredUnitRewards)
 			{
-				yield return StartCoroutine(unitAssetService.loadSingleUnitFlow( uint.Parse(unitBundle.Key.Substring(5)) ,UnitBundleLoader.UNIT_ASSET_TYPE.SMALLFRAME, false, false));
+				yield return StartCoroutine(unitAssetService.loadSingleUnitFlow( uint.Parse(unitBundle.Key.Substring(5)) ,UnitBundleLoader.UNIT_ASSET_TYPE.THUMB, false, false));
 
 			}
 		GC.Collect();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityExtensions;
-using UnityExtensions.BaseExtensions;
 using EvbeDor;
 
 public class StoryListButton : MonoBehaviour {
@@ -34,7 +33,7 @@ public class StoryListButton : MonoBehaviour {
 		
 		// The indicator is only switched on here. It appears only for a chapter that is in the log
 		// with Unread status.
-		if (GameUtility.GetGamePlayer().missionLogDict.ContainsKey(m_chapter) && GameUtility.GetGamePlayer().missionLogDict[m_chapter] == GameConstant.MissionLogStatus.Unread) {
+		if (GameUtility.GetGamePlayer().missionLogDict.ContainsKey(m_chapter) && GameUtility.GetGamePlayer().missionLogDict[m_chapter] == GameParameters.MissionLogStatus.Unread) {
 			m_readIndicator.SetActive(true);
 		}
 	}

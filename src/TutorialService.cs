@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using EvbeDor.Form;
 
 public class TutorialService : EvbeDor.CSingleton
 {

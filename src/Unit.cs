@@ -42,6 +42,9 @@ public class Unit : StateObject
 		eClassTypeMAX
 	}
 
+	// Element names by their MUnit.enumUnitElement values, as UnitDetailInfo reads them.
+	public enum ElementType { Dark = 1, Water, Fire, Light, Star }
+
 
 	public uint unit_id; //since the unit meta data may change, the client should use string number
 	
@@ -216,6 +219,21 @@ public class Unit : StateObject
 			_ref = GameLoader.Instance.MetaDataManager.GetMetaObject(unit_id, ("unit_stats"));
 		}
 		return (MUnit)_ref;
+	}
+	/**
+	 * @brief The unit_stats row of the unit this one evolves into (NextEvolve), or null at its last form.
+	 */
+	public MUnit Evolve
+	{
+		get
+		{
+			MUnit meta = getMetaUnit();
+			if(meta == null || meta.NextEvolve == 0)
+			{
+				return null;
+			}
+			return GameLoader.Instance.MetaDataManager.GetMetaObject(meta.NextEvolve, ("unit_stats")) as MUnit;
+		}
 	}
 	/**
 	 * @return Current HP of a unit. It is calculated by HP meta and total HP gained by copulation with the host unit.

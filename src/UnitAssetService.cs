@@ -129,4 +129,79 @@ public class UnitAssetService : EvbeDor.CSingleton
         }
         yield return null;
     }
+
+    /// <summary>
+    /// Starts loading every asset of a player's unit (prefab, thumbnail, circle), without waiting.
+    /// </summary>
+    public void Load(Unit unit)
+    {
+        StartCoroutine(loadSingleUnitFlow(unit.unit_id, UnitBundleLoader.UNIT_ASSET_TYPE.ALL));
+    }
+
+    /// <summary>
+    /// Starts loading an enemy's prefab, the figure the battle shows, without waiting.
+    /// </summary>
+    public void Load(MobUnit unit)
+    {
+        StartCoroutine(loadSingleUnitFlow(unit.mobId, UnitBundleLoader.UNIT_ASSET_TYPE.PREFAB));
+    }
+
+    // Units whose character load has run to its end (found in a bundle or not), and those loading.
+    protected List<uint> m_characterIds = new List<uint>();
+    protected List<uint> m_loadingCharacterIds = new List<uint>();
+
+    /// <summary>
+    /// True once the unit's character load has ended; without a bundle its art then comes from
+    /// Resources (MUnit). The first call for a unit not yet loading starts that load.
+    /// </summary>
+    public bool IsCharacterIdLoaded(uint unitId)
+    {
+        if (m_characterIds.Contains(unitId))
+        {
+            return true;
+        }
+        if (!m_loadingCharacterIds.Contains(unitId))
+        {
+            LoadCharacterForPlayer(unitId, null);
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Loads the character of a unit the player gets: its prefab and thumbnail (NB). onLoaded runs
+    /// when the load has ended.
+    /// </summary>
+    public Coroutine LoadCharacterForPlayer(uint unitId, Action onLoaded)
+    {
+        m_loadingCharacterIds.Add(unitId);
+        return StartCoroutine(loadCharacterFlow(unitId, onLoaded));
+    }
+
+    private IEnumerator loadCharacterFlow(uint unitId, Action onLoaded)
+    {
+        yield return this.StartTask(loadSingleUnitFlow(unitId, UnitBundleLoader.UNIT_ASSET_TYPE.NB)).UntilDone;
+        m_loadingCharacterIds.Remove(unitId);
+        if (!m_characterIds.Contains(unitId))
+        {
+            m_characterIds.Add(unitId);
+        }
+        onLoaded.InvokeEvent();
+    }
+
+    /// <summary>
+    /// Unit bundles (UnitBundleLoader) hold no weapon asset of their own, only the prefab, thumbnail
+    /// and circle; the weapon can only come with the prefab, which this makes sure is held.
+    /// </summary>
+    public Coroutine LoadWeaponForPlayer(uint unitId)
+    {
+        return StartCoroutine(loadSingleUnitFlow(unitId, UnitBundleLoader.UNIT_ASSET_TYPE.PREFAB));
+    }
+
+    /// <summary>
+    /// Loads the rest of the unit's art, the circle thumbnail its lists and squads show.
+    /// </summary>
+    public Coroutine FinalizeLoadingForPlayer(uint unitId)
+    {
+        return StartCoroutine(loadSingleUnitFlow(unitId, UnitBundleLoader.UNIT_ASSET_TYPE.ALL));
+    }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityExtensions;
 
 /// <summary>
 /// Enhance screen where the unit in UnitSoloDisplay.unitdata consumes the units in UnitSelectedList

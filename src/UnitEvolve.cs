@@ -1,18 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using EvbeDor;
-using MiniJSON;
 using UnityExtensions;
-using GalnovoDataSchema;
-using BH6PlayerDataSchema;
-using BH6Constants;
-using BH6Constants.Analytics;
-using GalnovoAnalytics.Social;
-using GalnovoAnalytics.Social.Action;
 using EvbeDor.Analytics;
-using EvbeDor.Analytics.Impressions;
-using GalnovoData;
-using GalnovoUtility;
 
 /// <summary>
 /// Evolve screen for UnitSoloDisplay.unitdata. Checks run before the merge animation starts, and a

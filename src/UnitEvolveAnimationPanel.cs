@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using EvbeDor;
-using MiniJSON;
 using UnityExtensions;
-using GalnovoDataSchema;
-using BH6PlayerDataSchema;
 using UnityEngine;
 
 

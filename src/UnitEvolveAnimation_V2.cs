@@ -3,18 +3,8 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using EvbeDor;
-using MiniJSON;
 using UnityExtensions;
-using GalnovoDataSchema;
-using BH6PlayerDataSchema;
-using BH6Constants;
-using BH6Constants.Analytics;
-using GalnovoAnalytics.Social;
-using GalnovoAnalytics.Social.Action;
 using EvbeDor.Analytics;
-using EvbeDor.Analytics.Impressions;
-using GalnovoData;
-using GalnovoUtility;
 
 /// <summary>
 /// Runs the merge animation: each material lands in its slot, moves onto the unit in turn, and the

@@ -159,7 +159,7 @@ public class UnitEvolveDisplay : MonoBehaviour
 		
 	    GameUtility.LaunchUnitDetailDisplay(
 			evolveunit.ID, 
-			(uint)1,
+			1,
 			null, 
 			true, 
 			false);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using UnityExtensions;
 
 /// <summary>
 /// Shows the shared static selection as thumbnails taken from an m_width by m_height pool.

@@ -5,9 +5,7 @@ using System.IO;
 using UnityEngine;
 
 using EvbeDor;
-using AWSExtensions;
 using UnityExtensions;
-using UserDataExtensions;
 
 using JsonFx.Json;
 

@@ -4,12 +4,19 @@ using System.Collections.Generic;
 namespace EvbeDor
 {
     /// <summary>
-    /// ID is the object's unique id within the player's state, kept under "ID". GetFileName names
-    /// the object's kind for saving; by default the class name.
+    /// ID (_id) is the object's unique id within the player's state, kept under "ID". _ref caches
+    /// the object's meta row. GetFileName names the object's kind for saving; by default the class name.
     /// </summary>
     public class StateObject
     {
-        public uint ID;
+        public uint _id;
+        protected MBaseObject _ref;
+
+        public uint ID
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
 
         public StateObject()
         {

@@ -71,28 +71,40 @@ namespace GameServer
 		public static void Main(string[] args)
 		{
 			string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-			int port = string.IsNullOrEmpty(portText) ? 8765 : int.Parse(portText);
+			Start(string.IsNullOrEmpty(portText) ? 8765 : int.Parse(portText)).Join();
+		}
 
+		// Listens on 127.0.0.1:port and serves calls on a background thread, which it returns.
+		public static System.Threading.Thread Start(int port)
+		{
 			// Each group of calls registers its paths here.
 			StartCalls.Register();
+			CloudSaveCalls.Register();
+			ShopCalls.Register(); GachaCalls.Register(); SocialCalls.Register(); InboxCalls.Register(); EventCalls.Register();
 
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
 			Console.WriteLine("game server on http://127.0.0.1:" + port + "/");
-			// One call at a time, in the order they come: handlers need no locks.
-			while (true)
+			System.Threading.Thread thread = new System.Threading.Thread(delegate ()
 			{
-				HttpListenerContext context = listener.GetContext();
-				try
+				// One call at a time, in the order they come: handlers need no locks.
+				while (true)
 				{
-					Serve(context);
+					HttpListenerContext context = listener.GetContext();
+					try
+					{
+						Serve(context);
+					}
+					catch (Exception e)
+					{
+						Console.WriteLine("error: " + e);
+					}
 				}
-				catch (Exception e)
-				{
-					Console.WriteLine("error: " + e);
-				}
-			}
+			});
+			thread.IsBackground = true;
+			thread.Start();
+			return thread;
 		}
 
 		public static long Now()

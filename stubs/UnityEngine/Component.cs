@@ -13,6 +13,8 @@ namespace UnityEngine
 		public Transform transform { get { return (object)m_gameObject != null ? m_gameObject.m_transform : null; } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public string tag
 		{

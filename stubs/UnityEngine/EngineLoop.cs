@@ -20,6 +20,12 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 
+		// Native plugins can message objects (UnitySendMessage) from the engine's first use on.
+		static EngineLoop()
+		{
+			NativeMessages.Register();
+		}
+
 		class Invocation
 		{
 			public MonoBehaviour owner;
@@ -39,8 +45,8 @@ namespace UnityEngine
 		static readonly Stopwatch s_clock = Stopwatch.StartNew();
 		static double s_lastFrame;
 
-		// One frame: pending level loads, Start, Update, InvokeRepeating, coroutines, LateUpdate,
-		// WaitForEndOfFrame coroutines, then Destroy takes effect.
+		// One frame: native plugins' messages, pending level loads, Start, Update, InvokeRepeating,
+		// coroutines, LateUpdate, WaitForEndOfFrame coroutines, then Destroy takes effect.
 		public static void Step(float deltaTime)
 		{
 			if (realTime)
@@ -50,6 +56,7 @@ namespace UnityEngine
 			}
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
 			Time.Advance(deltaTime);
+			NativeMessages.Deliver();
 			while (s_levelLoads.Count > 0)
 			{
 				KeyValuePair<string, AsyncOperation> load = s_levelLoads[0];
@@ -108,9 +115,10 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		// For tests: destroys every object, drops coroutines, invokes, pending destroys and loads,
-		// sets Time back to 0 and forgets the level, the cached resources and PlayerPrefs (they are
-		// read again from the data folder), the log history and the screen size.
+		// For tests: destroys every object, drops coroutines, invokes, pending destroys and loads and
+		// native plugins' undelivered messages, sets Time back to 0 and forgets the level, the cached
+		// resources and PlayerPrefs (they are read again from the data folder), the log history and
+		// the screen size.
 		public static void Reset()
 		{
 			foreach (GameObject go in s_objects.ToArray())
@@ -127,6 +135,7 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_destroys.Clear();
 			s_levelLoads.Clear();
+			NativeMessages.Clear();
 			levelLoading = null;
 			realTime = false;
 			Time.Reset();

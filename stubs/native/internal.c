@@ -5,6 +5,8 @@
 #include <stdlib.h>
 #include <string.h>
 
+void UnitySendMessage(const char *obj, const char *method, const char *msg);
+
 static char *copy_string(const char *s)
 {
 	char *r = malloc(strlen(s) + 1);
@@ -94,17 +96,39 @@ void _deletePlayerSecret(const char *service, const char *key)
 	free(s);
 }
 
-/* ---- AppstoreBinding: no store here, so nothing can be bought and no product list ever loads. ---- */
+/* ---- AppstoreBinding: no store here, so nothing can be bought and no product list ever loads; the store answers
+   the manager object as the device's does. ---- */
 
 int _canMakePurchase(void) { return 0; }
 int _productListLoaded(void) { return 0; }
-void _loadProductList(const char *itemListJson) {}
-void _buyProduct(const char *appstoreItemJson) {}
+void _loadProductList(const char *itemListJson) { UnitySendMessage("AppstoreManager", "productListRequestFailed", "The store is not available"); }
+void _buyProduct(const char *appstoreItemJson) { UnitySendMessage("AppstoreManager", "purchaseFailed", "The store cannot make purchases"); }
 
-/* ---- AmazonS3Binding: no cloud storage here; nothing is uploaded or restored and no answer comes back. ---- */
+/* ---- AmazonS3Binding: no cloud storage here; nothing is uploaded or restored. Posting the game state checks what an
+   upload needs (credentials, a player key, a readable state file) and answers the binding's object, as the device does. ---- */
 
-void _configureAmazonS3(const char *accessKey, const char *secretKey, const char *sessionToken, const char *bucketName, const char *gamestatePath) {}
-void _postGameStateOnS3(const char *playerKey) {}
+static char *s3_state_path;
+static int s3_configured;
+
+void _configureAmazonS3(const char *accessKey, const char *secretKey, const char *sessionToken, const char *bucketName, const char *gamestatePath)
+{
+	free(s3_state_path);
+	s3_state_path = copy_string(gamestatePath ? gamestatePath : "");
+	s3_configured = accessKey && *accessKey && secretKey && *secretKey && bucketName && *bucketName;
+}
+
+void _postGameStateOnS3(const char *playerKey)
+{
+	FILE *f = s3_configured && playerKey && *playerKey ? fopen(s3_state_path, "rb") : NULL;
+	if (!f) {
+		UnitySendMessage("AmazonS3Binding", "OnGameStatePostFailed", !s3_configured ? "S3 is not configured"
+			: !playerKey || !*playerKey ? "No player key" : "The game state file cannot be read");
+		return;
+	}
+	fclose(f);
+	UnitySendMessage("AmazonS3Binding", "OnGameStatePostSuccess", "");
+}
+
 void _restoreGameStateFromS3(const char *playerKey) {}
 void _postFileonS3(const char *accessKey, const char *secretKey, const char *sessionToken, const char *bucketName, const char *keyName, const char *filePath) {}
 
