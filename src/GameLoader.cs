@@ -118,6 +118,8 @@ public class GameLoader : BasicGameLoader, IDownloader
 		if (!string.IsNullOrEmpty(m_config.localization_file_name))
 		{
 			yield return this.StartTask(new TextDownloader().CheckAndDownloadLocalization(m_config.dlc_base_url, m_config.localization_file_name)).UntilDone;
+			// A fetched sheet replaces the tables; the current language takes up its new one.
+			Text.ChangeLanguage(Text.Language);
 		}
 		ResourceService resources = Service.Get<ResourceService>();
 		string folder = "global_assets/" + EvbeDorUtilities.GetDeviceTypeKey() + "/";

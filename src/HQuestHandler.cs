@@ -237,6 +237,7 @@ public class HQuestHandler : MonoBehaviour
         }
 
         tutorialService.CheckIndicatorHighLight();
+        new DailyLogin().InitDailyLogin(this);
     }
 
     void OnQuestSceneShown(params object[] objects)

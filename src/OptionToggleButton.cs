@@ -9,7 +9,7 @@ public class OptionToggleButton : MonoBehaviour
 {
     #region Fields
     /// <summary>
-    /// The GameLanguage as an int. This is what the click event sends.
+    /// The TextLanguage as an int. This is what the click event sends.
     /// </summary>
     public int m_value;
 
@@ -39,7 +39,7 @@ public class OptionToggleButton : MonoBehaviour
 
     #region API Handlers
 
-    public void InitWithLanguage(GameLanguage language, bool isEnabled)
+    public void InitWithLanguage(TextLanguage language, bool isEnabled)
     {
         m_value = (int)language;
         // Language value 1 reads "GAME_LANGUAGE_0001". Both labels get the same text, so the

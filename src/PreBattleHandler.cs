@@ -1,7 +1,8 @@
 // The screen before a battle (battle select popup): the players who may lend their leader unit as the
 // ally - up to MAX_FRIENDS_AS_ALLIES friends, then up to MAX_STRANGERS_AS_ALLIES strangers from the
 // server - as AllyNodes, friends first, each group sorted by the chosen SortType. Choosing a node makes
-// its player the quest's ally (QuestStatus.m_currentaID), starts a friend's cooldown and enters battle.
+// its player the quest's ally (QuestStatus.m_currentaID), starts a friend's cooldown, spends the
+// level's energy, makes the BattleData and enters battle.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -112,17 +113,28 @@ public class PreBattleHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A friend lent as ally rests for six hours (AllyNode greys it out meanwhile).
+	/// Starts the level QuestStatus.m_currentlID with the ally. When GameUtility.BattleReqCheck
+	/// refuses (too little energy: it offers the energy shop; no room for units; team cost too high)
+	/// nothing is spent. Otherwise the level's energy is spent and its BattleData made, which the
+	/// battle scene reads. A friend lent as ally rests for six hours (AllyNode greys it out meanwhile).
 	/// </summary>
 	public void ChooseAlly(SocialPlayer ally)
 	{
-		QuestStatus.m_currentaID = ally;
 		GamePlayer player = GameUtility.GetGamePlayer();
+		MLevelStats level = Service.Get<QuestService>().GetLevelById((uint)QuestStatus.m_currentlID);
+		bool launchShop;
+		if (level == null || GameUtility.BattleReqCheck(level.CostStamina, out launchShop))
+		{
+			return;
+		}
+		QuestStatus.m_currentaID = ally;
 		if (player.IsFriend(ally.player_key))
 		{
 			ally.lastUsedTime = DateTime.Now.Ticks;
 			player.IsDirty = true;
 		}
+		player.DeductEnergy(level.CostStamina);
+		player.GetBattleForQuest(level.ID);
 		Service.Get<PopupService>().CloseTopestPopup(false);
 		Service.Get<SceneService>().EnterBattleScene();
 	}

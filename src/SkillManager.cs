@@ -73,6 +73,14 @@ public class SkillManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>The hero skill is set up with the scene, so it has found the puzzle before the first tap.</summary>
+	void Start()
+	{
+		m_heroSkill = gameObject.AddComponent<SkillHeroCastGeneric>();
+		m_heroSkill.initializeWithSkillID(heroSkillID);
+		m_heroSkill.skillCastFromConfirmationDialogDelegate += OnHeroSkillCast;
+	}
+
 	void Update()
 	{
 		if (NextState != m_state)
@@ -129,12 +137,6 @@ public class SkillManager : MonoBehaviour
 		if (player == null || player.hero_power <= 0 || (puzzle != null && !puzzle.CanPerformAction()))
 		{
 			return;
-		}
-		if (m_heroSkill == null)
-		{
-			m_heroSkill = gameObject.AddComponent<SkillHeroCastGeneric>();
-			m_heroSkill.initializeWithSkillID(heroSkillID);
-			m_heroSkill.skillCastFromConfirmationDialogDelegate += OnHeroSkillCast;
 		}
 		m_heroSkill.InstantChargeSkill();
 		m_heroSkill.LaunchConfirmationDialog(true);

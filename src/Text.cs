@@ -296,7 +296,7 @@ public static class Text
 					for (int j = 1; j < text.Count; j++)
 					{
 						string key = text[j][0].Trim();
-						string value = text[j][1].Trim();
+						string value = text[j][i].Trim();
 						if (!languageDict.ContainsKey(key))
 						{
 							languageDict.Add(key, value);
@@ -362,7 +362,7 @@ public static class Text
 				for (int j = 1; j < text.Count; j++)
 				{
 					string key = text[j][0].Trim();
-					string value = text[j][1].Trim();
+					string value = text[j][i].Trim();
 					if (!languageDict.ContainsKey(key))
 					{
 						languageDict.Add(key, value);

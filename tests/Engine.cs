@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -18,8 +19,48 @@ public abstract class EngineTest : IDisposable
 		EngineLoop.Reset();
 	}
 
+	// Screens get their [SerializeField] objects from the scene or prefab; tests set them this way.
+	protected static void Set(object target, string field, object value)
+	{
+		Member(target.GetType(), field).SetValue(target, value);
+	}
+
+	protected static T Get<T>(object target, string field)
+	{
+		return (T)Member(target.GetType(), field).GetValue(target);
+	}
+
+	// Calls a method that the engine or a button message would call (private ones included).
+	protected static object Call(object target, string method, params object[] args)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (m.Name == method && m.GetParameters().Length == args.Length)
+					return m.Invoke(target, args);
+		}
+		throw new MissingMethodException(target.GetType().Name, method);
+	}
+
+	protected static T Make<T>(string name) where T : Component
+	{
+		return new GameObject(name).AddComponent<T>();
+	}
+
+	static FieldInfo Member(Type type, string field)
+	{
+		for (Type t = type; t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null)
+				return f;
+		}
+		throw new MissingFieldException(type.Name, field);
+	}
+
 	public virtual void Dispose()
 	{
+		EngineLoop.Quit();
 		EngineLoop.Reset();
 		try { Directory.Delete(DataPath, true); } catch (IOException) { }
 	}

@@ -8,9 +8,10 @@ namespace GameServer
 	{
 		const int Social = 1, Premium = 2;
 
-		// The unit pools of the draws, as the game's own gacha_configs name them.
-		static readonly uint[] s_premiumUnits = { 25, 26, 27 };
-		static readonly uint[] s_socialUnits = { 28, 29, 30 };
+		// The unit pools of the draws: units of the game's unit_stats table (its default meta), the
+		// evolving bots for premium currency, the first forms of each element for social points.
+		static readonly uint[] s_premiumUnits = { 61, 79, 94 };
+		static readonly uint[] s_socialUnits = { 13, 22, 25, 31, 51 };
 		static readonly Random s_random = new Random();
 		static readonly List<Dictionary<string, object>> s_gachas = new List<Dictionary<string, object>>();
 

@@ -14,11 +14,12 @@ namespace GameServer
 	{
 		static readonly List<Dictionary<string, object>> s_broadcasts = new List<Dictionary<string, object>>();
 
-		// The daily_login_thirty_day table (MDailyLoginReward rows by day): reward_type Gold 1,
-		// Diamonds 2, SocialPoints 3, Energy 4, HeroPower 5; every tenth day 5 diamonds.
+		// The daily_login_thirty_day table, as the game's default meta holds it (MDailyLoginReward rows
+		// by day): a week of Gold 1, SocialPoints 3, Energy 4, EvolutionMaterial 7, HeroPower 5,
+		// Unit 6, Diamonds 2, repeated; for a unit or material the amount is its id.
 		public static readonly Dictionary<string, object> DailyRewards = new Dictionary<string, object>();
-		static readonly int[] s_dailyType = { 1, 3, 4, 5, 2 };
-		static readonly int[] s_dailyAmount = { 5000, 200, 10, 1, 1 };
+		static readonly int[] s_dailyType = { 1, 3, 4, 7, 5, 6, 2 };
+		static readonly int[] s_dailyAmount = { 1000, 50, 10, 1, 1, 22, 1 };
 		static readonly string[] s_giftTypes = { "", "gold", "premium_currency", "social_currency", "energy", "hero_power", "unit", "evo_material" };
 
 		public static void Register()
@@ -27,8 +28,8 @@ namespace GameServer
 			{
 				Dictionary<string, object> row = new Dictionary<string, object>();
 				row["_id"] = day;
-				row["reward_type"] = day % 10 == 0 ? 2 : s_dailyType[(day - 1) % 5];
-				row["reward_amount"] = day % 10 == 0 ? 5 : s_dailyAmount[(day - 1) % 5];
+				row["reward_type"] = s_dailyType[(day - 1) % 7];
+				row["reward_amount"] = s_dailyAmount[(day - 1) % 7];
 				DailyRewards[day.ToString()] = row;
 			}
 			s_broadcasts.Add(Message(1, "Welcome!", "Thank you for playing. Here is a gift to start with.", 2, 0, Gift("premium_currency", 0, 5)));

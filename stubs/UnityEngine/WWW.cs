@@ -100,12 +100,14 @@ namespace UnityEngine
 			Dictionary<string, string> received = new Dictionary<string, string>();
 			try
 			{
-				Uri uri = new Uri(m_url);
-				if (uri.IsFile)
+				if (m_url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 				{
-					m_bytes = await File.ReadAllBytesAsync(uri.LocalPath, m_cancel.Token);
+					// The engine takes any number of slashes after "file:" before an absolute path.
+					string path = "/" + Uri.UnescapeDataString(m_url.Substring(5).TrimStart('/'));
+					m_bytes = await File.ReadAllBytesAsync(path, m_cancel.Token);
 					return;
 				}
+				Uri uri = new Uri(m_url);
 				HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
 				if (postData != null) request.Content = new ByteArrayContent(postData);
 				if (headers != null)
