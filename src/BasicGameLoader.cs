@@ -106,13 +106,15 @@ public class BasicGameLoader : MonoBehaviour
 		}
 		PlayerStatus.SessionInvalid = false;
 
-		// The player loaded from the game state, if any, learns its id and the clock difference.
+		// The player loaded from the game state, if any, learns its id and the clock difference, and
+		// fetches the friend requests that the server holds.
 		GamePlayer player = GameLoader.Instance != null ? GameUtility.GetGamePlayer() : null;
 		if (player != null)
 		{
 			player.game_user_id = account.game_user_id;
 			player.server_time_difference = timeDifference;
 			player.IsDirty = true;
+			player.LoadFriendRequests();
 		}
 		Finish(true, account.game_user_id);
 	}

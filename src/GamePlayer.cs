@@ -928,7 +928,7 @@ public class GamePlayer : Player
 
 	/// <summary>
 	/// Tells the server of friends added and players dropped (friends or requests), when online
-	/// and logged in.
+	/// and logged in; the lists that it answers with replace the player's.
 	/// </summary>
 	private void SendFriendUpdate(List<string> added, List<string> deleted)
 	{
@@ -936,7 +936,40 @@ public class GamePlayer : Player
 		{
 			return;
 		}
-		Service.Get<ServerService>().UpdateFriends(added, deleted, 0);
+		Service.Get<ServerService>().UpdateFriends(added, deleted, 0, OnFriendsResponse);
+	}
+
+	/// <summary>
+	/// Asks the server for the friend requests that it holds for the player, which replace the list.
+	/// </summary>
+	public void LoadFriendRequests()
+	{
+		Service.Get<ServerService>().GetFriendRequests(BH6Constants.MAX_FRIEND_LIMIT, 0, OnFriendsResponse);
+	}
+
+	// Takes the lists that a successful reply carries ("friends", "friend_requests": players as
+	// SocialPlayer reads them) in place of the player's.
+	private void OnFriendsResponse(params object[] param)
+	{
+		HttpResponse response = param[0] as HttpResponse;
+		if (response == null || !response.IsSuccess())
+		{
+			return;
+		}
+		Dictionary<string, object> data = JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(response.GetDecodedResponse());
+		if (data == null)
+		{
+			return;
+		}
+		if (data.ContainsKey("friends"))
+		{
+			m_friends = ReadPlayers(new DictionaryExtended(data), "friends");
+		}
+		if (data.ContainsKey("friend_requests"))
+		{
+			m_friendRequests = ReadPlayers(new DictionaryExtended(data), "friend_requests");
+		}
+		IsDirty = true;
 	}
 	#endregion
 

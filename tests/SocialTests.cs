@@ -112,19 +112,12 @@ public class SocialTests : ScreenTest
 		Until(() => b.Keys("game/friend_requests", "friend_requests").Contains(me));
 		Assert.Equal(new[] { me }, b.Keys("game/friend_update", "friends", new JsonObject { ["add_friend_key"] = new JsonArray(me) }));
 
-		// c and d ask the player. No code of the game loads the requests the server holds, so the
-		// test loads them with the game's own call.
+		// c and d ask the player; the player's next login fetches their requests.
 		c.Call("game/friend_update", new JsonObject { ["add_friend_key"] = new JsonArray(p.game_user_id) });
 		d.Call("game/friend_update", new JsonObject { ["add_friend_key"] = new JsonArray(p.game_user_id) });
-		bool loaded = false;
-		Service.Get<ServerService>().GetFriendRequests(10, 0, r =>
-		{
-			Dictionary<string, object> data = JsonFx.Json.JsonReader.Deserialize<Dictionary<string, object>>(((HttpResponse)r[0]).GetDecodedResponse());
-			foreach (Dictionary<string, object> request in (IEnumerable<object>)data["friend_requests"])
-				p.getFriendRequests().Add(new SocialPlayer(request));
-			loaded = true;
-		});
-		Until(() => loaded);
+		Assert.Empty(p.getFriendRequests());
+		Loader.InitializeGame();
+		Until(() => p.getFriendRequests().Count == 2);
 
 		FriendRequestListControl requests = Build<FriendRequestListControl>("Requests");
 		ListOf<UIDraggablePanel>(requests);
@@ -144,8 +137,9 @@ public class SocialTests : ScreenTest
 		Assert.Empty(c.Keys("game/friend_requests", "friend_requests"));
 	}
 
-	// The server knows no leader unit of its players (the game never sends one), so the friends
-	// here are added as an ally's data brings them, with their leaders.
+	// The server knows no leader unit of its players (the game never sends one), and its answer to
+	// a friend update replaces the list, so the friends here are put in the list as a server that
+	// knew their leaders would send them.
 	[Fact]
 	public void TheFriendListSortsByEachOrderInTurn()
 	{
@@ -158,7 +152,7 @@ public class SocialTests : ScreenTest
 		{
 			Unit leader = new Unit(leaders[i]);
 			leader.level = 5 * i + 1;
-			p.AddFriend(new SocialPlayer(new Dictionary<string, object> { { "player_key", "friend" + leaders[i] }, { "level", 10 }, { "last_login", logins[i] }, { "leader", leader.ToDict() } }));
+			p.getFriends().Add(new SocialPlayer(new Dictionary<string, object> { { "player_key", "friend" + leaders[i] }, { "level", 10 }, { "last_login", logins[i] }, { "leader", leader.ToDict() } }));
 		}
 		FriendListControl list = Build<FriendListControl>("Friends");
 		ListOf<CustomBoundsUIDraggablePanel>(list);
