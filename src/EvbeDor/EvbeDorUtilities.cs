@@ -93,9 +93,14 @@ namespace EvbeDor
             }
             if (metaHash)
             {
-                // The local tables are the ones on disk (UpdateData saves what the server sends).
-                GameMetaManager local = new GameMetaManager();
-                local.LoadFromDisk();
+                // The tables the game has loaded (UpdateData keeps them and the disk in step);
+                // without a loader, the ones on disk.
+                MetaManager local = (GameLoader.Instance != null) ? GameLoader.Instance.MetaDataManager : null;
+                if (local == null)
+                {
+                    local = new GameMetaManager();
+                    local.LoadFromDisk();
+                }
                 post["meta_hash"] = local.GetLocalMetaHash();
             }
             return JsonFx.Json.JsonWriter.Serialize(post);
