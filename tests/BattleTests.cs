@@ -30,6 +30,8 @@ public class BattleTests : GameTest
 		prefabs._particleGemInEffect = prefabs._particleGemOutEffect = new GameObject[10];
 		prefabs._skillConfirmPopup = Popup("SkillPopup");
 		prefabs._heroSkillConfirmPopup = Popup("HeroSkillPopup");
+		// Cascades may make stripe and bomb gems: their effects are on the scene too.
+		prefabs._bombParticleEffect = fx;
 		Make<Camera>("Main").tag = "MainCamera";
 		Make<PlayerController>("Player");
 		Make<WaveManager>("Waves");
@@ -45,6 +47,7 @@ public class BattleTests : GameTest
 		m_puzzle._tileAssetsList = Many(tile, 9);
 		m_puzzle._tileOverlaysList = m_puzzle._HorizontalPowerGemOverlayList = m_puzzle._verticalPowerGemOverlayList = Many(fx, 9);
 		m_puzzle._emptyGameobject = tile;
+		m_puzzle._stripeActivationPrefab = Make<StripeActivation>("Stripe").gameObject;
 		m_puzzle._gridWidth = m_puzzle._gridHeight = 5;
 		// No blue gem drops, so only the gems a test lays out count for the blue card.
 		m_puzzle._yellowDropRate = m_puzzle._purpleDropRate = m_puzzle._greenDropRate = 1;
