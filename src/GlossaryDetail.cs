@@ -37,6 +37,11 @@ public class GlossaryDetail : MonoBehaviour
         // -60, leaving currentY at -100.
         float currentY = 0f;
 
+        // Items of the list shown before are cleared first, as HelpDetails does.
+        foreach (Transform child in m_scrollPanel.transform)
+        {
+            Destroy(child.gameObject);
+        }
 
         foreach (Glossary glossary in glossaryList)
         {
