@@ -133,6 +133,7 @@ public class GameLoader : BasicGameLoader, IDownloader
 
 	public void DownloadSuccess(Downloader downloader, WWW www, string path)
 	{
+		D.Log("Downloaded " + downloader.GetUrl() + " into " + path + ", version " + downloader.GetTag());
 		Service.Get<ResourceService>().SaveAssetVersionLocally(downloader.GetFileName(), downloader.GetTag());
 	}
 

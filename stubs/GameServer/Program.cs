@@ -1,4 +1,4 @@
-// Stands in for the game's servers (the game server under game/, its account service under live/): HTTP on 127.0.0.1, players kept in memory.
+// Stands in for the game's servers (the game server under game/, its account service under live/, its content server under dlc/): HTTP on 127.0.0.1, players kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +51,7 @@ namespace GameServer
 	///    data as JSON, RC4-encoded with the session's e_token. A wrong session token is HTTP 403.
 	///  - Plain (game/time): the handler's data as JSON, zlib-compressed, no checksum.
 	///  - Account (live/..., form fields): the handler's data as plain JSON.
+	/// Any other path under dlc/ is a file of the content folder, sent as it is.
 	/// </summary>
 	public static class Server
 	{
@@ -58,6 +59,11 @@ namespace GameServer
 		public const string SecuritySalt = "YOUR_SECURITY_SALT";
 
 		public static readonly Players Players = new Players();
+
+		// The content server: the configuration's dlc_base_url, and the folder whose files it serves
+		// (GAME_CONTENT_PATH, default the Content folder that the build copies beside the program).
+		public static string ContentUrl;
+		static string s_contentFolder;
 
 		static readonly Dictionary<string, Func<HttpListenerRequest, byte[], Reply>> s_routes = new Dictionary<string, Func<HttpListenerRequest, byte[], Reply>>();
 
@@ -82,10 +88,14 @@ namespace GameServer
 			CloudSaveCalls.Register();
 			ShopCalls.Register(); GachaCalls.Register(); SocialCalls.Register(); InboxCalls.Register(); EventCalls.Register();
 
+			string folder = Environment.GetEnvironmentVariable("GAME_CONTENT_PATH");
+			s_contentFolder = string.IsNullOrEmpty(folder) ? Path.Combine(AppContext.BaseDirectory, "Content") : folder;
+			ContentUrl = "http://127.0.0.1:" + port + "/dlc/";
+
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
-			Console.WriteLine("game server on http://127.0.0.1:" + port + "/");
+			Console.WriteLine("game server on http://127.0.0.1:" + port + "/, content from " + Path.GetFullPath(s_contentFolder));
 			System.Threading.Thread thread = new System.Threading.Thread(delegate ()
 			{
 				// One call at a time, in the order they come: handlers need no locks.
@@ -219,8 +229,15 @@ namespace GameServer
 			string path = request.Url.AbsolutePath.Trim('/');
 			Func<HttpListenerRequest, byte[], Reply> route;
 			Reply reply;
+			string file = path.StartsWith("dlc/") ? Path.Combine(s_contentFolder, path.Substring(4)) : null;
 			if (s_routes.TryGetValue(path, out route))
 				reply = route(request, body.ToArray());
+			else if (file != null && File.Exists(file))
+			{
+				reply = new Reply();
+				reply.Body = File.ReadAllBytes(file);
+				Console.WriteLine(request.HttpMethod + " " + path + " -> file");
+			}
 			else
 			{
 				reply = new Reply();

@@ -5,6 +5,10 @@ namespace GameServer
 {
 	public static class StartCalls
 	{
+		// The localization sheet of the content folder, as the game's TextDownloader reads its name:
+		// the file localized.csv at version 1 (GameServer.csproj makes it).
+		public const string LocalizationSheet = "text/localized.csv.1.dat";
+
 		public static void Register()
 		{
 			Server.Plain("game/time", Time);
@@ -55,7 +59,8 @@ namespace GameServer
 		// Opens a session: the stored player key when it belongs to this device, else the device's
 		// player (new on its first connect). The reply's e_token (in clear, top level) is the RC4 key
 		// of call_data from here on; call_data is the login data with the new session token;
-		// config_data comes when the body asks for game_configs.
+		// config_data comes when the body asks for game_configs: the content server's address and its
+		// localization sheet.
 		static object Connect(Call call)
 		{
 			string device = call.Str("device_token");
@@ -73,8 +78,8 @@ namespace GameServer
 			{
 				Dictionary<string, object> config = new Dictionary<string, object>();
 				config["_id"] = 1;
-				config["localization_file_name"] = "";
-				config["dlc_base_url"] = "";
+				config["localization_file_name"] = LocalizationSheet;
+				config["dlc_base_url"] = Server.ContentUrl;
 				config["game_state_upload_delta"] = 300;
 				config["logs_upload_delta"] = 3600;
 				config["live_version"] = "1.0";
