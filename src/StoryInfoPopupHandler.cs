@@ -96,7 +96,7 @@ public class StoryInfoPopupHandler : MonoBehaviour
         }
 
         /// <summary>
-        ///  Helper method preload thumbnails of Units to be rewarded from this story
+        ///  Helper method preload thumbnails of Units to be rewarded from this story, then show its details
         /// </summary>
 
      
@@ -123,6 +123,10 @@ public class StoryInfoPopupHandler : MonoBehaviour
 				yield return StartCoroutine(unitAssetService.loadSingleUnitFlow( uint.Parse(unitBundle.Key.Substring(5)) ,UnitBundleLoader.UNIT_ASSET_TYPE.THUMB, false, false));
 
 			}
+			m_main.SetActive(false);
+			m_details.SetActive(true);
+			m_details.GetComponent<StoryDetails>().m_chapter = chapter;
+			m_details.GetComponent<StoryDetails>().Refresh();
 		GC.Collect();
 
     }

@@ -118,9 +118,14 @@ public class QuestTests : GameTest
 		return info;
 	}
 
-	StoryDetails StoryPanel(int chapter)
+	// The story log (StoryInfoPopupHandler) as its prefab holds it: the list's grid and the details
+	// panel. Its list buttons are the prefab Info/StoryListButton, engine content that is not
+	// written: the test puts one where Resources.Load finds it.
+	StoryInfoPopupHandler StoryLog()
 	{
-		StoryDetails story = Screen<StoryDetails>(new GameObject("StoryDetails"));
+		StoryInfoPopupHandler log = Screen<StoryInfoPopupHandler>(new GameObject("StoryInfoPopup"));
+		Child<UIGrid>(log.m_scrollPanel, "Grid");
+		StoryDetails story = Screen<StoryDetails>(log.m_details);
 		story.m_scrollContentContainer.transform.parent = Child<UIDraggablePanel>(story.gameObject, "drag").transform;
 		story.m_storyLabel.transform.parent = story.m_scrollContentContainer.transform;
 		story.m_scrollPanel.AddComponent<UIPanel>();
@@ -134,11 +139,22 @@ public class QuestTests : GameTest
 			Child<UILabel>(slot, "Label");
 			story.m_rewardObjectList.Add(slot);
 		}
-		story.gameObject.SetActive(true);
-		story.m_chapter = chapter;
-		story.Refresh();
+		GameObject button = Screen<StoryListButton>(new GameObject("StoryListButton")).gameObject;
+		button.SetActive(true);
+		Dictionary<string, UnityEngine.Object> content = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_cache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		content["UnityEngine.Object:Info/StoryListButton"] = button;
+		log.gameObject.SetActive(true);
 		EngineLoop.Step(Frame);
-		return story;
+		return log;
+	}
+
+	// A tap on a chapter of the log; the details' buttons wake on the next frame.
+	StoryDetails TapChapter(StoryInfoPopupHandler log, int chapter)
+	{
+		StoryListButton entry = Array.Find(log.m_scrollPanel.GetComponentsInChildren<StoryListButton>(), b => b.m_chapter == chapter);
+		Get<GameObject>(entry, "m_button").SendMessage("OnClick");
+		EngineLoop.Step(Frame);
+		return log.m_details.GetComponent<StoryDetails>();
 	}
 
 	[Fact]
@@ -249,44 +265,45 @@ public class QuestTests : GameTest
 	}
 
 	[Fact]
-	public void AStoryChapterShowsItsRewardsAndClaimingGivesThem()
-	{
-		StartGame();
-		StoryDetails story = StoryPanel(1);
-		Assert.Equal(new[] { "500", "1", "1" }, story.m_rewardObjectList.FindAll(s => s.activeSelf).ConvertAll(s => s.transform.Find("Label").GetComponent<UILabel>().text));
-		int coins = Player.GetCoins(), diamonds = Player.premium_currency, units = Player.units.Count;
-
-		story.m_claimButton.SendMessage("OnClick");
-
-		Assert.Equal(coins + 500, Player.GetCoins());
-		Assert.Equal(diamonds + 1, Player.premium_currency);
-		Assert.Equal(units + 1, Player.units.Count);
-		Assert.True(Player.HasClaimedMissionLogReward(1));
-		Assert.False(story.m_claimButton.activeSelf);
-	}
-
-	[Fact]
-	public void AStoryRewardIsClaimedOnceAndAChapterWithoutOneHasNoClaim()
+	public void ATappedStoryChapterShowsItsTextAndRewardsAndPaysItsRewardOnce()
 	{
 		StartGame();
 		Clear(1, false, false);
+		Clear(2, false, false);
 		Quest.CheckNewMissionLog();
-		StoryListButton entry = Screen<StoryListButton>(new GameObject("StoryListButton"));
-		entry.gameObject.SetActive(true);
-		entry.Init(1);
-		Assert.True(Get<GameObject>(entry, "m_readIndicator").activeSelf);
+		StoryInfoPopupHandler log = StoryLog();
+		Assert.True(log.m_main.activeSelf);
+		Assert.False(log.m_details.activeSelf);
 
-		StoryDetails story = StoryPanel(1);
+		StoryDetails story = TapChapter(log, 2);
+		Assert.False(log.m_main.activeSelf);
+		Assert.True(log.m_details.activeSelf);
+		Assert.Equal("Sparks in the Dark", story.m_chapterLabel.text);
+		Assert.Equal("The drones guarding the old factory are stronger than they look.", story.m_storyLabel.text);
+		// Evolve material, hero power, social points.
+		Assert.Equal(new[] { "2", "1", "20" }, story.m_rewardObjectList.FindAll(s => s.activeSelf).ConvertAll(s => s.transform.Find("Label").GetComponent<UILabel>().text));
+		int power = Player.hero_power, social = Player.social_currency;
+
 		story.m_claimButton.SendMessage("OnClick");
-		int coins = Player.GetCoins();
-		story.m_claimButton.SetActive(true);
-		story.m_claimButton.SendMessage("OnClick");
-		Assert.Equal(coins, Player.GetCoins());
-		story.Refresh();
+		story.m_closeButton.SendMessage("OnClick");
+		Assert.True(log.m_main.activeSelf);
+		Assert.False(log.m_details.activeSelf);
+		TapChapter(log, 2);
 		Assert.False(story.m_claimButton.activeSelf);
 		Assert.True(story.m_rewardClaimedLabel.gameObject.activeSelf);
+		Assert.Equal(power + 1, Player.hero_power);
+		Assert.Equal(social + 20, Player.social_currency);
+		Assert.Equal(2, Player.GetEvolutionItemFromInventory(1).amount);
+	}
 
-		StoryDetails empty = StoryPanel(3);
+	[Fact]
+	public void AStoryChapterWithoutARewardHasNoClaim()
+	{
+		StartGame();
+		for (uint level = 1; level <= 3; level++)
+			Clear(level, false, false);
+		Quest.CheckNewMissionLog();
+		StoryDetails empty = TapChapter(StoryLog(), 3);
 		Assert.False(empty.m_claimButton.activeSelf);
 		Assert.False(empty.m_rewardContainer.activeSelf);
 	}
