@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -40,6 +41,14 @@ public abstract class EngineTest : IDisposable
 					return m.Invoke(target, args);
 		}
 		throw new MissingMethodException(target.GetType().Name, method);
+	}
+
+	// A prefab the game loads by path (Resources.Load). Prefabs are engine content that is not
+	// written, so a test puts the one it built where Resources finds it, for that test only.
+	protected static void Content(string path, UnityEngine.Object prefab)
+	{
+		object cache = typeof(Resources).GetField("s_cache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		((Dictionary<string, UnityEngine.Object>)cache)["UnityEngine.Object:" + path] = prefab;
 	}
 
 	protected static T Make<T>(string name) where T : Component

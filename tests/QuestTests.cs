@@ -118,9 +118,8 @@ public class QuestTests : GameTest
 		return info;
 	}
 
-	// The story log (StoryInfoPopupHandler) as its prefab holds it: the list's grid and the details
-	// panel. Its list buttons are the prefab Info/StoryListButton, engine content that is not
-	// written: the test puts one where Resources.Load finds it.
+	// The story log (StoryInfoPopupHandler) as its prefab holds it: the list's grid, the details
+	// panel and the list button prefab (Info/StoryListButton).
 	StoryInfoPopupHandler StoryLog()
 	{
 		StoryInfoPopupHandler log = Screen<StoryInfoPopupHandler>(new GameObject("StoryInfoPopup"));
@@ -141,8 +140,7 @@ public class QuestTests : GameTest
 		}
 		GameObject button = Screen<StoryListButton>(new GameObject("StoryListButton")).gameObject;
 		button.SetActive(true);
-		Dictionary<string, UnityEngine.Object> content = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_cache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		content["UnityEngine.Object:Info/StoryListButton"] = button;
+		Content("Info/StoryListButton", button);
 		log.gameObject.SetActive(true);
 		EngineLoop.Step(Frame);
 		return log;

@@ -110,6 +110,20 @@ public abstract class UnitScreenTest : GameTest
 		}
 	}
 
+	// A clip as its prefab holds it. The stand-in applies no curves, so a clip plays its events only.
+	protected static AnimationClip Clip(string name, string clipEvent = null)
+	{
+		AnimationClip clip = new AnimationClip();
+		clip.name = name;
+		if (clipEvent != null)
+		{
+			AnimationEvent e = new AnimationEvent();
+			e.functionName = clipEvent;
+			clip.AddEvent(e);
+		}
+		return clip;
+	}
+
 	protected void StartPlayer()
 	{
 		StartGame();
@@ -296,12 +310,46 @@ public class UnitScreenTests : UnitScreenTest
 		UnitEvolutionMaterialList needs = Build<UnitEvolutionMaterialList>("Needs", m => Set(m, "m_slots",
 			counts.Select(c => Build<UnitEvolveMaterial>("Slot", s => Set(s, "m_itemcount", c)).gameObject).ToArray()));
 		GameObject mergeLayer = Hidden("MergeLayer");
+		UILabel rarity = Make<UILabel>("Rarity");
+		Transform robot = Build<UnitAnimationDisplay>("Robot", d => Set(d, "m_label", rarity), mergeLayer.transform).transform;
+		// A material fades in (clip event Move: ready), flies to the robot and bounces (EndAnimation).
+		GameObject chip = Hidden("Chip");
+		Animation clips = chip.AddComponent<Animation>();
+		clips.AddClip(Clip("fade", "Move"), "1_whitealpha_in");
+		clips.AddClip(Clip("bounce", "EndAnimation"), "2_bounce_in");
+		UnitEvolveMatAnim material = chip.AddComponent<UnitEvolveMatAnim>();
+		Set(material, "m_portrait", Child<UITexture>(chip.transform, "Portrait"));
+		Set(material, "m_animation", clips);
+		Set(material, "m_target", robot);
+		Set(material, "m_timeInterval", 0.3f);
 		UnitEvolveAnimation_V2 merge = Build<UnitEvolveAnimation_V2>("Merge", a =>
 		{
 			Set(a, "m_evomatList", needs);
 			Set(a, "m_slots", Places(5));
-			Set(a, "m_templateObj", new GameObject("Chip"));
+			Set(a, "m_templateObj", chip);
 		}, mergeLayer.transform);
+		// The evolve popup: a camera with its clip for each count of materials (2 to 5), and the
+		// unit's clip for each.
+		GameObject popup = Hidden("UnitEvolvePopUp");
+		Animation unitClips = Child<Animation>(popup.transform, "Unit");
+		string[] unitClipNames = new string[4];
+		GameObject[] cameras = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			unitClipNames[i] = "unit_" + (i + 2);
+			unitClips.AddClip(Clip(unitClipNames[i]), unitClipNames[i]);
+			Animation camera = Child<Animation>(popup.transform, "Camera" + (i + 2));
+			camera.clip = Clip("camera_" + (i + 2));
+			camera.AddClip(camera.clip, camera.clip.name);
+			cameras[i] = camera.gameObject;
+			cameras[i].SetActive(false);
+		}
+		UnitEvolveAnimationPanel panel = popup.AddComponent<UnitEvolveAnimationPanel>();
+		Set(panel, "m_cameras", cameras);
+		Set(panel, "m_clipname", unitClipNames);
+		Set(panel, "m_unitanim", unitClips);
+		Set(panel, "m_parent", unitClips.transform);
+		Content("Popup/UnitEvolvePopUp", popup);
 		GameObject evolveLayer = new GameObject("EvolveLayer");
 		UnitEvolve evolve = Build<UnitEvolve>("Evolve", e =>
 		{
@@ -310,28 +358,29 @@ public class UnitScreenTests : UnitScreenTest
 			Set(e, "m_evolvelayer", evolveLayer);
 			Set(e, "m_animate", merge);
 		});
-		Assert.Equal("0 / 2", counts[0].text);
+		// Red Core, then Red Chip.
+		Assert.Equal("0 / 1", counts[0].text);
+		Assert.Equal("0 / 2", counts[1].text);
 
 		evolve.gameObject.SendMessage("Evolve");
 		Assert.False(mergeLayer.activeSelf);
 		Assert.Equal(13u, spark.unit_id);
 
 		Player.AddEvolutionItem(1, 3);
+		Player.AddEvolutionItem(2, 1);
 		evolve.gameObject.SendMessage("Evolve");
 		Assert.True(mergeLayer.activeSelf);
 		Assert.False(evolveLayer.activeSelf);
 
-		// The evolve popup's animation panel raises ON_UNIT_END when the merge has played; the unit
-		// display on the screen then evolves the unit.
-		UILabel rarity = Make<UILabel>("Rarity");
-		Build<UnitAnimationDisplay>("Robot", d => Set(d, "m_label", rarity));
-		UnitEvolveAnimationPanel.ON_UNIT_END.InvokeEvent();
-		Assert.Equal(14u, spark.unit_id);
+		// The materials land and fly to the robot; the popup's camera and unit clips play and the
+		// robot shows the unit evolved.
+		Assert.True(EngineLoop.StepUntil(() => spark.unit_id == 14u, Frame, 150));
 		Assert.Equal(1, spark.level);
 		Assert.Equal(0, spark.exp);
 		Assert.Equal(1, Player.GetEvolutionItemFromInventory(1).amount);
+		Assert.Null(Player.GetEvolutionItemFromInventory(2));
 		Assert.Equal(UnitKnowledgeType.Possess, Player.GetPlayerUnitKnowledge(14));
-		Assert.Equal(Text.Get("BM_UEVL_UNCOMMON"), rarity.text);
+		Assert.Equal("Uncommon", rarity.text);
 	}
 
 	[Fact]

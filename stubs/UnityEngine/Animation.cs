@@ -1,6 +1,7 @@
 // Stand-in for the engine's animation holders: Animation (legacy clips), AnimationState,
-// AnimationClip, WrapMode, Animator, AnimatorStateInfo. No curves are applied; states keep their
-// play time from Time.time and end when their clip length has passed.
+// AnimationClip, AnimationEvent, WrapMode, Animator, AnimatorStateInfo. No curves are applied; states
+// keep their play time from Time.time and end when their clip length has passed. Clip events are
+// sent in the engine's animation pass of each frame (EngineLoop: after coroutines, before LateUpdate).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,9 +14,22 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		internal float m_length;
+		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 
 		public WrapMode wrapMode;
 		public float length { get { return m_length; } }
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_events.Add(evt);
+		}
+	}
+
+	// A clip event: at time in the clip, functionName is sent to the scripts on the Animation's object.
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
 	}
 
 	[Serializable]
@@ -24,6 +38,7 @@ namespace UnityEngine
 		bool m_enabled;
 		float m_baseTime;     // state time at m_baseClock
 		float m_baseClock;    // Time.time when m_baseTime was taken
+		float m_eventTime;    // state time up to which clip events were sent; -1 before the first pass
 
 		string m_name;
 		AnimationClip m_clip;
@@ -78,7 +93,22 @@ namespace UnityEngine
 			}
 		}
 
-		internal void Start() { m_baseTime = 0f; m_baseClock = Time.time; m_enabled = true; weight = 1f; }
+		internal void Start() { m_baseTime = 0f; m_baseClock = Time.time; m_enabled = true; weight = 1f; m_eventTime = -1f; }
+
+		// Sends the clip events passed since the last pass; a looping state sends them each cycle.
+		internal void SendEvents(GameObject go)
+		{
+			if (!m_enabled || m_clip == null) return;
+			float now = time;
+			foreach (AnimationEvent e in m_clip.m_events.ToArray())
+				for (float at = e.time; at <= now; at += length)
+				{
+					if (at > m_eventTime) go.SendMessage(e.functionName);
+					if (wrapMode != WrapMode.Loop || length <= 0f) break;
+				}
+			m_eventTime = now;
+		}
+
 		internal void Stop() { m_baseTime = 0f; m_enabled = false; weight = 0f; }
 	}
 
@@ -171,6 +201,19 @@ namespace UnityEngine
 		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
+
+		// The animation pass of a frame: the playing states of enabled Animations on active objects.
+		internal static void SendEvents()
+		{
+			foreach (GameObject go in EngineLoop.s_objects.ToArray())
+				foreach (Component c in go.m_components.ToArray())
+				{
+					Animation anim = c as Animation;
+					if ((object)anim != null && anim.m_enabled && Alive(anim) && go.activeInHierarchy)
+						foreach (AnimationState s in anim.m_states.ToArray())
+							s.SendEvents(go);
+				}
+		}
 	}
 
 	public struct AnimatorStateInfo

@@ -46,7 +46,7 @@ namespace UnityEngine
 		static double s_lastFrame;
 
 		// One frame: native plugins' messages, pending level loads, Start, Update, InvokeRepeating,
-		// coroutines, LateUpdate, WaitForEndOfFrame coroutines, then Destroy takes effect.
+		// coroutines, clip events, LateUpdate, WaitForEndOfFrame coroutines, then Destroy takes effect.
 		public static void Step(float deltaTime)
 		{
 			if (realTime)
@@ -75,6 +75,7 @@ namespace UnityEngine
 				if (mb.m_started && Runs(mb)) Send(mb, "Update", null);
 			RunInvokes();
 			ResumeCoroutines(false);
+			Animation.SendEvents();
 			foreach (MonoBehaviour mb in list)
 				if (mb.m_started && Runs(mb)) Send(mb, "LateUpdate", null);
 			ResumeCoroutines(true);
