@@ -89,22 +89,39 @@ public class DeviceTests : GameTest
 	}
 
 	[Fact]
-	public void PostingTheGameStateUploadsTheSavedFileAndRaisesOnStatePosted()
+	public void ThePostedGameStateIsRestoredOnAnotherDeviceAndNothingForAKeyNeverPosted()
 	{
 		StartGame();
 		var posts = new List<bool>();
+		var restores = new List<bool>();
 		AmazonS3Binding.OnGameStatePostedToS3 onPosted = delegate (bool ok) { posts.Add(ok); };
+		AmazonS3Binding.OnGameStateRestoredFromS3 onRestored = delegate (bool ok) { restores.Add(ok); };
 		AmazonS3Binding.OnStatePosted += onPosted;
+		AmazonS3Binding.OnStateRestored += onRestored;
 		try
 		{
+			Player.AddCoins(1234);
+			int coins = Player.GetCoins();
 			Loader.GameStateManager.PostGameStateOnS3();
-			Assert.True(File.Exists(GameStateManager.GameStateFilePath));
 			Assert.True(EngineLoop.StepUntil(() => posts.Count > 0, Frame, 100));
 			Assert.Equal(new[] { true }, posts);
+
+			// Another device: a fresh data folder beside the first.
+			string key = EvbeDorUtilities.getPlayerKey();
+			S3CredentialsResponse credentials = Get<S3CredentialsResponse>(Loader.GameStateManager, "m_credentials");
+			UseDataFolder(Path.Combine(Path.GetDirectoryName(DataPath), "device2"));
+			AmazonS3Binding.configureAmazonS3(credentials, GameStateManager.GameStateFilePath);
+			AmazonS3Binding.restoreGameStateFromS3(key);
+			AmazonS3Binding.restoreGameStateFromS3("never-posted");
+			Assert.True(EngineLoop.StepUntil(() => restores.Count == 2, Frame, 100));
+			Assert.Equal(new[] { true, false }, restores);
+			Loader.GameStateManager.LoadGameState();
+			Assert.Equal(coins, Player.GetCoins());
 		}
 		finally
 		{
 			AmazonS3Binding.OnStatePosted -= onPosted;
+			AmazonS3Binding.OnStateRestored -= onRestored;
 		}
 	}
 

@@ -2,22 +2,34 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-// Puts the engine stand-in back to a fresh start with its own data folder for each test.
+// Puts the engine stand-in back to a fresh start with its own data folder for each test (in a folder
+// of its own, beside which the storage stand-in keeps its files unless GAME_STORAGE_PATH names a folder).
 public abstract class EngineTest : IDisposable
 {
 	protected const float Frame = 1f / 30f;
 	protected readonly string DataPath;
 
+	[DllImport("libc")]
+	static extern int setenv(string name, string value, int overwrite);
+
 	protected EngineTest()
 	{
-		DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(DataPath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+		DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"), "data");
+		UseDataFolder(DataPath);
 		EngineLoop.Reset();
+	}
+
+	// GAME_DATA_PATH for the game and for the native plugins (which read the process environment, not .NET's copy).
+	protected static void UseDataFolder(string path)
+	{
+		Directory.CreateDirectory(path);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", path);
+		setenv("GAME_DATA_PATH", path, 1);
 	}
 
 	// Screens get their [SerializeField] objects from the scene or prefab; tests set them this way.
@@ -71,6 +83,6 @@ public abstract class EngineTest : IDisposable
 	{
 		EngineLoop.Quit();
 		EngineLoop.Reset();
-		try { Directory.Delete(DataPath, true); } catch (IOException) { }
+		try { Directory.Delete(Path.GetDirectoryName(DataPath), true); } catch (IOException) { }
 	}
 }
