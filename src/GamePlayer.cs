@@ -948,7 +948,8 @@ public class GamePlayer : Player
 	}
 
 	// Takes the lists that a successful reply carries ("friends", "friend_requests": players as
-	// SocialPlayer reads them) in place of the player's.
+	// SocialPlayer reads them) in place of the player's. A friend keeps the time this device last
+	// used it as an ally, which the server does not know.
 	private void OnFriendsResponse(params object[] param)
 	{
 		HttpResponse response = param[0] as HttpResponse;
@@ -963,7 +964,16 @@ public class GamePlayer : Player
 		}
 		if (data.ContainsKey("friends"))
 		{
-			m_friends = ReadPlayers(new DictionaryExtended(data), "friends");
+			List<SocialPlayer> friends = ReadPlayers(new DictionaryExtended(data), "friends");
+			foreach (SocialPlayer friend in friends)
+			{
+				SocialPlayer kept = FindPlayer(m_friends, friend.player_key);
+				if (kept != null)
+				{
+					friend.lastUsedTime = kept.lastUsedTime;
+				}
+			}
+			m_friends = friends;
 		}
 		if (data.ContainsKey("friend_requests"))
 		{

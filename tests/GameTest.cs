@@ -58,6 +58,18 @@ public abstract class GameTest : EngineTest
 		}
 	}
 
+	// Another device: the engine starts again on a fresh data folder beside the first, where the game
+	// logs in as that device's player.
+	protected void StartOnAnotherDevice()
+	{
+		EngineLoop.Quit();
+		EngineLoop.Reset();
+		UseDataFolder(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(DataPath), "device2"));
+		EngineLoop.realTime = true;
+		EvbeDor.GameStatus.LoadingScene = false;
+		StartGame();
+	}
+
 	static void Assert(bool condition, string what)
 	{
 		if (!condition)

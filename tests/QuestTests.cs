@@ -93,6 +93,33 @@ public class QuestTests : GameTest
 		return ally;
 	}
 
+	// The battle select popup as its prefab holds it: a template AllyNode, whose button messages the
+	// popup, in the list; returns the template.
+	static GameObject BattleSelect()
+	{
+		GameObject popup = new GameObject("BattleSelect");
+		GameObject template = Child<UIButtonMessage>(popup, "AllyNode").gameObject;
+		Screen<AllyNode>(template);
+		Set(popup.AddComponent<PreBattleHandler>(), "m_allyNode", template);
+		return template;
+	}
+
+	// The node that the popup shows for the player, once it is there.
+	static AllyNode AllyNodeOf(GameObject template, string playerKey)
+	{
+		AllyNode found = null;
+		EngineLoop.StepUntil(() => (found = Clones(template).ConvertAll(n => n.GetComponent<AllyNode>()).Find(a => a.GetPlayer().player_key == playerKey)) != null, Frame, 100);
+		return found;
+	}
+
+	// Becomes the player's friend on the server, whose answer the player takes in place of its friend list.
+	void AddFriend(string playerKey)
+	{
+		List<SocialPlayer> before = Player.getFriends();
+		Player.AddFriend(new SocialPlayer(new Dictionary<string, object> { { "player_key", playerKey } }));
+		Assert.True(EngineLoop.StepUntil(() => Player.getFriends() != before, Frame, 100));
+	}
+
 	// A node of the quest map (HQuestHandler copies its m_quest_node template for each level).
 	HQuestNode MapNode(uint level, bool hasFriend)
 	{
@@ -242,6 +269,50 @@ public class QuestTests : GameTest
 		Assert.Same(ally.leader, battle.friendLeader);
 		Assert.Single(battle.waves);
 		Assert.Equal("BattleScene", Service.Get<SceneService>().SceneAfterTransition);
+	}
+
+	[Fact]
+	public void AnAllyLendsTheLeaderOfTheStateItLastPosted()
+	{
+		StartGame();
+		Unit lent = Player.AddUnit(94u);
+		Player.ChangeFormation(Player.curr_formation_id, new List<int> { (int)lent.ID });
+		Player.level = 7;
+		bool posted = false;
+		AmazonS3Binding.OnGameStatePostedToS3 onPosted = delegate (bool ok) { posted = ok; };
+		AmazonS3Binding.OnStatePosted += onPosted;
+		Loader.GameStateManager.PostGameStateOnS3();
+		EngineLoop.StepUntil(() => posted, Frame, 100);
+		AmazonS3Binding.OnStatePosted -= onPosted;
+		string ally = EvbeDorUtilities.getPlayerKey();
+
+		// The next device's player finds the first among the strangers before a battle.
+		StartOnAnotherDevice();
+		Quest.RefreshZone();
+		QuestStatus.m_currentlID = 1;
+		AllyNode node = AllyNodeOf(BattleSelect(), ally);
+		Assert.Equal("7", Get<UILabel>(node, "m_level").text);
+		Call(node.GetComponent<UIButtonMessage>(), "OnClick");
+		Unit leader = Service.Get<BattleManager>().currentBattleData.friendLeader;
+		Assert.Equal(lent.ID, leader.ID);
+		Assert.Equal(94u, leader.unit_id);
+	}
+
+	[Fact]
+	public void AFriendLentAsAllyStillRestsAfterTheServersNextFriendList()
+	{
+		StartGame();
+		Quest.RefreshZone();
+		QuestStatus.m_currentlID = 1;
+		OtherPlayer b = new OtherPlayer(), c = new OtherPlayer();
+		AddFriend(b.PlayerKey);
+		Call(AllyNodeOf(BattleSelect(), b.PlayerKey).GetComponent<UIButtonMessage>(), "OnClick");
+		Assert.Same(Player.getFriends()[0], QuestStatus.m_currentaID);
+
+		AddFriend(c.PlayerKey);
+		AllyNode node = AllyNodeOf(BattleSelect(), b.PlayerKey);
+		Assert.True(Get<UILabel>(node, "m_countdown").gameObject.activeSelf);
+		Assert.False(node.GetComponent<UIButtonMessage>().enabled);
 	}
 
 	[Fact]

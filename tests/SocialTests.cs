@@ -137,9 +137,8 @@ public class SocialTests : ScreenTest
 		Assert.Empty(c.Keys("game/friend_requests", "friend_requests"));
 	}
 
-	// The server knows no leader unit of its players (the game never sends one), and its answer to
-	// a friend update replaces the list, so the friends here are put in the list as a server that
-	// knew their leaders would send them.
+	// The friends here are put in the list as the server sends players who posted their state: with
+	// their leader units.
 	[Fact]
 	public void TheFriendListSortsByEachOrderInTurn()
 	{

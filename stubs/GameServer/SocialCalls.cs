@@ -1,4 +1,5 @@
 // Stands in for the game server's social calls: friends and friend requests between the players of this run, strangers, and search by id or social id.
+using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -36,7 +37,8 @@ namespace GameServer
 			return Kept.Get<HashSet<string>>(p, "friend_requests");
 		}
 
-		// The game's SocialPlayer.
+		// The game's SocialPlayer. The level and the leader (the first unit of the current squad, as Unit.ToDict
+		// wrote it) come from the game state that the player last posted; a player who never posted has none.
 		public static Dictionary<string, object> SocialPlayer(Player p)
 		{
 			Dictionary<string, object> d = new Dictionary<string, object>();
@@ -44,6 +46,15 @@ namespace GameServer
 			d["name"] = p.Name;
 			d["level"] = p.Level;
 			d["last_login"] = p.LastLogin;
+			Dictionary<string, object> state = CloudSaveCalls.PostedState(p);
+			if (state != null)
+			{
+				object[] squad = (object[])((object[])state["formations"])[Convert.ToInt32(state["curr_formation_id"])];
+				object leader;
+				if (((Dictionary<string, object>)state["units"]).TryGetValue(squad[0].ToString(), out leader))
+					d["leader"] = leader;
+				d["level"] = state["level"];
+			}
 			return d;
 		}
 
