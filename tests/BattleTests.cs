@@ -365,6 +365,45 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void TheLeadersLeaderSkillHealsTheTeamAsEachWaveBegins()
+	{
+		// Splash II leads with Water Leader: 20% of the team's HP back as each wave begins.
+		Battle(2, 23);
+		WaveIn();
+		PlayerController player = m_puzzle.player;
+		Enemy.hp = Enemy.maxHp = 100000;
+		Enemy.attack = player.GetMaxHP() / 2;
+		Enemy.TurnsBeforeAttack = 1;
+		LineOfThree();
+		Turn();
+		int hp = player.GetCurrentHP();
+
+		Enemy.hp = 1;
+		LineOfThree();
+		Turn();
+		WaveIn();
+		Assert.Equal(2, m_puzzle.waveManager.CurrentWaveId);
+		Assert.Equal(hp + player.GetMaxHP() * 20 / 100, player.GetCurrentHP());
+	}
+
+	[Fact]
+	public void TheEnemiesOfAShieldedGroupComeOnWithAComboShield()
+	{
+		// Level 8 opens with mob group 4, whose special is a combo shield: every hit does 1 damage.
+		Battle(8, 22);
+		WaveIn();
+		List<EnemyController> wave = m_puzzle.waveManager.CurrentWave;
+		Assert.True(EngineLoop.StepUntil(() => wave.TrueForAll(e => e.GetComponent<StatusEffectComboShield>() != null)
+			&& m_puzzle.CanPerformAction(), Frame, 300), "the shields came up");
+		LineOfThree();
+		Turn();
+		int lost = 0;
+		foreach (EnemyController e in wave)
+			lost += e.maxHp - e.hp;
+		Assert.Equal(1, lost);
+	}
+
+	[Fact]
 	public void ClearingTheLastWaveWinsAndFillsBattleData()
 	{
 		Battle(2, 22);
