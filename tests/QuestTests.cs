@@ -292,6 +292,7 @@ public class QuestTests : GameTest
 		QuestStatus.m_currentlID = 1;
 		AllyNode node = AllyNodeOf(BattleSelect(), ally);
 		Assert.Equal("7", Get<UILabel>(node, "m_level").text);
+		Assert.Equal("Lv.1", Get<UILabel>(node, "m_iconText").text);
 		Call(node.GetComponent<UIButtonMessage>(), "OnClick");
 		Unit leader = Service.Get<BattleManager>().currentBattleData.friendLeader;
 		Assert.Equal(lent.ID, leader.ID);

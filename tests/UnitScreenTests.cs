@@ -197,6 +197,7 @@ public class UnitScreenTests : UnitScreenTest
 		Assert.Equal(tapped.GetTotalHP().ToString(), info[1].text);
 		Assert.Equal("6", info[4].text);
 		Assert.Equal("#61", info[5].text);
+		Assert.Equal(new[] { "Guardian", "Striker", "Healer", "Balanced", "Vanguard" }[(int)tapped.class_type - 1], info[8].text);
 		Assert.Equal("unlocked_icon", lockIcon.spriteName);
 		detail.gameObject.SendMessage("SetLock");
 		Assert.True(tapped.is_locked);
