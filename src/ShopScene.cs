@@ -85,7 +85,8 @@ public class ShopScene : MonoBehaviour {
     void OnEnable () {
         ShopItemObject.OnShopItemObjectClicked += OnShopItemClicked;
         IAPItemObject.OnIAPItemObjectClicked += OnIAPItemClicked;
-        BundleItemObject.OnBundleItemPurchaseButtonClicked += OnBundleItemInfoButtonclicked;
+        BundleItemObject.OnBundleItemPurchaseButtonClicked += OnBundleItemPurchaseButtonClicked;
+        BundleItemObject.OnBundleItemInfoButtonclicked += OnBundleItemInfoButtonclicked;
 
         IAPService.OnProductListLoadCompleted += SetupIAPPanel;
         IAPService.OnPurchaseDone += IAPPurchaseDone;
@@ -99,7 +100,8 @@ public class ShopScene : MonoBehaviour {
     void OnDisable () {
         ShopItemObject.OnShopItemObjectClicked -= OnShopItemClicked;
         IAPItemObject.OnIAPItemObjectClicked -= OnIAPItemClicked;
-        BundleItemObject.OnBundleItemPurchaseButtonClicked -= OnBundleItemInfoButtonclicked;
+        BundleItemObject.OnBundleItemPurchaseButtonClicked -= OnBundleItemPurchaseButtonClicked;
+        BundleItemObject.OnBundleItemInfoButtonclicked -= OnBundleItemInfoButtonclicked;
         
         IAPService.OnProductListLoadCompleted -= SetupIAPPanel;
         IAPService.OnPurchaseDone -= IAPPurchaseDone;

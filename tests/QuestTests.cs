@@ -140,6 +140,10 @@ public class QuestTests : GameTest
 		GameObject loot = Get<GameObject>(info, "m_loot_node");
 		loot.transform.parent = Child<Transform>(info.gameObject, "loot").transform;
 		Screen<LevelInfoNode>(loot).gameObject.SetActive(true);
+		GameObject enemy = Get<GameObject>(info, "m_enemy_node");
+		enemy.transform.parent = Child<Transform>(info.gameObject, "enemies").transform;
+		Child<UITexture>(enemy, "Portrait");
+		Child<UILabel>(enemy, "SkillName");
 		Set(info, "m_screen1Group", Child<BoxCollider>(info.gameObject, "group").gameObject);
 		info.gameObject.SetActive(true);
 		return info;
@@ -322,6 +326,9 @@ public class QuestTests : GameTest
 		StartGame();
 		Quest.RefreshZone();
 		LevelInfoHandler2 info = LevelInfo(4);
+		GameObject enemy = Get<GameObject>(info, "m_enemy_node");
+		EngineLoop.StepUntil(() => Clones(enemy).Count > 0, Frame, 100);
+		Assert.Equal("- Revives once when defeated\n", Clones(enemy)[0].transform.Find("SkillName").GetComponent<UILabel>().text);
 		Assert.Equal("nothing", Offered(() => Call(info, "OnEnterClicked")));
 
 		QuestStatus.m_currentlID = 1;

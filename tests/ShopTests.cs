@@ -118,7 +118,7 @@ public class ShopTests : ScreenTest
 	{
 		StartScreens();
 		GamePlayer p = Player;
-		ShopScene scene = Build<ShopScene>("Shop");
+		Build<ShopScene>("Shop");
 		Until(() => !Shop.IsGettingEventBundleData);
 		BundleObject limited = Shop.BundleList.Find(b => b.BundleID == 101);
 		BundleObject triggered = Shop.BundleList.Find(b => b.BundleID == 102);
@@ -126,9 +126,11 @@ public class ShopTests : ScreenTest
 
 		p.premium_currency = 20;
 		int coins = p.GetCoins(), units = p.GetAllUnits().Count;
-		// The screen's purchase handler (the first commit wires a row's purchase button to the unit
-		// preview instead): it asks the server for the time and buys at the promotion price.
-		Call(scene, "OnBundleItemPurchaseButtonClicked", (object)new object[] { limited });
+		// A row of the bundle list: its buy button asks the server for the time and buys at the
+		// promotion price.
+		BundleItemObject row = Build<BundleItemObject>("BundleItem", "m_bundleObject", limited);
+		EngineLoop.Step(Frame);
+		Get<GameObject>(row, "m_purchaseButton").SendMessage("OnClick");
 		Until(() => p.premium_currency != 20);
 		Assert.Equal(5, p.premium_currency);
 		Assert.Equal(coins + 100000, p.GetCoins());
