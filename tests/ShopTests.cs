@@ -185,7 +185,7 @@ public class ShopTests : ScreenTest
 	{
 		ShopScene scene = Build<ShopScene>("Shop");
 		IAPService iap = Service.Get<IAPService>();
-		const string pack = "Cytera.BigHero6BotFight.pack2";
+		string pack = iap.IAPObjectList[1].ProductID;
 
 		iap.LoadProductList();
 		Until(() => !iap.LocalizedPriceLoading);
