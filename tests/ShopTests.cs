@@ -126,10 +126,12 @@ public class ShopTests : ScreenTest
 
 		p.premium_currency = 20;
 		int coins = p.GetCoins(), units = p.GetAllUnits().Count;
-		// A row of the bundle list: its buy button asks the server for the time and buys at the
-		// promotion price.
+		// A row of the bundle list: its info button opens the unit preview (a prefab, so it ends
+		// there); its buy button asks the server for the time and buys at the promotion price.
 		BundleItemObject row = Build<BundleItemObject>("BundleItem", "m_bundleObject", limited);
 		EngineLoop.Step(Frame);
+		Get<GameObject>(row, "m_infoButton").SendMessage("OnClick");
+		Until(() => Debug.history.Exists(l => l.Contains("PopupService.ShowBundlePreviewNoBackground")));
 		Get<GameObject>(row, "m_purchaseButton").SendMessage("OnClick");
 		Until(() => p.premium_currency != 20);
 		Assert.Equal(5, p.premium_currency);
