@@ -83,6 +83,6 @@ public class AnimatorTriggeredParticles : MonoBehaviour {
 
 	public void SetDirty()
 	{
-		oldState = 0;
+		currentState = 0;
 	}
 }
