@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object: the engine's null test, Destroy, DontDestroyOnLoad, FindObjectOfType, Instantiate.
+// Stand-in for UnityEngine.Object: the engine's null test, instance id, Destroy, DontDestroyOnLoad, FindObjectOfType, Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,6 +61,11 @@ namespace UnityEngine
 		}
 
 		public override int GetHashCode()
+		{
+			return RuntimeHelpers.GetHashCode(this);
+		}
+
+		public int GetInstanceID()
 		{
 			return RuntimeHelpers.GetHashCode(this);
 		}
