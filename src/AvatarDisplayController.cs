@@ -151,13 +151,15 @@ public class AvatarDisplayController : MonoBehaviour {
         }
 		
         // While charged, the glow, the ring and the additive tint pulse with t, and the tint peaks
-        // at 0.4 alpha. When not charged, only the tint is cleared.
+        // at 0.4 alpha. When not charged, the tint and glow are cleared and the ring is opaque.
         if (charged) {
 			if (additiveMat) additiveMat.SetColor("_TintColor", new Color(1f, 1f, 1f, 0.4f * t));
 			if (portraitGlow) portraitGlow.color = new Color(1f, 1f, 1f, t);
 			if (portraitBorderOverlay) portraitBorderOverlay.color = new Color(1f, 1f, 1f, t);
         } else {
             if (additiveMat) additiveMat.SetColor("_TintColor", new Color(1f, 1f, 1f, 0));
+            if (portraitGlow) portraitGlow.color = new Color(1f, 1f, 1f, 0f);
+            if (portraitBorderOverlay) portraitBorderOverlay.color = new Color(1f, 1f, 1f, 1f);
         }
 	}
 
