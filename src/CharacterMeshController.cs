@@ -142,6 +142,15 @@ public class CharacterMeshController : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
+		if (calacaAnimator != null) {
+			AnimatorStateInfo calacaStateInfo = calacaAnimator.GetCurrentAnimatorStateInfo (0);
+			if (calacaStateInfo.nameHash == Animator.StringToHash("Base.Ultimate")) {
+				skillCamera.transform.position = calacaCameraBone.position;
+				skillCamera.transform.rotation = calacaCameraBone.rotation*Quaternion.Euler(0f, -90f, 0f);
+			} else {
+				calacaFullAnimating = false;
+			}
+		}
 		if (activeAnimator != null) {
 			// The victory loop sound starts once on entering WaitForInput. Stop is called every
 			// frame the state is anything else.
@@ -167,12 +176,6 @@ public class CharacterMeshController : MonoBehaviour
 					activeAnimator.gameObject.SetActive(false);
 				}
 				activeAnimator = null;
-			}
-			if (stateInfo.nameHash == Animator.StringToHash("Base.Ultimate")) {
-				skillCamera.transform.position = calacaCameraBone.position;
-				skillCamera.transform.rotation = calacaCameraBone.rotation*Quaternion.Euler(0f, -90f, 0f);
-			} else {
-				calacaFullAnimating = false;
 			}
 		} else if (characterAnimator != null)
 		{
@@ -203,7 +206,7 @@ public class CharacterMeshController : MonoBehaviour
 				// Seconds left in the current loop, e.g. length 2s at normalizedTime 0.9 gives
 				// 0.2s. Once less than one frame is left, the face idle pose is restored ahead of
 				// the transition.
-				float timeRemaining = stateInfo.length * (1f - stateInfo.normalizedTime);
+				float timeRemaining = stateInfo.length * (1f - Mathf.Repeat(stateInfo.normalizedTime, 1f));
 
 				if(timeRemaining < Time.deltaTime) {
 					meshStateDict[hashStateFaceIdle].SetMeshToState(characterAnimator.transform);

@@ -56,6 +56,7 @@ namespace UnityEngine
 			if (from == to) return 0f;
 			return Clamp01((value - from) / (to - from));
 		}
+		public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Math.Abs(target - current) <= maxDelta) return target;
