@@ -180,7 +180,7 @@ public class DListItem : MonoBehaviour {
                 {
                     // always moving to the left
                     // items will be shifted to from right - to left end (and then loop)
-					if((m_currentIndex > m_totalCreatedItem)|| m_loop){
+					if((m_currentIndex >= m_totalCreatedItem)|| m_loop){
 						this.transform.localPosition -= new Vector3(offsetX, offsetY, 0);
 						m_currentIndex -= m_totalCreatedItem;
 						if(m_loop){
@@ -228,7 +228,7 @@ public class DListItem : MonoBehaviour {
                     // items will be shifted to from down to upper end (and then loop)
 
 
-					if((m_currentIndex > m_totalCreatedItem)|| m_loop){
+					if((m_currentIndex >= m_totalCreatedItem)|| m_loop){
 						this.transform.localPosition += new Vector3(offsetX, offsetY, 0);
 						m_currentIndex -= m_totalCreatedItem;
 						if(m_loop){
