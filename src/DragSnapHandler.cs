@@ -77,7 +77,7 @@ public class DragSnapHandler : IgnoreTimeScale
                 m_calculatedBounds = true;
                 m_bounds = NGUIMath.CalculateRelativeWidgetBounds(m_trans, m_trans);
                 m_bounds.min = new Vector3(m_bounds.min.x - 97, m_bounds.min.y, m_bounds.min.z);
-                m_bounds.max = new Vector3(m_bounds.max.x + 97, m_bounds.min.y, m_bounds.min.z);
+                m_bounds.max = new Vector3(m_bounds.max.x + 97, m_bounds.max.y, m_bounds.max.z);
             }
             return m_bounds;
         }
@@ -203,9 +203,9 @@ public class DragSnapHandler : IgnoreTimeScale
         {
             if (offset.x <= -m_fastDragDis)//Set right
             {
-                if (m_listsize > 0 && m_moveCount + 1 < m_listsize || m_listsize == 0)
+                if (m_listsize > 0 && m_moveCount + m_fastMoveNum < m_listsize || m_listsize == 0)
                 {
-                    m_moveCount++;
+                    m_moveCount += m_fastMoveNum;
                     this.StartTask(MoveTo((m_startRealPos - new Vector3((m_moveCellDis * m_fastMoveNum), 0, 0)), m_fastMoveNum));
                 }
                 else
@@ -217,9 +217,9 @@ public class DragSnapHandler : IgnoreTimeScale
             else if (offset.x >= m_fastDragDis)
             {
                 //Set left
-                if (m_listsize > 0 && m_moveCount - 1 >= 0 || m_listsize == 0)
+                if (m_listsize > 0 && m_moveCount - m_fastMoveNum >= 0 || m_listsize == 0)
                 {
-                    m_moveCount--;
+                    m_moveCount -= m_fastMoveNum;
                     this.StartTask(MoveTo((m_startRealPos + new Vector3((m_moveCellDis * m_fastMoveNum), 0, 0)), -m_fastMoveNum));
                 }
                 else
@@ -322,12 +322,16 @@ public class DragSnapHandler : IgnoreTimeScale
             m_momentum = Vector3.Lerp(m_momentum, m_momentum + offset * (0.01f * m_momentumAmount), 0.67f);
 			Vector3 constraint = m_panel.CalculateConstrainOffset(bounds.min, bounds.max);     
 			
-			// Content moves only while the panel reports a nonzero constrain offset. It moves by
-			// half the pointer offset, and momentum is halved with it.
+			// While the panel reports a nonzero constrain offset, content moves by half the
+			// pointer offset, and momentum is halved with it. Otherwise it follows the pointer.
 			if (constraint.magnitude > 0.001f)
             {
                 MoveAbsolute(offset * 0.5f);
                 m_momentum *= 0.5f;
+            }
+            else
+            {
+                MoveAbsolute(offset);
             }
         }
     }
