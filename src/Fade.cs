@@ -78,11 +78,13 @@ public class Fade : MonoBehaviour {
             m_alpha -= m_fadeinspeed * Time.deltaTime;
             m_alphaControl.m_alpha = m_alpha;
             m_alpha_delay -= m_fadeinspeed * Time.deltaTime;
+            m_alphaControlDelayed.m_alpha = m_alpha_delay;
             yield return null;
         }
         m_alpha = 0.0f;
         m_alphaControl.m_alpha = m_alpha;
         m_alpha_delay = 0.0f;
+        m_alphaControlDelayed.m_alpha = m_alpha_delay;
         m_camera.enabled = false;
         m_uiCamera.enabled = false;
         m_progress.sliderValue = 0.0f;
@@ -110,6 +112,7 @@ public class Fade : MonoBehaviour {
         {
             m_alpha_delay = m_alpha;
         }
+        m_alphaControlDelayed.m_alpha = m_alpha_delay;
         bFading = true;
     }
 
