@@ -76,7 +76,7 @@ public class GachaAnimationHandler : MonoBehaviour
 	{
 		m_isAnimationPlaying = true;
 		m_arrow.SetActive(false);
-		float currentHandRotation = m_catHand.transform.localRotation.x;
+		float currentHandRotation = Quaternion.Angle(m_catHand.transform.localRotation, Quaternion.Euler(new Vector3(0, 180, 0)));
 		float duration = (currentHandRotation / 180) * 2.5f;
 
 		var tween = TweenRotation.Begin(m_catHand, 0.5f, Quaternion.Euler(new Vector3(0, 180, 0)));
