@@ -152,7 +152,8 @@ public class GachaPanel : UIDragPanelContents
 
 	/// <summary>
 	/// Rounds currentX to a multiple of m_panelWidth, with remainders above m_dragTreshold rounding
-	/// away from zero. A swipe against the sign of currentX then steps one slot back toward zero.
+	/// away from zero, and any remainder doing so for a swipe against the sign of currentX. A swipe
+	/// against the sign of currentX then steps one slot back toward zero.
 	/// With width 430 and threshold 150, -600 rounds to -860, and a right swipe gives -430.
 	/// Positions within m_dragTreshold of zero return 0 whatever the direction. m_panelWidth must
 	/// be positive, or the loop never ends.
@@ -171,7 +172,8 @@ public class GachaPanel : UIDragPanelContents
 			current_x -= this.m_panelWidth;
 			panel_count++;
 		}
-		if (current_x > this.m_dragTreshold)
+		bool toward_zero = (swipeDirection == SwipeDirection.SwipeDirectionRight && currentX < 0) || (swipeDirection == SwipeDirection.SwipeDirectionLeft && currentX > 0);
+		if (current_x > this.m_dragTreshold || (toward_zero && current_x > 0))
 		{
 			panel_count++;
 		}
