@@ -829,14 +829,14 @@ public class GachaScene : MonoBehaviour
                 }
             }
 
-            if (m_socialSingleGacha == null)
+            if (m_socialSingleGacha == null && socialSingleList.Count > 0)
             {
                 m_socialSingleGacha = socialSingleList[socialSingleList.Count - 1];
             }
 
             // Takes the highest-ID multi draw the player can currently afford. m_socialMultiGacha
             // stays null when no candidate is affordable.
-            for (int i = socialMultiList.Count - 1; i >= 1; i--)
+            for (int i = socialMultiList.Count - 1; i >= 0; i--)
             {
                 if (socialMultiList[i].SocialCurrencyCost <= GameUtility.GetGamePlayer().social_currency)
                 {
