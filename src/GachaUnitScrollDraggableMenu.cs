@@ -42,7 +42,7 @@ public class GachaUnitScrollDraggableMenu : DraggablePanel
             }
             else
             {
-                base.MoveRelative(constraint);
+                base.MoveRelative(constraint - this.m_Panel.transform.localPosition);
                 this.m_Momentum = Vector3.zero;
                 this.m_Scroll = 0f;
             }
