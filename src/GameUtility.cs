@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using EvbeDor;
@@ -15,6 +16,8 @@ public class GameUtility
         private static GalnovoAction m_questButtonDisabledMethod;
 
         private static GalnovoAction m_shopButtonDisabled2Method;
+
+        private static List<GameObject> m_disabledFx = new List<GameObject>();
 
     public static void OpenHUD(bool bOpen, HUDService.HUDType type = HUDService.HUDType.Both)
     {
@@ -331,17 +334,26 @@ public class GameUtility
 
         foreach(GameObject obj in listobj)
         {
+            m_disabledFx.Add(obj);
             obj.SetActive(false);
         }
 
         listobj = GameObject.FindGameObjectsWithTag("RobotEyeFX");
         foreach (GameObject obj in listobj)
         {
+            m_disabledFx.Add(obj);
             obj.SetActive(false);
         }
     }
     public static void OnEnableAllFx()
     {
+        foreach (GameObject obj in m_disabledFx)
+        {
+            if (obj != null)
+                obj.SetActive(true);
+        }
+        m_disabledFx.Clear();
+
         GameObject[] listobj = GameObject.FindGameObjectsWithTag("RobotFX");
 
         foreach (GameObject obj in listobj)
@@ -352,7 +364,7 @@ public class GameUtility
         listobj = GameObject.FindGameObjectsWithTag("RobotEyeFX");
         foreach (GameObject obj in listobj)
         {
-            obj.SetActive(false);
+            obj.SetActive(true);
         }
     }
 
@@ -396,10 +408,10 @@ public class GameUtility
             uint templateUnitID = uint.Parse(unitForceDetails[i][0].Trim());
 
             CustomAnchorPoint customAnchor = new CustomAnchorPoint();
-            customAnchor.x = float.Parse(unitForceDetails[i][1].Trim());
-            customAnchor.y = float.Parse(unitForceDetails[i][2].Trim());
-            customAnchor.scaleX = float.Parse(unitForceDetails[i][3].Trim());
-            customAnchor.scaleY = float.Parse(unitForceDetails[i][4].Trim());
+            customAnchor.x = float.Parse(unitForceDetails[i][1].Trim(), CultureInfo.InvariantCulture);
+            customAnchor.y = float.Parse(unitForceDetails[i][2].Trim(), CultureInfo.InvariantCulture);
+            customAnchor.scaleX = float.Parse(unitForceDetails[i][3].Trim(), CultureInfo.InvariantCulture);
+            customAnchor.scaleY = float.Parse(unitForceDetails[i][4].Trim(), CultureInfo.InvariantCulture);
 
             // On a duplicate id, the first row stays.
             if(anchorDB.ContainsKey(templateUnitID))
