@@ -77,6 +77,7 @@ public class ImageService : CSingleton
             texture.SetTexture(textureDict[absoluteUrl], setPixelPerfect);
             if (loadingSprite != null)
                 loadingSprite.SetActive(false);
+            callback.InvokeEvent();
             yield break;
         }
         WWW www = new WWW(absoluteUrl);
@@ -88,6 +89,9 @@ public class ImageService : CSingleton
             if (www.texture.isBogus())
             {
                 texture.SetTexture(DefaultIcon, false);
+                if (loadingSprite != null)
+                    loadingSprite.SetActive(false);
+                callback.InvokeEvent();
                 yield break;
             }
             // Checked again after the wait because another coroutine for the same URL may have
