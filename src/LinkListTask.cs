@@ -148,7 +148,7 @@ public class LinkListTask : Task
     /// <param name="linkListTask">追加したいリンクタスク。</param>
     public void addTask(LinkListTask linkListTask)
     {
-        if (linkListTask == null)
+        if (linkListTask == null || linkListTask.isEmpty)
         {
             return;
         }
