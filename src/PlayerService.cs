@@ -107,7 +107,7 @@ public class PlayerService : CSingleton
 
     private void OnShowLegendChange(bool isChecked)
     {
-        m_showLegend = isChecked;
+        ShowLegend = isChecked;
     }
     #endregion
 }
