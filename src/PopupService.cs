@@ -757,11 +757,11 @@ public class PopupService : CSingleton
         if (m_popupStack != null && m_popupStack.Count > 0)
         {
             GameObject popup = m_popupStack.Pop();
+            // Gives back this popup's layer and depth so the next popup reuses them.
+            m_currentDepth--;
+            m_currentLayer--;
             if (popup != null)
             {
-                // Gives back this popup's layer and depth so the next popup reuses them.
-                m_currentDepth--;
-                m_currentLayer--;
                 Destroy(popup);
                 popup = null;
                 if (unloadResource)
@@ -790,6 +790,7 @@ public class PopupService : CSingleton
             m_currentLayer--;
             Destroy(popup);
         }
+        GameStatus.ShowingPopup = false;
 
         Service.Get<AssetService>().UnloadUnusedAssetsFromResource();
     }
