@@ -594,6 +594,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
         {
             progress += Time.deltaTime * target;
             m_coin_var.text = "+" + Mathf.FloorToInt(progress);
+            yield return null;
         }
         yield return null;
         progress = target;
