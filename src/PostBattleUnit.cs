@@ -75,8 +75,8 @@ public class PostBattleUnit : MonoBehaviour
         while (alpha_script.m_alpha < 1.0f)
         {
             alpha_script.m_alpha += Time.deltaTime * speed;
+            yield return null;
         }
-        yield return null;
     }
 
     public void StartLevelUp()
@@ -145,6 +145,7 @@ public class PostBattleUnit : MonoBehaviour
                     if (slider_max == 0)
                     {
                         m_level_title1.text = "MAX LEVEL";
+                        break;
                     }
                 }
                 yield return new WaitForEndOfFrame();
