@@ -21,8 +21,9 @@ class SortByPosition : IComparer<GameObject>
 			
 			if(curry1 == curry2 )
 			{
-				if(currx1 <= currx2) return -1;
-				else return 1;
+				if(currx1 < currx2) return -1;
+				else if(currx1 > currx2) return 1;
+				else return 0;
 			}
 			
 			return -1;
