@@ -1764,6 +1764,7 @@ public class PuzzleMain : MonoBehaviour {
             {
                 hyperGemTargets.Clear();
                 AddFunctionToTransitionFunctionList(new PuzzleDelegate(TransitionPreAttackAnim));
+                yield break;
             }
                 
             hyperGemTargets.Remove(burstTarget);
@@ -4520,7 +4521,7 @@ public class PuzzleMain : MonoBehaviour {
 
             Tile t = go.GetComponent<Tile>();
             
-            if(t.Type != Tile.TileType.kEmpty || t.Power != Tile.TilePower.kBombChild || t.Power != Tile.TilePower.kBombChildBigger) {
+            if(t.Type != Tile.TileType.kEmpty && t.Power != Tile.TilePower.kBombChild && t.Power != Tile.TilePower.kBombChildBigger) {
                 AddToAttackingBots(go);
                 affectedTiles.Add(go);
             }
@@ -4547,7 +4548,7 @@ public class PuzzleMain : MonoBehaviour {
                 continue;
             }
 
-            if(t.Type != Tile.TileType.kEmpty || t.Power != Tile.TilePower.kBombChild || t.Power != Tile.TilePower.kBombChildBigger) {
+            if(t.Type != Tile.TileType.kEmpty && t.Power != Tile.TilePower.kBombChild && t.Power != Tile.TilePower.kBombChildBigger) {
                 AddToAttackingBots(go);
                 affectedTiles.Add(go);
             }
