@@ -37,7 +37,7 @@ public class RareUnitList : UnitSelectedList
 			}
 		}
 		
-		for (int j=selectedList.Count;j<m_pool.Count;j++)
+		for (int j=count;j<m_pool.Count;j++)
 		{
 			m_pool[j].SetActive(false);
 		}		
