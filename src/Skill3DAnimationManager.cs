@@ -130,9 +130,13 @@ public class Skill3DAnimationManager : MonoBehaviour {
         if (_animator && _animator.gameObject.activeInHierarchy)
         {
             AnimatorStateInfo currentAnimationStateInfo = _animator.GetCurrentAnimatorStateInfo(0);
-            // A state missing from the map, such as Base.End, throws KeyNotFoundException; an
-            // inactive or absent animator reports Idle.
-            return (HashToBodyAnimType[currentAnimationStateInfo.nameHash]);
+            // A state missing from the map, such as Base.End, and an inactive or absent animator
+            // report Idle.
+            BodyAnimType state;
+            if (HashToBodyAnimType.TryGetValue(currentAnimationStateInfo.nameHash, out state))
+            {
+                return state;
+            }
         }
         return BodyAnimType.Idle;
     }
@@ -149,6 +153,7 @@ public class Skill3DAnimationManager : MonoBehaviour {
 
     public void StartAnimation(BodyAnimType animType)
     {
+        CurrentAnimation = animType;
 
         if (_animator != null)
         {
