@@ -96,15 +96,18 @@ public class SocialPlayerListItem : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Drag state is reset only on press down; a hold timer starts on both press and release.
+	/// Drag and long-press state are reset only on press down; a hold timer starts on press down.
 	/// </summary>
 	public void OnPress (bool pressed) {
 		if (pressed) {
 			m_dragged = false;
 			m_dragAmount = Vector2.zero;
+			m_longPressed = false;
 		}
 		m_pressed = pressed;
-		this.StartTask (HoldTimer ());
+		if (pressed) {
+			this.StartTask (HoldTimer ());
+		}
 	}
 	
 	IEnumerator HoldTimer ()

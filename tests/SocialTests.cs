@@ -181,6 +181,30 @@ public class SocialTests : ScreenTest
 		inOrder("SORT_BY_LAST_LOGIN", new[] { "friend25", "friend61", "friend33" });
 	}
 
+	// A friend's row held past half a second opens its leader's details; the release is no tap.
+	[Fact]
+	public void HoldingAFriendsRowShowsItsLeaderAndTheReleaseIsNoTap()
+	{
+		StartScreens();
+		Player.getFriends().Add(new SocialPlayer(new Dictionary<string, object> { { "player_key", "friend" }, { "level", 10 }, { "last_login", (long)EvbeDorUtilities.GetCurrentTime() }, { "leader", new Unit(25).ToDict() } }));
+		FriendListControl list = Build<FriendListControl>("Friends");
+		ListOf<CustomBoundsUIDraggablePanel>(list);
+		EngineLoop.Step(Frame);
+		GameObject row = Get<GameObject>(list, "ListItem").transform.parent.Find("friend").gameObject;
+
+		row.SendMessage("OnPress", true);
+		EngineLoop.Step(20, Frame);
+		row.SendMessage("OnPress", false);
+		row.SendMessage("OnClick");
+		Assert.Equal(1, Count("PopupService.ShowUnitDetail"));
+		Assert.Equal(0, Count("PopupService.ShowFriendDetailsPopup"));
+
+		row.SendMessage("OnPress", true);
+		row.SendMessage("OnPress", false);
+		row.SendMessage("OnClick");
+		Assert.Equal(1, Count("PopupService.ShowFriendDetailsPopup"));
+	}
+
 	[Fact]
 	public void TheProfileShowsThePlayerAndTheLeaderOfTheSquad()
 	{
