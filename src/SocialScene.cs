@@ -89,6 +89,10 @@ public class SocialScene : MonoBehaviour {
 	{
 		Debug.Log ("FriendListButtonPressed");
 
+		if (GameUtility.GetGamePlayer() == null) {
+			return;
+		}
+
 		listPage.SetActive(true); 
 
 		mainPage.DoSlideOut(0f);
@@ -114,6 +118,10 @@ public class SocialScene : MonoBehaviour {
 	public void FriendRequestsButtonPressed()
 	{
 		Debug.Log ("FriendRequestsButtonPressed");
+
+		if (GameUtility.GetGamePlayer() == null) {
+			return;
+		}
 
 		requestsPage.SetActive(true); 
 
