@@ -31,7 +31,10 @@ public class SoundAssetService : CSingleton
 		// When isID is true the name map is skipped and the key is used as the cache ID.
 		if (!isID && SOUNDKEYS != null && SOUNDKEYS.Count > 0)
 		{
-			SOUNDKEYS.TryGetValue(key, out usableKey);
+			if (!SOUNDKEYS.TryGetValue(key, out usableKey))
+			{
+				usableKey = key;
+			}
 		}
 
 		if (sound_assets != null)
