@@ -293,6 +293,9 @@ public class SquadEditControl : MonoBehaviour {
 			return;
 		}
 		m_cur = (SquadEditDragContent)param[0];
+		if(m_cur.UnitData == null) {
+			return;
+		}
 		
 		// Tapping a picked unit removes it. Otherwise it is added if there is room.
 		if (m_curDict.ContainsValue(m_cur.UnitData.ID)) {
