@@ -52,6 +52,7 @@ public class SquadEditScrollListItem : DynamicListItem<Unit> {
 	[SerializeField]
 	private float							m_holdTime = 0.25f;
 	private bool							m_displayflag = false;
+	private OrderType?						m_orderType = null;
 
 	#region Property
 	public Unit UnitData {
@@ -246,13 +247,14 @@ public class SquadEditScrollListItem : DynamicListItem<Unit> {
 			}
 
 			LoadTexture ();
-			DisplaySort((OrderType)data[1]);
+			m_orderType = (OrderType)data[1];
+			DisplaySort(m_orderType.Value);
 			UpdateSelectionIndex();
 		}
 	}
 
 	public override void InitItem(Vector3 startPos, int index, int totalCreatedItem, int totalRealItem,int maxCol, int itemSize, ListType listType, bool loop) {
-		base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, m_loop);
+		base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, loop);
 		m_draginput = GetComponent<SquadEditDragContent>();
 		if(m_draginput != null) {
 			m_draginput.InitDragContent (m_currentRow,m_currentCol, m_totalRealRowCol, m_totalCreatedRowCol, itemSize, listType, loop);
@@ -292,6 +294,9 @@ public class SquadEditScrollListItem : DynamicListItem<Unit> {
 			}
 
 			LoadTexture ();
+			if (m_orderType.HasValue) {
+				DisplaySort (m_orderType.Value);
+			}
 		}
 	}
 }
