@@ -49,9 +49,12 @@ public class SquadSetup : MonoBehaviour {
 	}
 	
 	void Start () {	
-		// Only the outer list is new. The inner lists are the player's own objects, so slot edits
-		// change them directly, while reset and quick edit replace whole entries.
-		m_formationGroups = new List<List<int>>(GameUtility.GetGamePlayer().formations); 
+		// The outer list and each inner list are copies, so slot edits stay local until saved,
+		// while reset and quick edit replace whole entries.
+		m_formationGroups = new List<List<int>>();
+		foreach(List<int> formation in GameUtility.GetGamePlayer().formations) {
+			m_formationGroups.Add(new List<int>(formation));
+		}
 	
 		m_currentSelectedTeam = GameUtility.GetGamePlayer().curr_formation_id;	
 		
