@@ -10,6 +10,7 @@ public class StatusEffectConvertGems : StatusEffectBase
 	public Tile.TileType _targetType;
 	public Tile.TileType _resultType;
     public int _limit;
+    private int _pendingGems;
 
     public StatusEffectConvertGems()
 	{
@@ -104,6 +105,7 @@ public class StatusEffectConvertGems : StatusEffectBase
 
 			// The replacement appears 0.8 seconds later at the same cell, after the old gem and
 			// its effects are gone.
+			_pendingGems++;
 			StartCoroutine(ShowNewGems(gem.transform.position, oldTileScript._x, oldTileScript._y, oldTileScript.Power, 0.8f));
 
 			// Removed from the list before Destroy so it cannot be picked again.
@@ -111,6 +113,14 @@ public class StatusEffectConvertGems : StatusEffectBase
 			Destroy (gem);
         }
 
+		if (_pendingGems == 0)
+		{
+			FinishConversion();
+		}
+	}
+
+	private void FinishConversion()
+	{
 		puzzleAssignee.SetStateWithDelay(PuzzleMain.PuzzleState.PuzzleWaitForMove, 0.5f);
 
 		PuzzleHint hint = puzzleAssignee.GetComponent<PuzzleHint>();
@@ -132,6 +142,11 @@ public class StatusEffectConvertGems : StatusEffectBase
         GameObject newGem = puzzleAssignee.InstantiateNewGem(position, x, y, _resultType, power);
         // The new gem takes the old gem's slot in the board array.
         puzzleAssignee.BoardGems[x, y] = newGem;
+
+        if (--_pendingGems == 0)
+        {
+            FinishConversion();
+        }
 
         Destroy(this);
     }
