@@ -382,9 +382,9 @@ public class Unit : StateObject
 	 */
 	public uint GetNextLevelXP()
 	{
-		// GetLevel recomputes level from exp and stores it before the next row is looked up.
-		var nextLevel = GetLevel() + 1;
-		return nextLevel <= getMetaUnit().MaxLevel ? this.GetXPForLevel(nextLevel) : 0;
+		// GetLevel recomputes level from exp and stores it before that level's row is looked up.
+		var currentLevel = GetLevel();
+		return currentLevel < getMetaUnit().MaxLevel ? this.GetXPForLevel(currentLevel) : 0;
 	}
 
 	public uint GetLevelXP(int level)
