@@ -135,6 +135,8 @@ public class UnitEvolveAnimation_V2 : MonoBehaviour
         // Orders objects from the outside in. Five give 0,4,1,3,2 and four give 0,3,1,2, so
         // materials leave in pairs from both ends and the middle goes last.
         List<GameObject> objectList = new List<GameObject>();
+        if(m_animatedObj.Count == 1)
+            objectList.Add(m_animatedObj[0]);
         for(int i=0, j=m_animatedObj.Count-1; i<j; )
         {
             objectList.Add(m_animatedObj[i]);
@@ -214,6 +216,7 @@ public class UnitEvolveAnimation_V2 : MonoBehaviour
 
     public void Init()
     {
+        m_count = 0;
         m_animatedObj = new List<GameObject>();
         List<UnitEvolutionMaterialList.EvolveMaterial> materialList = m_evomatList.EvolveMaterialList;
         // The count decides which of the five slots are used. A single material goes in the middle
