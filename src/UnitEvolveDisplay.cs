@@ -87,6 +87,11 @@ public class UnitEvolveDisplay : MonoBehaviour
 	
 	private void CreateRarityStars(int count)
 	{
+		foreach(GameObject star in m_starList)
+		{
+			Destroy(star);
+		}
+		
 		m_starList = new List<GameObject>();
 		
 		for(int i=0;i<count;i++)
