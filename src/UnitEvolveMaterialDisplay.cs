@@ -81,7 +81,7 @@ public class UnitEvolveMaterialDisplay : MonoBehaviour
 				var count = j*m_width+i;
 				
 				// The last material is kept out of the grid and goes to m_bestMat.
-				if (count==m_evoMatList.Count-1)break;
+				if (count>=m_evoMatList.Count-1)break;
 			
 				// 2. create instances of the prefab
 				var obj = Instantiate (m_template) as GameObject;
