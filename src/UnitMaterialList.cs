@@ -207,9 +207,9 @@ public class UnitMaterialList : UnitSelectedList
 			fusedIDs.Add(u.unit_id);
 			
             // Each material with the same active skill adds one skill level, counted only while
-            // the current skill level is below 10.
+            // the skill level plus the levels counted so far is below 10.
             if (UnitSoloDisplay.unitdata.GetActiveSkillID() == u.GetActiveSkillID()
-                && UnitSoloDisplay.unitdata.skill_level < 10) /* Max Level */
+                && UnitSoloDisplay.unitdata.skill_level + count < 10) /* Max Level */
             {
                 count++;
             }
