@@ -33,6 +33,7 @@ public class UnitScrollListItem : DynamicListItem<Unit> {
 	UnitDragContent m_draginput;
 	Unit m_Unit;
 	bool m_displayflag;
+	OrderType? m_sortType;
 
 	public static GalnovoAction OnUnitScrollMenuSelected;
 	public static GalnovoAction OnUnitScrollMenuUnSelected;
@@ -72,6 +73,7 @@ public class UnitScrollListItem : DynamicListItem<Unit> {
 			return;
 		}
 
+		m_sortType = type;
 		string display = string.Empty;
 
 		switch (type) {
@@ -315,7 +317,7 @@ public class UnitScrollListItem : DynamicListItem<Unit> {
 	}
 
 	public override void InitItem(Vector3 startPos, int index, int totalCreatedItem, int totalRealItem, int maxCol, int itemSize, ListType listType, bool loop) {
-		base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, m_loop);
+		base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, loop);
 		m_draginput = GetComponent<UnitDragContent>();
 		if (m_draginput != null) {
 			m_draginput.InitDragContent(m_currentRow, m_currentCol, m_totalRealRowCol, m_totalCreatedRowCol, itemSize, listType, loop);
@@ -330,6 +332,7 @@ public class UnitScrollListItem : DynamicListItem<Unit> {
 			return;
 		}
 
+		StopCoroutine("Flash");
 		// Indices past the end of ObjectList give a null unit, and that hides the whole cell.
 		m_Unit = (index >= m_handler.ObjectList.Count) ? null : m_handler.ObjectList[index];
 
@@ -367,6 +370,9 @@ public class UnitScrollListItem : DynamicListItem<Unit> {
 				SetDisplayObjects(true, true, true, true, m_Unit.is_locked, m_Unit.isInSquad, false, false);
 				LoadTexture();
 			}
+			if (m_sortType.HasValue) {
+				DisplaySort(m_sortType.Value);
+			}
 		}
 
 		UpdateSelectionIndex();
@@ -381,6 +387,7 @@ public class UnitScrollListItem : DynamicListItem<Unit> {
 	/// transform's own local distance. The event fires every frame while the test holds.
 	/// </summary>
 	bool IsSelected() {
+		m_worldPos = m_selectorObj.transform.parent.InverseTransformPoint(transform.position);
 		if (Mathf.Abs(m_worldPos.y - m_selectorObj.transform.localPosition.y) < m_distbtwobj) {
 			OnUnitScrollMenuSelected.InvokeEvent(new object[] { this.gameObject, Mathf.Abs(-transform.localPosition.y + m_selectorObj.transform.localPosition.y) });
 			return true;
