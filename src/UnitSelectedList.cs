@@ -30,7 +30,9 @@ public class UnitSelectedList : MonoBehaviour {
 			m_unit.SetActive(false);
 		}
 
-		Init();
+		if (m_pool.Count == 0) {
+			Init();
+		}
 		DisplaySelectedList();
 	}
 
