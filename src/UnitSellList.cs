@@ -76,6 +76,7 @@ public class UnitSellList : UnitSelectedList
             if (!flag)
             {
                 D.Warn("Unable to sell units");
+                this.m_sale -= (uint)((current.GetCurrentLevel() * 50) * current.getMetaUnit().RarityTier);
             }
             else
             {
