@@ -29,6 +29,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
     public List<Unit> m_squaddata = new List<Unit>();
 
     private List<GameObject> m_unitdisplay = new List<GameObject>();
+    private int m_loadGeneration;
 
     private bool isMoving;
     [SerializeField]
@@ -192,10 +193,10 @@ public class UnitSetTeamDisplay : MonoBehaviour
         UnitStarterSelection.ON_SQUAD_EDITED += OnSquadEdited;
         HiroPrompt.ON_CLOSE += OnSquadEdited;
         UpdateTeamSquad();
-        // A movable panel starts in the up position, where the slots take no clicks.
+        // A movable panel takes slot clicks only while it is down.
         if (m_movable)
         {
-            SetColliders(false);
+            SetColliders(!m_up);
         }
 	}
 
@@ -215,6 +216,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
 			Destroy(obj);
         }
         m_unitdisplay.Clear();
+        ++m_loadGeneration;
         m_reached = true;
         
         // Turns effects back on, since _LoadPrefab turns them off after each figure spawns.
@@ -229,6 +231,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
 			Destroy(obj);
         }
         m_unitdisplay.Clear();
+        ++m_loadGeneration;
         UpdateTeamSquad();
     }
     #endregion
@@ -276,6 +279,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
     }
     private IEnumerator _LoadPrefab(Transform parent, Unit unit)
     {
+		int generation = m_loadGeneration;
 		GameObject prefab = unit.GetFullUnitPrefab();
 		// The asset bundle is loaded only when the prefab is not already available; the prefab is
 		// then fetched again.
@@ -284,6 +288,8 @@ public class UnitSetTeamDisplay : MonoBehaviour
 			yield return this.StartTask (assetservice.loadSingleUnitFlow (unit.unit_id, UnitBundleLoader.UNIT_ASSET_TYPE.NB)).UntilDone;
 		}
 		
+		if (generation != m_loadGeneration)
+			yield break;
 		prefab = unit.GetFullUnitPrefab();
         if (prefab == null)
         {
