@@ -259,7 +259,7 @@ using UnityExtensions;
 
         // Skill labels are optional. A shorter array skips the whole skill section, since the
         // active skill uses indices 9-12.
-        if (m_statsDisplay.Length <= (int)ActiveSkill.Description)
+        if (m_statsDisplay.Length <= (int)ActiveSkill.Cooldown)
             return;
             
         if (activeSkill != null)
@@ -279,8 +279,8 @@ using UnityExtensions;
         }
 
         // Leader skill labels sit at 13-16 and are skipped when the array stops before
-        // LeaderSkill.Description.
-        if (m_statsDisplay.Length <= (int)LeaderSkill.Description)
+        // LeaderSkill.Value1.
+        if (m_statsDisplay.Length <= (int)LeaderSkill.Value1)
             return;
             
         MUnitMasterSkill leaderSkill = m_displayunit.getMetaUnit().GetLeaderSkill();
@@ -388,6 +388,11 @@ using UnityExtensions;
 
         if (m_parent != null)
         {
+            if (m_unitObj != null)
+            {
+                DestroyObject(m_unitObj);
+            }
+
             // Kept so OnDisable can destroy it.
             m_unitObj = GameGUIUtility.DisplayPrefab(m_parent.transform, m_displayunit, (BH6Constants.GameLayer)m_parent.gameObject.layer);
         }
