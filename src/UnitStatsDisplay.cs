@@ -163,6 +163,10 @@ using UnityExtensions;
                                                                    UnitBundleLoader.UNIT_ASSET_TYPE.NB)).UntilDone;
         if (m_parent != null)
         {
+            if (m_unitobj != null)
+            {
+                DestroyObject(m_unitobj);
+            }
             m_unitobj = GameGUIUtility.DisplayPrefab(m_parent.transform, m_ID, (BH6Constants.GameLayer)m_parent.gameObject.layer);
         }
 
