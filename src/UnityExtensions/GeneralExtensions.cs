@@ -471,10 +471,10 @@ namespace UnityExtensions
                 // Width is divided by the label scale so wrapping happens in unscaled font units.
                 // One line is taken per pass and then cut from the description.
                 string str = dialogLabel.font.WrapText(description, dialogLabel.lineWidth / dialogLabel.transform.localScale.x , 1);
-                for (; iconIndex < iconMatchCollection.Count && iconMatchCollection[iconIndex].Index - oldWordLength < str.Length; iconIndex++)
+                for (; iconIndex < iconMatchCollection.Count && iconMatchCollection[iconIndex].Index + iconIndex * (replacement.Length - iconMatchCollection[iconIndex].Length) - oldWordLength < str.Length; iconIndex++)
                 {
                     UpdateIcon.InvokeEvent(iconIndex, iconMatchCollection[iconIndex].Value);
-                    Vector2 stringLength = dialogLabel.font.CalculatePrintedSize(str.Substring(0, iconMatchCollection[iconIndex].Index - oldWordLength), true, UIFont.SymbolStyle.None);
+                    Vector2 stringLength = dialogLabel.font.CalculatePrintedSize(str.Substring(0, iconMatchCollection[iconIndex].Index + iconIndex * (replacement.Length - iconMatchCollection[iconIndex].Length) - oldWordLength), true, UIFont.SymbolStyle.None);
                     GameObject iconObject = parentObject.transform.FindChild(iconIndex.ToString()).gameObject;
                     // The icon is centred half its own size to the right of the preceding text and
                     // lowered one label height per line.
@@ -579,7 +579,7 @@ namespace UnityExtensions
                 {
                     deltaDistY = groundY - obj.transform.localPosition.y;
                 }
-                obj.transform.Translate(speedX * time, deltaDistY, speedZ * time, Space.Self);
+                obj.transform.localPosition += new Vector3(speedX * time, deltaDistY, speedZ * time);
                 speedY -= absAcceleration * time;
                 yield return null;
             }while(obj.transform.localPosition.y>groundY);
