@@ -125,7 +125,7 @@ public class CodexUnitScrollListItem : DynamicListItem<MUnit>
 
     public override void InitItem(Vector3 startPos, int index, int totalCreatedItem, int totalRealItem, int maxCol, int itemSize,ListType listType, bool loop)
     {
-        base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, m_loop);
+        base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, loop);
         // The drag component is optional. Without it, only the visuals are updated.
         m_draginput = GetComponent<CodexUnitDragContent>(); 
         if (m_draginput != null)
