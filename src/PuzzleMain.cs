@@ -818,10 +818,10 @@ public class PuzzleMain : MonoBehaviour {
 
             if(indexY > 1)
             {
-                Tile.TileType left1 = gemArray[indexX, indexY - 1].GetComponent<Tile>()._tileType;
-                Tile.TileType left2 = gemArray[indexX, indexY - 2].GetComponent<Tile>()._tileType;
+                Tile.TileType below1 = gemArray[indexX, indexY - 1].GetComponent<Tile>()._tileType;
+                Tile.TileType below2 = gemArray[indexX, indexY - 2].GetComponent<Tile>()._tileType;
                 
-                if(randomTypeAndPower.type == left1 && randomTypeAndPower.type == left2) {
+                if(randomTypeAndPower.type == below1 && randomTypeAndPower.type == below2) {
                     isValid = false;
                 }
             }
@@ -961,9 +961,9 @@ public class PuzzleMain : MonoBehaviour {
         {
             for(int j = 0; j <= gemArray.GetUpperBound(1); ++j)
             {
-                Tile go = gemArray[i, j].GetComponent<Tile>();
+                Tile tile = gemArray[i, j].GetComponent<Tile>();
 
-                if(go._tileType == targetGem._tileType)
+                if(tile._tileType == targetGem._tileType)
                 {
                     tileMatches.Add(gemArray[i,j]);
                     numberOfTimes++;
@@ -1043,10 +1043,10 @@ public class PuzzleMain : MonoBehaviour {
         else
         {
             int max = Int32.MinValue;
-            foreach(int x in sumOfY.Keys) {
-                if(sumOfY[x] > max) {
-                    max = sumOfY[x];
-                    yValue = x;
+            foreach(int y in sumOfY.Keys) {
+                if(sumOfY[y] > max) {
+                    max = sumOfY[y];
+                    yValue = y;
                 }
             }
         }
@@ -2075,21 +2075,21 @@ public class PuzzleMain : MonoBehaviour {
 
             for(int i = 0; i <= gemArray.GetUpperBound(0); ++i) {
                 for(int j = 0; j <= gemArray.GetUpperBound(1); ++j) {
-                    Tile go = gemArray[i, j].GetComponent<Tile>();
+                    Tile tile = gemArray[i, j].GetComponent<Tile>();
                     
-                    if(go == hyperGem) {
+                    if(tile == hyperGem) {
                         continue;
                     }
                     
-                    if(otherGem.IsSameColor(go)) {                        
+                    if(otherGem.IsSameColor(tile)) {                        
                         float isHorizontal = UnityEngine.Random.Range(-1, 1); // does nothing currently
                         // Range(0, 99) gives 0 to 98. 49 of those 99 values are odd, so about 49.5
                         // % of the new stripes are horizontal.
                         int roll = UnityEngine.Random.Range(0, 99);
-                        GameObject goNew = InstantiateNewGem(new Vector3(go.transform.position.x, go.transform.position.y, 0), go.X, go.Y, go.Type, roll % 2 == 1 ? Tile.TilePower.kHorizontal : Tile.TilePower.kVertical);
+                        GameObject goNew = InstantiateNewGem(new Vector3(tile.transform.position.x, tile.transform.position.y, 0), tile.X, tile.Y, tile.Type, roll % 2 == 1 ? Tile.TilePower.kHorizontal : Tile.TilePower.kVertical);
                         hyperGemTargets.Add(goNew);
                         Destroy(gemArray[i, j]);
-                        gemArray[go.X, go.Y] = goNew;
+                        gemArray[tile.X, tile.Y] = goNew;
                     }
                 }
             }
@@ -2113,20 +2113,20 @@ public class PuzzleMain : MonoBehaviour {
 
             for(int i = 0; i <= gemArray.GetUpperBound(0); ++i) {
                 for(int j = 0; j <= gemArray.GetUpperBound(1); ++j) {
-                    Tile go = gemArray[i, j].GetComponent<Tile>();
+                    Tile tile = gemArray[i, j].GetComponent<Tile>();
                     
-                    if(go == hyperGem) {
+                    if(tile == hyperGem) {
                         continue;
                     }
                     
-                    if(otherGem.IsSameColor(go)) {
+                    if(otherGem.IsSameColor(tile)) {
                         float isHorizontal = UnityEngine.Random.Range(-1, 1); // no use right now
                         // Same as the stripe case, but each same-coloured gem becomes a kBombChild
                         // that fires in a later cascade pass.
-                        GameObject goNew = InstantiateNewGem(new Vector3(go.transform.position.x, go.transform.position.y, 0), go.X, go.Y, go.Type, Tile.TilePower.kBombChild);
+                        GameObject goNew = InstantiateNewGem(new Vector3(tile.transform.position.x, tile.transform.position.y, 0), tile.X, tile.Y, tile.Type, Tile.TilePower.kBombChild);
                         hyperGemTargets.Add(goNew);
                         Destroy(gemArray[i, j]);
-                        gemArray[go.X, go.Y] = goNew;
+                        gemArray[tile.X, tile.Y] = goNew;
                     }
                 }
             }
@@ -2263,12 +2263,12 @@ public class PuzzleMain : MonoBehaviour {
                 Vector3[] path = new Vector3[] { t.gameObject.transform.position, midPoint, worldPosPlayer};
                 
                 // Duration scales with distance. For example, 8 units takes 0.075 x 8 = 0.6 s.
-                float travelTime = 0.075f;
-                float travelSpeed = Mathf.Abs((worldPosPlayer - t.gameObject.transform.position).magnitude);
+                float secondsPerUnit = 0.075f;
+                float distance = (worldPosPlayer - t.gameObject.transform.position).magnitude;
                 
                 
                 Holoville.HOTween.HOTween.To(trail.transform,
-                    travelTime * travelSpeed, 
+                    secondsPerUnit * distance, 
                     new Holoville.HOTween.TweenParms().Prop("position", new Holoville.HOTween.Plugins.PlugVector3Path(path, Holoville.HOTween.EaseType.EaseInCubic,false,Holoville.HOTween.PathType.Curved))
                     .OnComplete(OnCompleteTweenUpdateLabel, trail, t, card)
                 );
@@ -2658,9 +2658,9 @@ public class PuzzleMain : MonoBehaviour {
                 if (gemArray[i,j] == null)
                     continue;
                     
-                Tile bloo = gemArray[i,j].GetComponent<Tile>();
+                Tile tile = gemArray[i,j].GetComponent<Tile>();
                 
-                if(bloo.Moved)
+                if(tile.Moved)
 				{                      
                     Holoville.HOTween.TweenParms parms = new Holoville.HOTween.TweenParms().Prop("position", GetGemPosition(i, j)).Ease(PuzzleConstants.Instance._gemDropEasing);
                     Transform curObject = gemArray[i,j].transform;
@@ -2669,7 +2669,7 @@ public class PuzzleMain : MonoBehaviour {
                     // Every moved gem uses the same fixed 0.4 s and starts in the same frame. The
                     // last tweener created therefore finishes no earlier than the others, so
                     // waiting on it alone covers the whole drop.
-                    lastTweener = bloo.GemTweener = Holoville.HOTween.HOTween.To(gemArray[i,j].transform, 0.4f, parms);
+                    lastTweener = tile.GemTweener = Holoville.HOTween.HOTween.To(gemArray[i,j].transform, 0.4f, parms);
                 }
             }
         }
@@ -2995,9 +2995,8 @@ public class PuzzleMain : MonoBehaviour {
     /// </summary>
     private GameObject GetTarget()
     {
-        GameObject temp =null;
-        temp = _targetManager.GetNextTarget();
-        if(temp == null) {
+        GameObject target = _targetManager.GetNextTarget();
+        if(target == null) {
             foreach(EnemyController e in waveManager.CurrentWave) {
                 if (e == null){
                 } else {
@@ -3007,13 +3006,13 @@ public class PuzzleMain : MonoBehaviour {
                     }
                     
                     if(e.IsAlive()) {
-                        temp = e.gameObject;
+                        target = e.gameObject;
                         break;
                     }
                 }
             }
         }
-        return temp;
+        return target;
     }
     
     IEnumerator DelayedSoundPlay(float delay, AudioClip sfx)
@@ -3073,9 +3072,9 @@ public class PuzzleMain : MonoBehaviour {
         
         Tile gemScript = selectedGemA.GetComponent<Tile>();
         
-        GameObject hyperGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, gemScript._tileType, Tile.TilePower.kHorizontal);
+        GameObject newGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, gemScript._tileType, Tile.TilePower.kHorizontal);
             
-        gemArray[gemScript._x, gemScript._y] = hyperGem;
+        gemArray[gemScript._x, gemScript._y] = newGem;
         
         Destroy(selectedGemA);
         
@@ -3095,9 +3094,9 @@ public class PuzzleMain : MonoBehaviour {
         
         Tile gemScript = selectedGemA.GetComponent<Tile>();
         
-        GameObject hyperGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, gemScript._tileType, Tile.TilePower.kVertical);
+        GameObject newGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, gemScript._tileType, Tile.TilePower.kVertical);
             
-        gemArray[gemScript._x, gemScript._y] = hyperGem;
+        gemArray[gemScript._x, gemScript._y] = newGem;
         
         Destroy(selectedGemA);
         
@@ -3117,9 +3116,9 @@ public class PuzzleMain : MonoBehaviour {
         
         Tile gemScript = selectedGemA.GetComponent<Tile>();
         
-        GameObject hyperGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, gemScript._tileType, Tile.TilePower.kBomb);
+        GameObject newGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, gemScript._tileType, Tile.TilePower.kBomb);
             
-        gemArray[gemScript._x, gemScript._y] = hyperGem;
+        gemArray[gemScript._x, gemScript._y] = newGem;
         
         Destroy(selectedGemA);
         
@@ -3139,9 +3138,9 @@ public class PuzzleMain : MonoBehaviour {
         
         Tile gemScript = selectedGemA.GetComponent<Tile>();
         
-        GameObject hyperGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, Tile.TileType.kBlocker, Tile.TilePower.kEmpty);
+        GameObject newGem = InstantiateNewGem(new Vector3(selectedGemA.transform.position.x,selectedGemA.transform.position.y,0), gemScript._x, gemScript._y, Tile.TileType.kBlocker, Tile.TilePower.kEmpty);
             
-        gemArray[gemScript._x, gemScript._y] = hyperGem;
+        gemArray[gemScript._x, gemScript._y] = newGem;
         
         Destroy(selectedGemA);
         
@@ -3158,15 +3157,15 @@ public class PuzzleMain : MonoBehaviour {
     /// </summary>
     private bool IsSpecialGemsCombined(ref GameObject baseObj, ref GameObject targetObj)
     {
-        Tile bo = baseObj.GetComponent<Tile>();
+        Tile baseTile = baseObj.GetComponent<Tile>();
         
-        if(bo._power == Tile.TilePower.kEmpty) {
+        if(baseTile._power == Tile.TilePower.kEmpty) {
             return false;
         }
       
-        Tile to = targetObj.GetComponent<Tile>();   
+        Tile targetTile = targetObj.GetComponent<Tile>();   
         
-        if(to._power == Tile.TilePower.kEmpty) {
+        if(targetTile._power == Tile.TilePower.kEmpty) {
             return false;
         }
         
@@ -3243,13 +3242,13 @@ public class PuzzleMain : MonoBehaviour {
 
         waveManager.GetNextWave();
 
-        int tempIndex = waveManager.CurrentWave.Count - 1;
+        int placementIndex = waveManager.CurrentWave.Count - 1;
 
         for(int i = 0; i < waveManager.CurrentWave.Count; ++i) {
             // Enemy slots are chosen by wave size. A wave of 3 uses _enemyPlacement[2] and its
             // children named "1", "2" and "3". Enemies stay hidden until ShowWaveInfo brings them
             // in.
-            waveManager.CurrentWave[i].transform.parent = _enemyPlacement[tempIndex].transform.Find((i+1).ToString()).transform;
+            waveManager.CurrentWave[i].transform.parent = _enemyPlacement[placementIndex].transform.Find((i+1).ToString()).transform;
             waveManager.CurrentWave[i].transform.localPosition = Vector3.zero;
             waveManager.CurrentWave[i].transform.localScale = Vector3.one;
             waveManager.CurrentWave[i].gameObject.SetActive(false);
@@ -3765,15 +3764,15 @@ public class PuzzleMain : MonoBehaviour {
         // wave leaves it true.
         allEnemiesWillDie = true;
         foreach(EnemyController enemy in waveManager.CurrentWave) {
-            bool tempBool = false;
+            bool willDie = false;
             
             if(!enemy.WillRevive()) { 
                 if(enemy.IsDead() || enemy.WillBeDead()) {
-                    tempBool = true;
+                    willDie = true;
                 }
             }
             
-            allEnemiesWillDie &= tempBool;
+            allEnemiesWillDie &= willDie;
         }
 
         AddFunctionToUpdateFunctionList(new PuzzleDelegate(UpdateAttackAnim));
@@ -3893,34 +3892,34 @@ public class PuzzleMain : MonoBehaviour {
     }
     
     public void DestroyRow(Tile affectedTile) {
-        List<GameObject> affectedTile2 = new List<GameObject>();
+        List<GameObject> affectedTiles = new List<GameObject>();
         
         for(int i = 0; i <= gemArray.GetUpperBound(0); ++i) {
             GameObject target = gemArray[i, affectedTile._y];
             
             if(target.GetComponent<Tile>()._tileType != Tile.TileType.kEmpty) {
                 AddToAttackingBots(target);
-                affectedTile2.Add(target);
+                affectedTiles.Add(target);
             }
         }
         
-        battleManager.RegisterMatch(affectedTile2);
+        battleManager.RegisterMatch(affectedTiles);
         StartCoroutine(WaitForTakeOffToFinish());
     }
     
     public void DestroyColumn(Tile affectedTile) {
-        List<GameObject> affectedTile2 = new List<GameObject>();
+        List<GameObject> affectedTiles = new List<GameObject>();
         
         for(int j = 0; j <= gemArray.GetUpperBound(1); ++j) {
             GameObject target = gemArray[affectedTile._x, j];
 
             if(target.GetComponent<Tile>()._tileType != Tile.TileType.kEmpty) {
                 AddToAttackingBots(target);
-                affectedTile2.Add(target);
+                affectedTiles.Add(target);
             }
         }
 
-        battleManager.RegisterMatch(affectedTile2);
+        battleManager.RegisterMatch(affectedTiles);
         StartCoroutine(WaitForTakeOffToFinish());
     }
     
@@ -3989,12 +3988,12 @@ public class PuzzleMain : MonoBehaviour {
             AnalyticsManager.trackPlayTime(QuestStatus.isEvent, battleData.GetLevelStats(), didWon, _playTime);
             
             if(!didWon) {
-                MLevelStats s = battleData.GetLevelStats();
-                List<Unit> f = GameUtility.GetGamePlayer().GetSelectedFormation();
+                MLevelStats levelStats = battleData.GetLevelStats();
+                List<Unit> formation = GameUtility.GetGamePlayer().GetSelectedFormation();
                 // Progress is the share of waves cleared before the current one. For example,
-                // dying on wave 3 of 5 reports (3 - 1) / 5 = 0.4. f[0] requires at least one unit
+                // dying on wave 3 of 5 reports (3 - 1) / 5 = 0.4. formation[0] requires at least one unit
                 // in the formation.
-                AnalyticsManager.trackMissionFailed(QuestStatus.isEvent, s, f[0].unit_id, (battleData.curr_wave - 1f)/((float)s.MaxBattleWaveCount), true, 0);
+                AnalyticsManager.trackMissionFailed(QuestStatus.isEvent, levelStats, formation[0].unit_id, (battleData.curr_wave - 1f)/((float)levelStats.MaxBattleWaveCount), true, 0);
 			}
 			
 			if (QuestStatus.isEvent)
@@ -4249,9 +4248,9 @@ public class PuzzleMain : MonoBehaviour {
 	            }, false, 0, true);
 		}
         
-        List<Unit> u = GameUtility.GetGamePlayer().GetSelectedFormation();
-        AnalyticsManager.trackMissionFailed(QuestStatus.isEvent, levelStats, u[0].unit_id, (battleData.curr_wave - 1f)/((float)levelStats.MaxBattleWaveCount), false, 0);
-		AnalyticsManager.trackMissionRetry(QuestStatus.isEvent, levelStats, u[0].unit_id, (int)(uint)QuestStatus.m_currenthID);		            
+        List<Unit> formation = GameUtility.GetGamePlayer().GetSelectedFormation();
+        AnalyticsManager.trackMissionFailed(QuestStatus.isEvent, levelStats, formation[0].unit_id, (battleData.curr_wave - 1f)/((float)levelStats.MaxBattleWaveCount), false, 0);
+		AnalyticsManager.trackMissionRetry(QuestStatus.isEvent, levelStats, formation[0].unit_id, (int)(uint)QuestStatus.m_currenthID);		            
     }
     
     public void OnPressedWinOk()
@@ -4827,7 +4826,7 @@ public class PuzzleMain : MonoBehaviour {
         // can switch to new state (getter) when animation is finished
         // otherwise fly and delete the object first then move on to the next
 		
-        bool testCase = false;
+        bool anyLootFlying = false;
         foreach(GameObject go in allLoot)
         {
             BattleLoot loot = go.GetComponent<BattleLoot>();
@@ -4836,17 +4835,17 @@ public class PuzzleMain : MonoBehaviour {
             {
                 case 2: // material
 		            loot.MoveLootToObject(lootDarumaHUD.gameObject, TransitionGetLoot);
-                    testCase = true;
+                    anyLootFlying = true;
                     break;
                 
                 case 3: // unit
 					loot.MoveLootToObject(lootDarumaHUD.gameObject, TransitionGetLoot);
-                    testCase = true;
+                    anyLootFlying = true;
                     break;
                 
                 case 4: // ryo/gold
 		            loot.MoveLootToObject(lootCoinsHUD.gameObject, TransitionGetLoot);
-                    testCase = true;
+                    anyLootFlying = true;
                     break;
                 
                 case 5: // Unknown
@@ -4857,7 +4856,7 @@ public class PuzzleMain : MonoBehaviour {
             }
         }
         
-        if(!testCase) {
+        if(!anyLootFlying) {
             OnLootHandled();
         }
     }
@@ -5046,14 +5045,14 @@ public class PuzzleMain : MonoBehaviour {
     /// The gem returns to the cell its indices name. The callback gives input back.
     /// </summary>
     private void RevertGemDueToFailedSwap(GameObject gemObject) {
-        Tile go = gemObject.GetComponent<Tile>();
+        Tile tile = gemObject.GetComponent<Tile>();
         
-        if(go) {
-            Vector3 targetPos = GetGemPosition(go.X, go.Y);
+        if(tile) {
+            Vector3 targetPos = GetGemPosition(tile.X, tile.Y);
             Holoville.HOTween.TweenParms parms = new Holoville.HOTween.TweenParms().Prop("position", targetPos).Ease(Holoville.HOTween.EaseType.EaseOutQuart)
-                .OnComplete(OnCompleteRevertGem, go);
+                .OnComplete(OnCompleteRevertGem, tile);
         
-            go.GemTweener = Holoville.HOTween.HOTween.To(go.transform, 
+            tile.GemTweener = Holoville.HOTween.HOTween.To(tile.transform, 
                                                             PuzzleConstants.Instance.SwapSpeed, 
                                                             parms);
         }
@@ -5387,12 +5386,12 @@ public class PuzzleMain : MonoBehaviour {
                     
                     Vector3[] path = new Vector3[] { thisTile.gameObject.transform.position, midPoint, worldPosPlayer};
                     
-                    float travelTime = 0.075f;
-                    float travelSpeed = Mathf.Abs((worldPosPlayer - thisTile.gameObject.transform.position).magnitude);
+                    float secondsPerUnit = 0.075f;
+                    float distance = (worldPosPlayer - thisTile.gameObject.transform.position).magnitude;
                     
                     
                     Holoville.HOTween.HOTween.To(trail.transform,
-                        travelTime * travelSpeed, 
+                        secondsPerUnit * distance, 
                         new Holoville.HOTween.TweenParms().Prop("position", new Holoville.HOTween.Plugins.PlugVector3Path(path, Holoville.HOTween.EaseType.EaseInCubic,false,Holoville.HOTween.PathType.Curved))
                         .OnComplete(OnCompleteTweenDestroy, trail)
                     );
