@@ -14,7 +14,7 @@ public class HUD : MonoBehaviour {
 	private UISlider playerLevelProgressBar;
 	private UILabel playerCurrentLevelLabel;
 	private UILabel playerLevelProgressLabel;
-	private bool playerLevelProgressPercentageLabel;
+	private bool showLevelProgressAsPercentage;
 
 	private UISlider playerEnergyBar;
 	private UILabel playerEnergyPercentageLabel;
@@ -189,7 +189,7 @@ public class HUD : MonoBehaviour {
 		playerPremiumCurrencyLabel = GameObject.Find("TopHUD/Diamond/DiamondCurrentLabel").GetComponent<UILabel>();
 		playerCurrencyLabel = GameObject.Find("TopHUD/Coins/CoinsCurrentLabel").GetComponent<UILabel>();
 		
-		playerLevelProgressPercentageLabel = false;
+		showLevelProgressAsPercentage = false;
 		
 		// RefreshHUD runs before m_init is set, so the first currency values are written directly,
 		// not animated.
@@ -254,7 +254,7 @@ public class HUD : MonoBehaviour {
 	private void OnPlayerLevelProgressBarPressed(GameObject gameObject)
 	{
 		// Toggles the label between "xp/next" and a percentage.
-		this.playerLevelProgressPercentageLabel = !this.playerLevelProgressPercentageLabel;
+		this.showLevelProgressAsPercentage = !this.showLevelProgressAsPercentage;
 		SetPlayerLevelProgressLabel();
 	}
 	
@@ -286,7 +286,7 @@ public class HUD : MonoBehaviour {
 	{
 		if(this.playerLevelProgressLabel)
 		{		
-			if(this.playerLevelProgressPercentageLabel)
+			if(this.showLevelProgressAsPercentage)
 			{
 				// For example, 150 of 600 XP shows "25%".
 				this.playerLevelProgressLabel.text = ((float)this.currentXP / this.xpToNextLevel * 100).ToString("#") + "%";

@@ -38,7 +38,7 @@ public class ShopScene : MonoBehaviour {
     /// Holds the bundle between the purchase click and the server time response. It is cleared
     /// after success or failure.
     /// </summary>
-    private BundleObject m_tempBundleOjbect;
+    private BundleObject m_pendingBundle;
     public GameObject NewEventTriggerBundleNotificationObject;
 
     public GameObject m_background;
@@ -455,7 +455,7 @@ public class ShopScene : MonoBehaviour {
 
     /// <summary>
     /// Invite bundles are bought at once with time 0. Other bundles first ask the server for the
-    /// time, so the bundle is parked in m_tempBundleOjbect until GetTimeResponse uses it.
+    /// time, so the bundle is parked in m_pendingBundle until GetTimeResponse uses it.
     /// </summary>
     private void OnBundleItemPurchaseButtonClicked(object[] param) {
         BundleObject bundleObject = (BundleObject)param[0];
@@ -466,7 +466,7 @@ public class ShopScene : MonoBehaviour {
             }
             else {
                 EvbeDor.Service.Get<PopupService>().ShowPolling();
-                m_tempBundleOjbect = bundleObject;
+                m_pendingBundle = bundleObject;
                 EvbeDor.Service.Get<ServerService>().GetTime(0, GetTimeResponse);
             }
         }
@@ -579,8 +579,8 @@ public class ShopScene : MonoBehaviour {
         StartCoroutine("RefreshBundlePanel");
 
         // reset bundle object
-        if (m_tempBundleOjbect != null) {
-            m_tempBundleOjbect = null;
+        if (m_pendingBundle != null) {
+            m_pendingBundle = null;
         }
     }
 
@@ -645,8 +645,8 @@ public class ShopScene : MonoBehaviour {
         }
 
         // reset bundle object
-        if (m_tempBundleOjbect != null) {
-            m_tempBundleOjbect = null;
+        if (m_pendingBundle != null) {
+            m_pendingBundle = null;
         }
     }
 
@@ -780,7 +780,7 @@ public class ShopScene : MonoBehaviour {
 
     /// <summary>
     /// When the response has no data or no "time" key, polling is hidden but no purchase is made
-    /// and no popup is shown. m_tempBundleOjbect then stays set.
+    /// and no popup is shown. m_pendingBundle then stays set.
     /// </summary>
     private void GetTimeResponse(object[] param) {
         Service.Get<PopupService>().HidePolling();
@@ -796,7 +796,7 @@ public class ShopScene : MonoBehaviour {
             // Convert.ToInt64 accepts whichever numeric type the JSON reader produced for "time"
             // (int, long or double).
             long time = Convert.ToInt64(o);
-            Service.Get<ShopService>().PurchaseBundle(m_tempBundleOjbect, time, OnPurchaseBundleSuccess, OnPurchaseBundleFailure);
+            Service.Get<ShopService>().PurchaseBundle(m_pendingBundle, time, OnPurchaseBundleSuccess, OnPurchaseBundleFailure);
         }
     }
 

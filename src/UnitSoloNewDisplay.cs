@@ -43,7 +43,7 @@ using System.Collections.Generic;
 
     List<GameObject>                                    m_starList;
 
-    int[] baseStats = new int[4];
+    int[] newStats = new int[4];
     
     /// <summary>
     /// Subscribed only while enabled, so hidden panels ignore fusion previews. Difference labels
@@ -138,9 +138,9 @@ using System.Collections.Generic;
 
     public void DisplayNewData()
     {
-        baseStats[(int)StatsDisplayType.HP] = m_newhp;
-        baseStats[(int)StatsDisplayType.ATTACK] = m_newatk;
-        baseStats[(int)StatsDisplayType.RECOVERY] = m_newrec;
+        newStats[(int)StatsDisplayType.HP] = m_newhp;
+        newStats[(int)StatsDisplayType.ATTACK] = m_newatk;
+        newStats[(int)StatsDisplayType.RECOVERY] = m_newrec;
 
         if (m_statsDisplay[(int)UnitTypes.LEVEL])
         {
@@ -150,7 +150,7 @@ using System.Collections.Generic;
         // Relies on UnitTypes HP-REC being StatsDisplayType plus one.
         for (int i = 1; i < (int)UnitTypes.MAX; i++)
         {
-            m_statsDisplay[i].text = baseStats[i - 1].ToString();
+            m_statsDisplay[i].text = newStats[i - 1].ToString();
         }
     }
 
