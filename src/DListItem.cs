@@ -100,10 +100,10 @@ public class DListItem : MonoBehaviour {
             m_draggablePanel.onDragFinished += OnDragEnded;
         }
 
-		UIPanel tmpPanel = this.transform.parent.GetComponent<UIPanel>();
-		if(tmpPanel)
+		UIPanel panel = this.transform.parent.GetComponent<UIPanel>();
+		if(panel)
 		{
-			m_clipRange = new Vector4(tmpPanel.clipRange.x, tmpPanel.clipRange.y,tmpPanel.clipRange.z,tmpPanel.clipRange.w);
+			m_clipRange = new Vector4(panel.clipRange.x, panel.clipRange.y,panel.clipRange.z,panel.clipRange.w);
 		}
 		m_offset = this.transform.parent.localPosition;
 	}

@@ -154,8 +154,8 @@ public class GachaConfirmationPanel : MonoBehaviour
         else
         {
             this.m_buyMultiButton.SetActive(true);
-            Vector3 multi_button_position = this.m_buySingleButton.transform.localPosition;
-            this.m_buySingleButton.transform.localPosition = new Vector3(0f, multi_button_position.y, multi_button_position.z);
+            Vector3 single_button_position = this.m_buySingleButton.transform.localPosition;
+            this.m_buySingleButton.transform.localPosition = new Vector3(0f, single_button_position.y, single_button_position.z);
             this.m_buyMultiLabel.text = Text.Get("BUTTON_BUILD") + " " + this.m_multiGacha.CardAmount.ToString();
             this.m_buyMultiCostLabel.text = this.m_multiGacha.SocialCurrencyCost.ToString();
             this.m_buyMultiCostIcon.mainTexture = Resources.Load<Texture>("Textures/Generic/icon_social");

@@ -480,11 +480,11 @@ public class HQuestHandler : MonoBehaviour
         levels.Sort(new SortLevelsByNodeID());
 
         Transform prev_level = null;
-        string temp = string.Empty;
+        string levelIds = string.Empty;
         foreach (MLevelStats level in levels)
         {
             Transform node = m_buildinglist.transform.Find(level.NodeId.ToString());
-            temp += level.ID.ToString() + ", ";
+            levelIds += level.ID.ToString() + ", ";
             if (node != null)
             {
                 // Art guide
@@ -551,7 +551,7 @@ public class HQuestHandler : MonoBehaviour
                 prev_level = node;
             }
         }
-        Debug.Log(temp);
+        Debug.Log(levelIds);
 
         // The template is hidden only after all clones are made, so the clones start active.
         m_quest_node.SetActive(false);
@@ -698,13 +698,13 @@ public class HQuestHandler : MonoBehaviour
 
     IEnumerator SliderFadeIn()
     {
-        ChangeAlpha m_alphaControl = m_slider.gameObject.GetComponent<ChangeAlpha>();
-        float m_alpha = 0.0f;
+        ChangeAlpha alphaControl = m_slider.gameObject.GetComponent<ChangeAlpha>();
+        float alpha = 0.0f;
 
-        while (m_alphaControl.m_alpha < 1.0f)
+        while (alphaControl.m_alpha < 1.0f)
         {
-            m_alpha += m_fadeSpeed * Time.deltaTime;
-            m_alphaControl.m_alpha = m_alpha;
+            alpha += m_fadeSpeed * Time.deltaTime;
+            alphaControl.m_alpha = alpha;
             yield return null;
         }
 
@@ -713,16 +713,16 @@ public class HQuestHandler : MonoBehaviour
 
     IEnumerator SliderFadeOut()
     {
-        ChangeAlpha m_alphaControl = m_slider.gameObject.GetComponent<ChangeAlpha>();
-        float m_alpha = 0.0f;
+        ChangeAlpha alphaControl = m_slider.gameObject.GetComponent<ChangeAlpha>();
+        float alpha = 0.0f;
 
-        while (m_alphaControl.m_alpha > 0.0f)
+        while (alphaControl.m_alpha > 0.0f)
         {
             // Stops fading out as soon as a slider change starts showing it again.
             if (m_bIsShowing)
                 break;
-            m_alpha -= m_fadeSpeed * Time.deltaTime;
-            m_alphaControl.m_alpha = m_alpha;
+            alpha -= m_fadeSpeed * Time.deltaTime;
+            alphaControl.m_alpha = alpha;
             yield return null;
         }
     }

@@ -98,20 +98,20 @@ public class SquadEditHandler : MonoBehaviour
 	private void InitData()
 	{
 		m_squadNode.SetActive(true);
-		List<List<int>> t_data = GameUtility.GetGamePlayer().formations;
+		List<List<int>> formations = GameUtility.GetGamePlayer().formations;
 		int count = 0;
-		foreach(List<int> t_dd in t_data)
+		foreach(List<int> formation in formations)
 		{
-			GameObject dd = Instantiate(m_squadNode) as GameObject;
-			dd.name = count.ToString();
-			dd.transform.parent = m_squadNode.transform.parent;
-			dd.transform.localPosition = m_squadNode.transform.localPosition;
-			dd.transform.localScale = m_squadNode.transform.localScale;
+			GameObject squadNode = Instantiate(m_squadNode) as GameObject;
+			squadNode.name = count.ToString();
+			squadNode.transform.parent = m_squadNode.transform.parent;
+			squadNode.transform.localPosition = m_squadNode.transform.localPosition;
+			squadNode.transform.localScale = m_squadNode.transform.localScale;
 
-			dd.transform.localPosition += count * new Vector3(EvbeDor.EvbeDorUtilities.RootScreenWidth(), 0.0f, 0.0f);
-			dd.GetComponent<SquadNode>().SetData(t_dd, true);
-			dd.GetComponent<SquadNode>().SetLeaderData(t_dd);
-			m_squadlist.Add(dd);
+			squadNode.transform.localPosition += count * new Vector3(EvbeDor.EvbeDorUtilities.RootScreenWidth(), 0.0f, 0.0f);
+			squadNode.GetComponent<SquadNode>().SetData(formation, true);
+			squadNode.GetComponent<SquadNode>().SetLeaderData(formation);
+			m_squadlist.Add(squadNode);
 			count++;
 		}
 		m_squadNode.SetActive(false);
@@ -250,8 +250,8 @@ public class SquadEditHandler : MonoBehaviour
 		GUIMenuSlideExtension.DoSlideOut(m_screen2, 0.0f);
 		m_buttons[2].SetActive(true);
 		EvbeDor.Service.Get<PopupService>().ShowSquadEditSelection();
-		string t_unitname = (string)data[0];
-		int itemToEquip = int.Parse(t_unitname);
+		string slotText = (string)data[0];
+		int itemToEquip = int.Parse(slotText);
 		
 		SQUAD_EDIT_SELECT.InvokeEvent(itemToEquip, false);
 	}
@@ -280,8 +280,8 @@ public class SquadEditHandler : MonoBehaviour
 		tutorial.ForwardProgress();
 		EvbeDor.Service.Get<PopupService>().ShowSquadEditSelection();
 
-		string unitname = (string)data[0];
-		int itemToEquip = int.Parse(unitname);
+		string slotText = (string)data[0];
+		int itemToEquip = int.Parse(slotText);
 		
 		SQUAD_EDIT_SELECT.InvokeEvent(itemToEquip, false);
 	}
@@ -321,17 +321,16 @@ public class SquadEditHandler : MonoBehaviour
 		if (Time.time - t_time < 0.2f)
 			return;
 		
-		string down = objClicked.name;
-		int toint = int.Parse (down);
+		int step = int.Parse(objClicked.name);
 		
 		if (m_drag_handler.m_updating)
 			return;
-		if (m_drag_handler.m_moveCount + toint >= 0
-		    && m_drag_handler.m_moveCount + toint < m_drag_handler.m_listsize)
+		if (m_drag_handler.m_moveCount + step >= 0
+		    && m_drag_handler.m_moveCount + step < m_drag_handler.m_listsize)
 		{
-			m_drag_handler.m_moveCount += toint;
+			m_drag_handler.m_moveCount += step;
 
-			this.StartTask(m_drag_handler.Move(toint));
+			this.StartTask(m_drag_handler.Move(step));
 		}
 	}
 

@@ -113,11 +113,11 @@ public class StatusEffectComboShield : StatusEffectBase
         }
         
         // set shield count label to red
-        UISprite[] slabel = statusIcon.GetComponentsInChildren<UISprite>(true);
+        UISprite[] sprites = statusIcon.GetComponentsInChildren<UISprite>(true);
         
-        foreach ( UISprite base3 in slabel )
+        foreach ( UISprite sprite in sprites )
         {
-            base3.color = Color.red;
+            sprite.color = Color.red;
         }
     }
 

@@ -279,17 +279,17 @@ public static class Text
 			// codes.
 			for (int i = 1; i < text[0].Count; i++)
 			{
-				TextLanguage temp = getTextLanguageFromISOCode(text[0][i]);
+				TextLanguage language = getTextLanguageFromISOCode(text[0][i]);
 
 				// Without overWrite, a language already loaded keeps its old table. After a
 				// replacement, s_TextDict still points at the old table until ChangeLanguage runs
 				// again.
-				if( overWrite == true && s_LanguageDict.ContainsKey(temp) ){
-					s_LanguageDict[temp] = null;
-					s_LanguageDict.Remove(temp);
+				if( overWrite == true && s_LanguageDict.ContainsKey(language) ){
+					s_LanguageDict[language] = null;
+					s_LanguageDict.Remove(language);
 				}
 
-				if(!s_LanguageDict.ContainsKey(temp))
+				if(!s_LanguageDict.ContainsKey(language))
 				{
 					Dictionary<string, string> languageDict = new Dictionary<string, string>();
 
@@ -306,7 +306,7 @@ public static class Text
 							Debug.LogWarning("Complain duplicate key: "+key+"with different values");
 						}
 					}
-					s_LanguageDict.Add(temp, languageDict);
+					s_LanguageDict.Add(language, languageDict);
 				}
 			}
 		}
@@ -351,11 +351,11 @@ public static class Text
 
 		for (int i = 1; i < text[0].Count; i++)
 		{
-			TextLanguage temp = getTextLanguageFromISOCode(text[0][i]);
+			TextLanguage language = getTextLanguageFromISOCode(text[0][i]);
 			
 			// Unknown header codes map to ENGLISH. When two columns resolve to the same language,
 			// only the first one builds a table.
-			if(!s_LanguageDict.ContainsKey(temp))
+			if(!s_LanguageDict.ContainsKey(language))
 			{
 				Dictionary<string, string> languageDict = new Dictionary<string, string>();
 
@@ -372,7 +372,7 @@ public static class Text
 						Debug.LogWarning("Complain duplicate key: "+key+"with different values");
 					}
 				}
-				s_LanguageDict.Add(temp, languageDict);
+				s_LanguageDict.Add(language, languageDict);
 			}
 		}
 	}

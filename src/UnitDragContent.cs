@@ -114,11 +114,11 @@ public class UnitDragContent : DragContent
 				if(UICamera.currentTouch.delta.y < 0 && m_currentRow == 0)
 				{				
 					//HALT!
-					float t2 = m_clipRange.y + m_parent.y + m_clipRange.w/2 - m_size/2;
+					float upperBound = m_clipRange.y + m_parent.y + m_clipRange.w/2 - m_size/2;
 				
 					float yPos = this.transform.parent.localPosition.y + this.transform.localPosition.y;
 				
-					if(yPos < t2)
+					if(yPos < upperBound)
 					{
 						m_draggablePanel.m_ShouldMove = false;
 					}
@@ -130,11 +130,11 @@ public class UnitDragContent : DragContent
 				else if(UICamera.currentTouch.delta.y > 0 && m_currentRow == (m_totalCreatedRowCol - 1))
 				{
 					//HALT!
-					float t2 = m_clipRange.y + m_parent.y - m_clipRange.w/2 + m_size/2;
+					float lowerBound = m_clipRange.y + m_parent.y - m_clipRange.w/2 + m_size/2;
 				
 					float yPos = this.transform.parent.localPosition.y + this.transform.localPosition.y;
 				
-					if(yPos > t2)
+					if(yPos > lowerBound)
 					{
 						m_draggablePanel.m_ShouldMove = false;
 					}

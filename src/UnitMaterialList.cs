@@ -41,8 +41,8 @@ public class UnitMaterialList : UnitSelectedList
 	public void ComputeCost()
 	{
 		Unit unit = UnitSoloDisplay.unitdata;
-   		uint cost2 = 0;
-		float xp2 = 0;
+   		uint totalCost = 0;
+		float totalXp = 0;
 
         foreach (Unit u in UnitSelectedList.selectedList)
         {
@@ -50,41 +50,41 @@ public class UnitMaterialList : UnitSelectedList
             // materials costs 3 × 1200 = 3600.
             int lvl = unit.GetCurrentLevel();
 
-            cost2 += (uint)(lvl * 100);
+            totalCost += (uint)(lvl * 100);
 
             // IDs 205–219 form five triples starting at 205, 208, 211, 214 and 217. The first of
             // each triple gives 2000 XP, the second 10000, the third 50000, times 1.5 when the
             // element matches.
             if (u.unit_id > 204 && u.unit_id < 220)
             {
-                float fac = 0f;
+                float materialXp = 0f;
 
                 for (int i = 0; i <= 15; i += 3)
                 {
                     if (u.unit_id == 205 + i)
                     {
-                        fac = 2000f;
+                        materialXp = 2000f;
                         break;
                     }
                     if (u.unit_id == 206 + i)
                     {
-                        fac = 10000f;
+                        materialXp = 10000f;
                         break;
                     }
                     if (u.unit_id == 207 + i)
                     {
-                        fac = 50000f;
+                        materialXp = 50000f;
                         break;
                     }
                 }
 
                 if (unit.getMetaUnit().UnitElement == u.getMetaUnit().UnitElement)
                 {
-                    xp2 += fac * 1.5f;
+                    totalXp += materialXp * 1.5f;
                 }
                 else
                 {
-                    xp2 += fac;
+                    totalXp += materialXp;
                 }
             }
             else
@@ -94,17 +94,17 @@ public class UnitMaterialList : UnitSelectedList
                 // 3000, or 4500 with a matching element.
                 if (unit.getMetaUnit().UnitElement == u.getMetaUnit().UnitElement)
                 {
-                    xp2 += u.GetCurrentLevel() * 100 * u.getMetaUnit().RarityTier * 2 * 1.5f;
+                    totalXp += u.GetCurrentLevel() * 100 * u.getMetaUnit().RarityTier * 2 * 1.5f;
                 }
                 else
                 {
-                    xp2 += u.GetCurrentLevel() * 100 * u.getMetaUnit().RarityTier * 2;
+                    totalXp += u.GetCurrentLevel() * 100 * u.getMetaUnit().RarityTier * 2;
                 }
             }
         }
 		
-		m_cost = cost2;
-		xp = xp2;
+		m_cost = totalCost;
+		xp = totalXp;
 
 		// An empty selection always yields zero cost and XP.
 		if(UnitSelectedList.selectedList.Count == 0)
@@ -141,10 +141,10 @@ public class UnitMaterialList : UnitSelectedList
 	{
 		if(m_cost > GameUtility.GetGamePlayer().GetCoins())
         {
-			string t = Text.Get("BM_UEL_ERROR_TITLE");
-			string d = Text.Get("BM_UEL_ERROR_DES");
-			string b = Text.Get("BM_UEL_ERROR_BTN");
-			EvbeDor.Service.Get<PopupService>().ShowErrorPopup(t, string.Format(d, m_cost), ErrorType.NotEnoughCoins, b, null);
+			string title = Text.Get("BM_UEL_ERROR_TITLE");
+			string description = Text.Get("BM_UEL_ERROR_DES");
+			string buttonLabel = Text.Get("BM_UEL_ERROR_BTN");
+			EvbeDor.Service.Get<PopupService>().ShowErrorPopup(title, string.Format(description, m_cost), ErrorType.NotEnoughCoins, buttonLabel, null);
 			return false;
 		}
         

@@ -466,19 +466,19 @@ public class UnitSetTeamDisplay : MonoBehaviour
         {
             Debug.Log("End Drag");
             // This is the sum of the last five deltas, not their mean.
-            float avgDelta = 0f;
+            float deltaSum = 0f;
             foreach (float delta in m_Deltas)
             {
-                avgDelta += delta;
+                deltaSum += delta;
             }
 
             // A sum above 1 goes up and one below -1 goes down. Otherwise the panel settles on the
             // nearer end: with m_limit 200, anything above top minus 100 goes up.
-            if (avgDelta > m_threshold)
+            if (deltaSum > m_threshold)
             {
                 dragUp = true;
             }
-            else if (avgDelta < -m_threshold)
+            else if (deltaSum < -m_threshold)
             {
                 dragUp = false;
             }
@@ -490,7 +490,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
             SetColliders(!dragUp);
             Vector3 endPos = dragUp ? topPosition : topPosition + new Vector3(0f, -m_limit, 0f);
             // A sum whose magnitude exceeds 50 snaps without animating.
-            this.StartTask(Slide(transform.localPosition, endPos, Mathf.Abs(avgDelta) > m_largeMovementThreshold));
+            this.StartTask(Slide(transform.localPosition, endPos, Mathf.Abs(deltaSum) > m_largeMovementThreshold));
         }
         // Cleared on every release so that a later drag does not reuse old deltas.
         m_Deltas.Clear();

@@ -189,12 +189,12 @@ namespace UnityExtensions
             {
                 if (row != string.Empty) 
                 {
-                    string[] tmp = row.Split('^');
-                    List<string> cols = tmp.ToList();
+                    string[] cells = row.Split('^');
+                    List<string> cols = cells.ToList();
                     table.Add(cols);
-                    if (tmp.Length!= columnCount)
+                    if (cells.Length!= columnCount)
                     {
-                        Debug.LogError("Something wrong with MTF at line: " + count + " columnCount: " + tmp.Length + "/" + columnCount);
+                        Debug.LogError("Something wrong with MTF at line: " + count + " columnCount: " + cells.Length + "/" + columnCount);
                     }
                 }
                 count++;
@@ -346,12 +346,12 @@ namespace UnityExtensions
                 label.transform.localScale = new Vector3(mimWidth, mimWidth, label.transform.localScale.z);
             }
 
-            float charWidth = label.font.CalculatePrintedSize(label.text, true, UIFont.SymbolStyle.None).x;
+            float textWidth = label.font.CalculatePrintedSize(label.text, true, UIFont.SymbolStyle.None).x;
             float labelWidth = label.GetLabelWidth();
             int maxWidth = label.lineWidth;
-            int numlines = label.maxLineCount == 0 ? numLines : label.maxLineCount;
-            if(numlines > 0)
-            	maxWidth *= numlines;
+            int lineCount = label.maxLineCount == 0 ? numLines : label.maxLineCount;
+            if(lineCount > 0)
+            	maxWidth *= lineCount;
             if (maxWidth == 0)
             {
                 D.Warn("This label cannot be constrainted.");
@@ -360,7 +360,7 @@ namespace UnityExtensions
 
 			if (labelWidth > maxWidth)
 			{
-				float scale = maxWidth / charWidth;
+				float scale = maxWidth / textWidth;
 				label.transform.localScale = new Vector3(scale, scale, label.transform.localScale.z);
 			}
         }
@@ -374,7 +374,7 @@ namespace UnityExtensions
         {
             if (label == null) return;
             
-            float charWidth = label.font.CalculatePrintedSize(label.text, true, UIFont.SymbolStyle.None).x;
+            float textWidth = label.font.CalculatePrintedSize(label.text, true, UIFont.SymbolStyle.None).x;
             int maxWidth = label.lineWidth;
 
             if (maxWidth == 0)
@@ -384,7 +384,7 @@ namespace UnityExtensions
             }
             
             //scaleup
-            float scaleUp = maxWidth / charWidth;
+            float scaleUp = maxWidth / textWidth;
             if (maxHeight > 0 && scaleUp > maxHeight)
             {
                 scaleUp = maxHeight;
