@@ -170,7 +170,7 @@ public class HQuestHandler : MonoBehaviour
 
         foreach (KeyValuePair<string, Unit> kvp in unitData)
         {
-            Unit unit = kvp.Value as Unit;
+            Unit unit = kvp.Value;
 
             if (unit.unit_id == 7)
             {
@@ -452,18 +452,18 @@ public class HQuestHandler : MonoBehaviour
     }
 
 	void InitMapPos(){
-        m_mapWidth = (float)MAP_WIDTH;
+        m_mapWidth = MAP_WIDTH;
         // Offsets the controller by half the map minus half the screen. Example: 2048 - 568 = 1480
         // for a 1136-wide screen.
-        m_mapController.transform.localPosition = new Vector3((float)m_mapWidth / 2 - (EvbeDorUtilities.RootScreenWidth() / 2), 0.0f, 0.0f);
+        m_mapController.transform.localPosition = new Vector3(m_mapWidth / 2 - (EvbeDorUtilities.RootScreenWidth() / 2), 0.0f, 0.0f);
         // Range the slider maps onto. Update and OnSliderChange convert between this and the
         // foremost x offset. Example: screen width 1136 gives 16272, so x = -8136 is slider value
         // 0.5.
         m_sliderMax = (17314 + 94) - EvbeDorUtilities.RootScreenWidth();
 
         //bg position init
-        m_foreground.transform.localPosition += new Vector3(((float)m_background.transform.localScale.x) * 0.15f, 0.0f, -1.0f);
-        m_foremostground.transform.localPosition += new Vector3(((float)m_background.transform.localScale.x) * 0.33f, 0.0f, -1.0f);
+        m_foreground.transform.localPosition += new Vector3(m_background.transform.localScale.x * 0.15f, 0.0f, -1.0f);
+        m_foremostground.transform.localPosition += new Vector3(m_background.transform.localScale.x * 0.33f, 0.0f, -1.0f);
 
         //Set initial positions for me to offset.
         m_background.GetComponent<HQuestBGFollow>().Init();

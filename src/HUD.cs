@@ -45,7 +45,7 @@ public class HUD : MonoBehaviour {
 				// The coin animation starts from the label text with thousands separators removed,
 				// so the label must hold a plain formatted number.
 				string now = playerCurrencyLabel.text.Replace(",", "");
-				this.StartTask(playerCurrencyLabel.LerpNumber((int)int.Parse(now, System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture), (int)value, 1.0f));
+				this.StartTask(playerCurrencyLabel.LerpNumber(int.Parse(now, System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture), (int)value, 1.0f));
             }
             else
             {

@@ -383,9 +383,9 @@ public class PostBattleHandler : MonoBehaviour
     {
         // Speed is half the total, so each count takes about two seconds, e.g. 300 coins at 150
         // per second. A gain of 0 shows 0 at once.
-        this.StartTask(CountUp(m_coins_gained, 0, (uint)m_battle.coins_gained,
-			(uint)m_battle.coins_gained / 2f));
-        this.StartTask(CountUp(m_exp_gained, 0, (int)m_battle.exp_gained, (int)m_battle.exp_gained / 2f));
+        this.StartTask(CountUp(m_coins_gained, 0, m_battle.coins_gained,
+			m_battle.coins_gained / 2f));
+        this.StartTask(CountUp(m_exp_gained, 0, m_battle.exp_gained, m_battle.exp_gained / 2f));
 
         if (m_battle.playerLevelUp)
         {

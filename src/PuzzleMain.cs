@@ -4850,8 +4850,8 @@ public class PuzzleMain : MonoBehaviour {
                 
                 case 5: // Unknown
                 default:
-                    OnScreenLoot.Remove(go.gameObject);
-                    Destroy(go.gameObject);
+                    OnScreenLoot.Remove(go);
+                    Destroy(go);
                     break;
             }
         }
@@ -4892,7 +4892,7 @@ public class PuzzleMain : MonoBehaviour {
                 break;
                 
             case 3: // unit
-                Unit tempUnit = new Unit(loot.GetComponent<BattleLoot>().unitIdThatDropped);
+                Unit tempUnit = new Unit(loot.unitIdThatDropped);
                 
                 if(tempUnit != null) {
                     battleData.units_gained.Add(tempUnit);

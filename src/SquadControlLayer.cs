@@ -199,7 +199,7 @@ public class SquadControlLayer : MonoBehaviour
         }
         else
         {
-            player.ChangeFormation(player.curr_formation_id, (List<int>)list);
+            player.ChangeFormation(player.curr_formation_id, list);
         }
         // Rebuilds isInSquad, which the sell list uses to disable squad units.
         this.ChangeInsSquadDisplay();

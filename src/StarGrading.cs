@@ -381,22 +381,22 @@ public class StarGrading
             switch (_tiletype)
             {
                 case Tile.TileType.kRed:
-                    temp = ((int)tracker.GemBurstRed) >= requiredNumber;
+                    temp = tracker.GemBurstRed >= requiredNumber;
                     break;
                 case Tile.TileType.kGreen:
-                    temp = ((int)tracker.GemBurstGreen) >= requiredNumber;
+                    temp = tracker.GemBurstGreen >= requiredNumber;
                     break;
                 case Tile.TileType.kBlue:
-                    temp = ((int)tracker.GemBurstBlue) >= requiredNumber;
+                    temp = tracker.GemBurstBlue >= requiredNumber;
                     break;
                 case Tile.TileType.kYellow:
-                    temp = ((int)tracker.GemBurstYellow) >= requiredNumber;
+                    temp = tracker.GemBurstYellow >= requiredNumber;
                     break;
                 case Tile.TileType.kPurple:
-                    temp = ((int)tracker.GemBurstPurple) >= requiredNumber;
+                    temp = tracker.GemBurstPurple >= requiredNumber;
                     break;
                 case Tile.TileType.kPink:
-                    temp = ((int)tracker.GemBurstHeal) >= requiredNumber;
+                    temp = tracker.GemBurstHeal >= requiredNumber;
                     break;
                 default:
                     break;
@@ -411,44 +411,44 @@ public class StarGrading
     private bool KillBossWithinMoves(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.MovesOnLastWave) <= requiredNumber;
+        return tracker.MovesOnLastWave <= requiredNumber;
     }
 
     private bool BurstCombo(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.ComboCount) >= requiredNumber;
+        return tracker.ComboCount >= requiredNumber;
     }
 
     private bool WinWithinMoves(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
         // Total moves in the battle. Equal to the limit passes.
-        return ((int)tracker.MoveCount) <= requiredNumber;
+        return tracker.MoveCount <= requiredNumber;
     }
 
     private bool BurstLineGem(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.GemBurstLine) >= requiredNumber;
+        return tracker.GemBurstLine >= requiredNumber;
     }
 
     private bool BurstBlasterGem(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.GemBurstBlaster) >= requiredNumber;
+        return tracker.GemBurstBlaster >= requiredNumber;
     }
 
     private bool BurstHyperGem(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.GemBurstHyper) >= requiredNumber;
+        return tracker.GemBurstHyper >= requiredNumber;
     }
 
     private bool UnitSkillUsed(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.UnitSkillsUsed) >= requiredNumber;
+        return tracker.UnitSkillsUsed >= requiredNumber;
     }
 
     /// <summary>
@@ -490,12 +490,12 @@ public class StarGrading
     private bool DealTotalDamage(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.DamageTotalBattle) >= requiredNumber;
+        return tracker.DamageTotalBattle >= requiredNumber;
     }
 
     private bool TotalHeal(SecureInt requiredNumber)
     {
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
-        return ((int)tracker.HealTotalBattle) >= requiredNumber;
+        return tracker.HealTotalBattle >= requiredNumber;
     }
 }

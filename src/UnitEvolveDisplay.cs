@@ -96,14 +96,14 @@ public class UnitEvolveDisplay : MonoBehaviour
 		
 		for(int i=0;i<count;i++)
 		{
-			GameObject objs = Instantiate(m_star)as GameObject;
-			objs.transform.parent=m_starParent.transform;
-			objs.transform.localScale=m_star.transform.localScale;
+			GameObject star = Instantiate(m_star)as GameObject;
+			star.transform.parent=m_starParent.transform;
+			star.transform.localScale=m_star.transform.localScale;
 			// Stars run left to right from m_starStarPos, each m_gap further on; with a gap of 40
 			// the third star (i=2) sits 80 to the right. The z of -1 keeps them in front.
-			objs.transform.localPosition = m_starStarPos.transform.localPosition+new Vector3((i*m_gap),0,-1);
-			objs.SetActive(true);
-			m_starList.Add(objs as GameObject);
+			star.transform.localPosition = m_starStarPos.transform.localPosition+new Vector3((i*m_gap),0,-1);
+			star.SetActive(true);
+			m_starList.Add(star);
 		}
 		
 		// The template is hidden after cloning. Each clone is activated on its own, so hiding the

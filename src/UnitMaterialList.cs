@@ -251,7 +251,7 @@ public class UnitMaterialList : UnitSelectedList
 
         AnalyticsManager.trackResourceSpending(EvbeDor.Analytics.TrackingConstants.SPEND_EVENT.ENHANCE_UNIT,
                                    EvbeDor.Analytics.TrackingConstants.RESOURCE_TYPE.GOLD,
-                                   int.Parse(m_cost.ToString()),
+                                   (int)m_cost,
                                    "level_up", 1);
 
         return true;

@@ -420,7 +420,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
     void OnDragPressed(params object[] data)
     {
         // data[0] is a Vector2 drag delta; only its y part moves the panel.
-        float value = (float)((Vector2)data[0]).y;
+        float value = ((Vector2)data[0]).y;
         Vector3 newpos = transform.localPosition;
         Vector3 origpos = transform.localPosition;
         newpos.y += value;
