@@ -704,9 +704,8 @@ public class GachaScene : MonoBehaviour
             // Round gives a value from 0 to 100, and the modulo keeps it inside the list. With one
             // entry every roll maps to index 0. With three entries a roll of 47 picks index 47 % 3
             // = 2.
-            float ranf = UnityEngine.Mathf.Round(UnityEngine.Random.Range(0f, 100f));
-            int rani = (int)ranf;
-            GameUtility.GetGamePlayer().tutorialGachaUnitID = gachaUnitID = fakeUnits[rani % fakeUnits.Count];
+            int roll = (int)UnityEngine.Mathf.Round(UnityEngine.Random.Range(0f, 100f));
+            GameUtility.GetGamePlayer().tutorialGachaUnitID = gachaUnitID = fakeUnits[roll % fakeUnits.Count];
             GameUtility.GetGamePlayer().IsDirty = true;
             unit = GameUtility.GetGamePlayer().AddUnit(gachaUnitID, true);
         }

@@ -3780,9 +3780,7 @@ public class PuzzleMain : MonoBehaviour {
     
     private GameObject GetTargetWithOffset(int offset)
     {
-        GameObject temp = null;
-        temp = _targetManager.GetTargetWithOffset(offset);
-        return temp;
+        return _targetManager.GetTargetWithOffset(offset);
    }
     
     /// <summary>

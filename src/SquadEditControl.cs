@@ -61,10 +61,9 @@ public class SquadEditControl : MonoBehaviour {
 
 		if(m_teamcap != null)
 		{
-			var temp = Text.Get ("BM_SQUAD_SELECT_COST");
 			// The cost starts at 0 because OnDisable clears the selection, so the screen always
 			// reopens empty.
-			m_teamcap.text = temp + string.Format ("{0}/{1}", 0, player.getMetaPlayerLevel(player.level).team_capacity_cap);
+			m_teamcap.text = Text.Get ("BM_SQUAD_SELECT_COST") + string.Format ("{0}/{1}", 0, player.getMetaPlayerLevel(player.level).team_capacity_cap);
 		}
 	}
 
@@ -282,8 +281,7 @@ public class SquadEditControl : MonoBehaviour {
 		GamePlayer player = GameUtility.GetGamePlayer();
 		if(m_teamcap != null)
 		{
-			var temp = Text.Get ("BM_SQUAD_SELECT_COST");
-			m_teamcap.text = temp + string.Format ("{0}/{1}", cost, player.getMetaPlayerLevel(player.level).team_capacity_cap);
+			m_teamcap.text = Text.Get ("BM_SQUAD_SELECT_COST") + string.Format ("{0}/{1}", cost, player.getMetaPlayerLevel(player.level).team_capacity_cap);
 		}
 	}
 

@@ -480,11 +480,7 @@ public class StarGrading
         BattleAchievementTracker tracker = BattleAchievementTracker.Instance;
         // Line, blaster and hyper bursts are added together. For example, 3 + 1 + 2 = 6 meets a
         // requirement of 5.
-        var b = tracker.GemBurstBlaster;
-        var h = tracker.GemBurstHyper;
-        var l = tracker.GemBurstLine;
-        var result = b + h + l;
-        return ((int)result) >= requiredNumber;
+        return tracker.GemBurstBlaster + tracker.GemBurstHyper + tracker.GemBurstLine >= requiredNumber;
     }
 
     private bool DealTotalDamage(SecureInt requiredNumber)

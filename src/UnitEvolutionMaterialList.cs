@@ -129,13 +129,12 @@ public class UnitEvolutionMaterialList : MonoBehaviour
 	{
 		var unit = UnitSoloDisplay.unitdata;
 		
-		var itmlist = GameUtility.GetMetaManager().GetMetaObject(unit.getMetaUnit().RarityTier, "evo_material_requirements");
-        MEvolutionMaterialRequirement met_evm = (MEvolutionMaterialRequirement)itmlist;
+		MEvolutionMaterialRequirement requirement = (MEvolutionMaterialRequirement)GameUtility.GetMetaManager().GetMetaObject(unit.getMetaUnit().RarityTier, GameConstant.TABLE_EVOLUTION_MATERIAL_REQ);
 
-        Dictionary<uint, int> met_dict = met_evm.GetEvolutionMaterialRequirement((int)unit.getMetaUnit().UnitElement);
-        D.Warn("Materials required count: " + met_dict.Count, false);
+        Dictionary<uint, int> requiredMaterials = requirement.GetEvolutionMaterialRequirement((int)unit.getMetaUnit().UnitElement);
+        D.Warn("Materials required count: " + requiredMaterials.Count, false);
 
-        foreach(KeyValuePair<uint, int> kvp in met_dict)
+        foreach(KeyValuePair<uint, int> kvp in requiredMaterials)
         {
             MEvolutionMaterial evm = (MEvolutionMaterial)GameUtility.GetMetaManager().GetMetaObject(kvp.Key, "evo_material_list");
             
