@@ -87,7 +87,7 @@ public class AllyNode : MonoBehaviour
         m_name.text = data.getDisplayName();
         m_id.text = data.playerKey;
         m_level.text = data.playerLevel.ToString();
-        m_points.text = "+10";
+        m_points.text = "+" + BH6Constants.FRIEND_POINTS;
         m_login.text = GameUtility.ConvertLongToDateText(data.lastLoginTime, true) + " " + Text.Get("QUEST_PB_TIME_SUFFIX");
 
         // The friend check runs twice, once here and again before the cooldown, so styling and
@@ -100,7 +100,7 @@ public class AllyNode : MonoBehaviour
             m_image_button.pressedSprite = GREEN_HL;
             m_button_label.SetLocalizedText("QUEST_PB_FRIEND");
             m_button_label.color = FRIEND_COLOR;
-            m_button_bonus.text = "+10";
+            m_button_bonus.text = "+" + BH6Constants.FRIEND_POINTS;
         }
         else
         {
@@ -110,7 +110,7 @@ public class AllyNode : MonoBehaviour
             m_image_button.pressedSprite = ORANGE_HL;
             m_button_label.SetLocalizedText("QUEST_PB_USER");
             m_button_label.color = STRANGER_COLOR;
-            m_button_bonus.text = "+5";
+            m_button_bonus.text = "+" + BH6Constants.STRANGER_POINTS;
         }
 
         // With no leader, a placeholder thumbnail is shown and the stat text is emptied.

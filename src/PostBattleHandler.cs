@@ -345,10 +345,10 @@ public class PostBattleHandler : MonoBehaviour
 
 		if( GameUtility.GetGamePlayer().IsFriend(ally_data.player_key) )
 		{
-			social_points += 10;
+			social_points += BH6Constants.FRIEND_POINTS;
 			
 			m_ally_points_title.SetLocalizedText(Text.Get("QUEST_POSB_FR_PT"));
-			m_ally_points_var.text = "+"+10;
+			m_ally_points_var.text = "+"+BH6Constants.FRIEND_POINTS;
 			
 			m_ally_no.SetActive(false);
 			m_ally_yes.transform.localPosition = new Vector3(0, m_ally_yes.transform.localPosition.y, m_ally_yes.transform.localPosition.z);
@@ -358,10 +358,10 @@ public class PostBattleHandler : MonoBehaviour
 		}
 		else
 		{
-			social_points += 5;
+			social_points += BH6Constants.STRANGER_POINTS;
 			
 			m_ally_points_title.SetLocalizedText(Text.Get("QUEST_POSB_STR_PT"));
-			m_ally_points_var.text = "+"+5;
+			m_ally_points_var.text = "+"+BH6Constants.STRANGER_POINTS;
 			
 			Transform lbl_y = m_ally_yes.transform.Find("Label");
 			lbl_y.GetComponent<UILabel>().text = Text.Get("QUEST_POSB_ALLY_ADD");

@@ -227,7 +227,7 @@ public class SquadControlLayer : MonoBehaviour
 
         for (int i = 0; i < formations.Count; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < BH6Constants.FORMATION_SIZE; j++)
             {
                 int unitID = formations[i][j];
                 if (unitID != 0)

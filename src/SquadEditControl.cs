@@ -168,7 +168,7 @@ public class SquadEditControl : MonoBehaviour {
 		m_udclist.Add (m_cur);
 		uint key = uint.MaxValue;
 
-		for (uint iter=(uint)1; iter<6; iter++) {
+		for (uint iter=1; iter<=BH6Constants.PLAYER_SQUAD_SIZE; iter++) {
 			if(!m_curDict.ContainsKey(iter))
 			{
 				m_curDict.Add (iter,unitDragContent.UnitData.ID);
@@ -252,7 +252,7 @@ public class SquadEditControl : MonoBehaviour {
 	}
 
 	private void InitializeSlots() {
-		for (int i=0; i<5; i++) {
+		for (int i=0; i<BH6Constants.FORMATION_SIZE; i++) {
 			UITexture portrait = m_squad[i].transform.Find("Portrait").GetComponent<UITexture>();
 			UITexture frame = m_squad[i].transform.Find("Frame").GetComponent<UITexture>();
 			Texture tex = Resources.Load ("Textures/UnitThumbNails/btn_add") as Texture;
@@ -380,7 +380,7 @@ public class SquadEditControl : MonoBehaviour {
 
 		// The formation always has five entries, with 0 for empty slots. Example: two picks give
 		// [idA, idB, 0, 0, 0].
-		for(int i=0;i<5;i++)
+		for(int i=0;i<BH6Constants.FORMATION_SIZE;i++)
 		{
 			unitID.Add(0);
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class SquadNode : MonoBehaviour
 {
-	[SerializeField] private ThumbNode[] m_thumbs = new ThumbNode[5];
+	[SerializeField] private ThumbNode[] m_thumbs = new ThumbNode[BH6Constants.FORMATION_SIZE];
 	[SerializeField] private UILabel m_cost;
 	[SerializeField] private UILabel m_hp;
 	[SerializeField] private UILabel m_attack;

@@ -326,7 +326,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
         // Every slot is reset to hidden logo, gray background and no bar first, so slots past the
         // formation's count stay empty. Each array needs at least five entries, and the formation
         // can hold no more than five.
-        for(int i = 0; i < 5; ++i)
+        for(int i = 0; i < BH6Constants.FORMATION_SIZE; ++i)
         {
             m_logo[i].enabled = false;
             m_background[i].color = F_GRAY;
@@ -411,7 +411,7 @@ public class UnitSetTeamDisplay : MonoBehaviour
 
     private void SetColliders(bool value)
     {
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < BH6Constants.FORMATION_SIZE; ++i)
         {
             m_box[i].enabled = value;
         }

@@ -208,7 +208,7 @@ public class UnitStarterSelection : MonoBehaviour
 
 		// The selected unit_id decides the STARTER_UNITS entry and the two companions. Any ID
 		// other than the first two checked falls to the last branch.
-		if (m_selected.unit_id == 61u)
+		if (m_selected.unit_id == BH6Constants.STARTER_UNITS[0])
         {
 			starter = gameplayer.AddUnit(BH6Constants.STARTER_UNITS[0], true);
 			unit1 = gameplayer.AddUnit(22u, true);
@@ -218,7 +218,7 @@ public class UnitStarterSelection : MonoBehaviour
 
             
 		}
-		else if (m_selected.unit_id == 94u)
+		else if (m_selected.unit_id == BH6Constants.STARTER_UNITS[1])
 		{
 			starter = gameplayer.AddUnit(BH6Constants.STARTER_UNITS[1], true);
 			unit1 = gameplayer.AddUnit(13u, true);
@@ -261,7 +261,7 @@ public class UnitStarterSelection : MonoBehaviour
 		gameplayer.formations.Clear();
 		// All five formations start with the starter alone, with 0 marking empty slots. The
 		// current one is then replaced by the three-unit squad.
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < GamePlayer.FORMATION_COUNT; i++)
         {
 			gameplayer.formations.Add( new List<int>() { (int)starter.ID , 0 ,  0 , 0  , 0} );
 		}
