@@ -83,17 +83,17 @@ public class UnitEvolveMaterialDisplay : MonoBehaviour
 				// The last material is kept out of the grid and goes to m_bestMat.
 				if (count>=m_evoMatList.Count-1)break;
 			
-				// 2. create instances of the prefab
+				// create instances of the prefab
 				var obj = Instantiate (m_template) as GameObject;
 					
-				// 3. parent the instances to the evo materials
+				// parent the instances to the evo materials
 				obj.transform.parent = this.transform;
 	
-				// 4. set instance position
+				// set instance position
 				obj.transform.localPosition = m_startpos.localPosition+new Vector3(i*m_gap,j*m_hgap,0);
 				obj.transform.localScale = Vector3.one;
 			
-				// 5. Populate the prefab with info from the evo table
+				// Populate the prefab with info from the evo table
 				var item = obj.GetComponent<UnitEvolveMaterial>();
 				item.SetMaterialData(m_evoMatList[count]);
 			}
