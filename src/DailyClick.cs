@@ -20,19 +20,19 @@ public class DailyClick : MonoBehaviour {
     {
         string backgroundname = texturename;
 
-        string support = "Textures/DailyUI/" + backgroundname;
-        Texture text = Resources.Load<Texture>(support);
+        string texturePath = "Textures/DailyUI/" + backgroundname;
+        Texture texture = Resources.Load<Texture>(texturePath);
 
         // A missing texture falls back to the unit thumbnail "0001".
-        if (text == null)
+        if (texture == null)
         {
             D.Warn("you have try to load unvalid unit object!!! system force it to load unit object 1");
             backgroundname = "0001";
-            support = "Textures/UnitThumbNails/" + backgroundname;
-            text = Resources.Load<Texture>(support);
+            texturePath = "Textures/UnitThumbNails/" + backgroundname;
+            texture = Resources.Load<Texture>(texturePath);
         }
 
-        this.m_lock.SetTexture(text);
+        this.m_lock.SetTexture(texture);
     }
 
     /// <summary>

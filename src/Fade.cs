@@ -98,10 +98,10 @@ public class Fade : MonoBehaviour {
     public IEnumerator FadeOutCoroutineDelay()
     {
         bFading = false;
-        float timestamp = 0;
-        while (timestamp < DELAY)
+        float elapsed = 0;
+        while (elapsed < DELAY)
         {
-            timestamp += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return null;
         }
         if (bFading)

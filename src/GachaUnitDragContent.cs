@@ -89,19 +89,19 @@ public class GachaUnitDragContent : DragContent
 	/// </summary>
 	private int FindNextX(int currentX, SwipeDirection swipeDirection)
 	{
-		int current_x = Mathf.Abs(currentX);
+		int remainder = Mathf.Abs(currentX);
 		int panel_count = 0;
 		int factor = 0;
 		while (true)
 		{
-			if (current_x < this.m_unitSize)
+			if (remainder < this.m_unitSize)
 			{
 				break;
 			}
-			current_x -= this.m_unitSize;
+			remainder -= this.m_unitSize;
 			panel_count++;
 		}
-		if (current_x > this.m_dragTreshold)
+		if (remainder > this.m_dragTreshold)
 		{
 			panel_count++;
 		}

@@ -78,9 +78,9 @@ public class GachaUnitScrollListItem : DynamicListItem<uint> {
         }
     }
 
-    public override void InitItem(Vector3 startPos, int index, int totalCreatedItem, int totalRealItem, int maxCol, int itemSize, ListType listType, bool m_loop) {
+    public override void InitItem(Vector3 startPos, int index, int totalCreatedItem, int totalRealItem, int maxCol, int itemSize, ListType listType, bool loop) {
         m_currID = index;
-        base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, m_loop);
+        base.InitItem(startPos, index, totalCreatedItem, totalRealItem, maxCol, itemSize, listType, loop);
     }
 
     public override void UpdateItem(int index) {

@@ -398,11 +398,11 @@ public class GameUtility
 
         string fileLocation = "Textures/UnitUIFrame/";
         string fileName = "UI_AnchorPoint";
-        TextAsset x = Service.Get<AssetService>().LoadFromResource(fileLocation, fileName) as TextAsset;
+        TextAsset anchorCsv = Service.Get<AssetService>().LoadFromResource(fileLocation, fileName) as TextAsset;
 
         // Row 0 is skipped as a header. Columns are id, x, y, scaleX, scaleY. A missing asset, a
         // short row or an unparsable field throws, and nothing is caught.
-        List<List<string>> unitForceDetails = x.text.Parse();
+        List<List<string>> unitForceDetails = anchorCsv.text.Parse();
         for (int i = 1; i < unitForceDetails.Count; ++i)
         {
             uint templateUnitID = uint.Parse(unitForceDetails[i][0].Trim());
@@ -645,8 +645,8 @@ public class GameUtility
 
         if (isBoss && isWideScreen())
         {
-            Bounds us = NGUIMath.CalculateRelativeWidgetBounds(boss.transform, boss.transform, true);
-            float unitHeight = us.extents.y * 2.0f;
+            Bounds bossBounds = NGUIMath.CalculateRelativeWidgetBounds(boss.transform, boss.transform, true);
+            float unitHeight = bossBounds.extents.y * 2.0f;
             // Only the y of the lerp is used. It maps boss height onto the scale range inversely,
             // so taller bosses shrink more. Vector3.Lerp clamps t, so heights outside the min and
             // max use the end scales.
@@ -790,12 +790,12 @@ public class GameUtility
 
     /// <summary>
     /// Returns true when battle entry is blocked. Checks run in order (energy, unit inventory, team
-    /// cost) and only the first failure is reported. m_launchShop is set only for the first two,
+    /// cost) and only the first failure is reported. launchShop is set only for the first two,
     /// which open the shop.
     /// </summary>
-    public static bool BattleReqCheck(int energy_req, out bool m_launchShop)
+    public static bool BattleReqCheck(int energy_req, out bool launchShop)
     {
-        m_launchShop = false;
+        launchShop = false;
 
         GamePlayer gp = GameUtility.GetGamePlayer();
 
@@ -803,14 +803,14 @@ public class GameUtility
         if (gp.GetEnergy() < energy_req)
         {
             Service.Get<ShopService>().OnShopButtonEnergy(Text.Get("QUEST_INSUFFICIENT_ENERGY"));
-            m_launchShop = true;
+            launchShop = true;
             return true;
         }
         //Unit Inventory Restriction
         else if (gp.units.Count > gp.GetTotalUnitInventoryCapacityCap())
         {
             Service.Get<ShopService>().ShopButtonIncreaseUnitInventoryCapacity(Text.Get("QUEST_INSUFFICIENT_UNIT_INVENTORY"));
-            m_launchShop = true;
+            launchShop = true;
             return true;
         }
         //Team Cost Restriction

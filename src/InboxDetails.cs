@@ -51,12 +51,12 @@ public class InboxDetails : MonoBehaviour {
         // Always walks 8 slots, so m_rewardObjectList needs at least 8 entries; gifts past the
         // eighth are not shown.
         for (int i = 0; i < 8; i++) {
-            GameObject importance = m_rewardObjectList[i];
+            GameObject rewardSlot = m_rewardObjectList[i];
             if (i < m_inboxObject.Gift.Count) {
-                importance.SetActive(true);
+                rewardSlot.SetActive(true);
                 GameObject iconObject = null;
                 // The first child of each slot is taken as its icon.
-                foreach (Transform child in importance.transform) {
+                foreach (Transform child in rewardSlot.transform) {
                     iconObject = child.gameObject;
                     break;
                 }
@@ -94,7 +94,7 @@ public class InboxDetails : MonoBehaviour {
                     iconObject.GetComponent<UITexture>().mainTexture = rewardTexture;
                 }
 
-                foreach (Transform child in importance.transform) {
+                foreach (Transform child in rewardSlot.transform) {
                     if(child.name == "Label") {
                         child.GetComponent<UILabel>().text = m_inboxObject.Gift[i].quantity.ToString();
                         break;
@@ -102,7 +102,7 @@ public class InboxDetails : MonoBehaviour {
                 }
             }
             else {
-                importance.SetActive(false);
+                rewardSlot.SetActive(false);
             }
         }
     }

@@ -20,10 +20,10 @@ public class RotateWidget : MonoBehaviour
     {
         if (m_start)
         {
-            // With the default 360, oneOralfSec is 1 and the sine is 1, so the angle grows by 360
+            // With the default 360, speedFactor is 1 and the sine is 1, so the angle grows by 360
             // degrees per second, one full turn each second.
-            float oneOralfSec = 360.0f / m_rotateSpeed;
-            m_angle = Mathf.Abs(Mathf.Sin((Mathf.PI / oneOralfSec) / 2) * m_time) * 360;	// 각도 계산
+            float speedFactor = 360.0f / m_rotateSpeed;
+            m_angle = Mathf.Abs(Mathf.Sin((Mathf.PI / speedFactor) / 2) * m_time) * 360;	// 각도 계산
             gameObject.transform.localRotation = Quaternion.Euler(m_roateAxis * m_angle);   // 각도 설정
             m_time += Time.deltaTime;
         }

@@ -17,7 +17,7 @@ public class SquadDragContent : DragContent
     /// <summary>
     /// Parent's local position at Start. It is used as the base for the scroll limits.
     /// </summary>
-    private Vector3 m_parent;
+    private Vector3 m_parentStartPos;
     public Unit UnitData
     {
         get
@@ -64,7 +64,7 @@ public class SquadDragContent : DragContent
         {
             this.m_objectData = squadcomp.UnitData;
         }
-        m_parent = base.transform.parent.localPosition;
+        m_parentStartPos = base.transform.parent.localPosition;
     }
 
     /// <summary>
@@ -110,7 +110,7 @@ public class SquadDragContent : DragContent
             {
                 // Item centre when its top meets the clip top. With clip y 0, parent y 0, height
                 // 400 and size 100: 0 + 0 + 200 - 50 = 150. m_size/2 is integer division.
-                float lowerlimit = m_clipRange.y + m_parent.y + (m_clipRange.w / 2) - (m_size / 2);
+                float lowerlimit = m_clipRange.y + m_parentStartPos.y + (m_clipRange.w / 2) - (m_size / 2);
                 float currentpos = base.transform.parent.localPosition.y + base.transform.localPosition.y;
                 if (currentpos < lowerlimit)
                 {
@@ -124,7 +124,7 @@ public class SquadDragContent : DragContent
             else if (UICamera.currentTouch.delta.y > 0 && m_currentRow == m_totalCreatedRowCol - 1)
             {
                 // Mirror of the lower limit. With the same numbers: 0 + 0 - 200 + 50 = -150.
-                float higherlimit = m_clipRange.y + m_parent.y - (m_clipRange.w / 2) + (m_size / 2);
+                float higherlimit = m_clipRange.y + m_parentStartPos.y - (m_clipRange.w / 2) + (m_size / 2);
                 float currentpos = base.transform.parent.localPosition.y + base.transform.localPosition.y;
 
                 if (currentpos > higherlimit)

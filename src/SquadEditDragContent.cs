@@ -13,7 +13,7 @@ public class SquadEditDragContent : DragContent {
 	private int				m_totalCreatedRowCol;
 	private ListType		m_listtype;
 	private bool			m_loop;
-	private Vector3			m_parent;
+	private Vector3			m_parentStartPos;
 
 	public Unit UnitData {
 		get {
@@ -51,7 +51,7 @@ public class SquadEditDragContent : DragContent {
 		if(itemHandler != null) {
 			m_objectData = itemHandler.UnitData;
 		}
-		m_parent = transform.parent.localPosition;
+		m_parentStartPos = transform.parent.localPosition;
 	}
 
 	public void UpdateObjectData(params object[] data) {
@@ -92,7 +92,7 @@ public class SquadEditDragContent : DragContent {
 			if(UICamera.currentTouch.delta.y < -0.0f && m_currentRow == 0) {
 				// Example: clip y 0, parent y 0, clip height 600, size 100 gives 250. m_size/2 is
 				// integer division, so a size of 101 gives 50.
-				float topMaxY = m_clipRange.y+m_parent.y+(m_clipRange.w/2)-(m_size/2);
+				float topMaxY = m_clipRange.y+m_parentStartPos.y+(m_clipRange.w/2)-(m_size/2);
 				
 				float currentY = transform.parent.localPosition.y+transform.localPosition.y;
 
@@ -105,7 +105,7 @@ public class SquadEditDragContent : DragContent {
 			}
 			else if(UICamera.currentTouch.delta.y > 0.0f && m_currentRow == m_totalCreatedRowCol-1) {
 				
-				float bottomMaxY = m_clipRange.y+m_parent.y-(m_clipRange.w/2)+(m_size/2);
+				float bottomMaxY = m_clipRange.y+m_parentStartPos.y-(m_clipRange.w/2)+(m_size/2);
 				
 				float currentY = transform.parent.localPosition.y+transform.localPosition.y;
 

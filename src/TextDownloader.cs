@@ -16,15 +16,15 @@ public class TextDownloader : IDownloader
     /// </summary>
     public IEnumerator CheckAndDownloadLocalization(string baseUrl, string urlSubPath)
     {
-        string m_urlSubPath = urlSubPath.Substring(0, urlSubPath.Length - 4);
-        int version = int.Parse(m_urlSubPath.Substring(m_urlSubPath.LastIndexOf('.') + 1));
-        string fileName = m_urlSubPath.Substring(m_urlSubPath.LastIndexOf('/') + 1, m_urlSubPath.LastIndexOf('.') - m_urlSubPath.LastIndexOf('/') - 1);
+        string pathWithoutSuffix = urlSubPath.Substring(0, urlSubPath.Length - 4);
+        int version = int.Parse(pathWithoutSuffix.Substring(pathWithoutSuffix.LastIndexOf('.') + 1));
+        string fileName = pathWithoutSuffix.Substring(pathWithoutSuffix.LastIndexOf('/') + 1, pathWithoutSuffix.LastIndexOf('.') - pathWithoutSuffix.LastIndexOf('/') - 1);
         string savePath = LocalPath.DLCPath;
 
-        ResourceService m_resource_service = Service.Get<ResourceService>();
+        ResourceService resourceService = Service.Get<ResourceService>();
         // Downloads only when the stored version is lower, so an equal or newer local copy is
         // kept.
-        if (m_resource_service.GetLocalAssetVersion(fileName) < version)
+        if (resourceService.GetLocalAssetVersion(fileName) < version)
         {
             Downloader downloader = new Downloader(baseUrl + urlSubPath, savePath, fileName, version, this);
             yield return downloader.StartDownload(false).UntilDone;
@@ -42,11 +42,11 @@ public class TextDownloader : IDownloader
         // decompression error throws first, so the version stays old and the next check downloads
         // again.
         File.WriteAllText(path, message);
-        ResourceService m_resource_service = EvbeDor.Service.Get<ResourceService>();
-        if (m_resource_service != null)
+        ResourceService resourceService = EvbeDor.Service.Get<ResourceService>();
+        if (resourceService != null)
         {
             Debug.Log("Saving " + downloader.GetFileName() + " " + downloader.GetTag());
-            m_resource_service.SaveAssetVersionLocally(downloader.GetFileName(), downloader.GetTag());
+            resourceService.SaveAssetVersionLocally(downloader.GetFileName(), downloader.GetTag());
         }
         // Runs last so that the reload reads the plain text just written.
         Text.ReloadLocalizedTextFromDisk();

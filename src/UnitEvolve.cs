@@ -82,9 +82,9 @@ public class UnitEvolve : MonoBehaviour
             return false;
         }
 
-        MEvolutionMaterialRequirement m_req     = (MEvolutionMaterialRequirement)GameUtility.GetMetaManager().GetMetaObject(unit.getMetaUnit().RarityTier, "evo_material_requirements");
-        Dictionary<uint, int> m_reqmap = m_req.GetEvolutionMaterialRequirement((int)unit.getMetaUnit().UnitElement);
-        foreach(KeyValuePair<uint, int> mat in m_reqmap)
+        MEvolutionMaterialRequirement requirement     = (MEvolutionMaterialRequirement)GameUtility.GetMetaManager().GetMetaObject(unit.getMetaUnit().RarityTier, "evo_material_requirements");
+        Dictionary<uint, int> requiredMaterials = requirement.GetEvolutionMaterialRequirement((int)unit.getMetaUnit().UnitElement);
+        foreach(KeyValuePair<uint, int> mat in requiredMaterials)
         {
             // A material missing from the inventory counts as having none, and any single
             // shortfall fails the check.

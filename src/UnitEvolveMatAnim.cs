@@ -35,26 +35,26 @@ public class UnitEvolveMatAnim : MonoBehaviour
 			// The path is built from the item id, so item 12 loads
 			// "Textures/EvolveMatThumbnails/12". If it is missing, unit thumbnail 1 is loaded from
 			// a different folder instead.
-			var strs = "Textures/EvolveMatThumbnails/"+itemID.ToString();
-			Texture imgs = Resources.Load(strs)as Texture;
+			var path = "Textures/EvolveMatThumbnails/"+itemID.ToString();
+			Texture texture = Resources.Load(path)as Texture;
 			
 			// for testing purpose
-			if (imgs==null)
+			if (texture==null)
 			{
 				D.Warn("Missing : "+itemID);
 				D.Warn("you have try to load unvalid unit object!!! system force it to load unit object 1");
 				itemID=1;
-				strs = "Textures/UnitThumbNails/"+itemID.ToString();
-				imgs = Resources.Load(strs)as Texture;
+				path = "Textures/UnitThumbNails/"+itemID.ToString();
+				texture = Resources.Load(path)as Texture;
 			}
 			
-			m_portrait.SetTexture(imgs);
+			m_portrait.SetTexture(texture);
 		}
 		else
 		{
-			var strs = "Textures/UnitThumbNails/avatar_empty";
-			Texture imgs = Resources.Load(strs)as Texture;
-			m_portrait.SetTexture(imgs);
+			var path = "Textures/UnitThumbNails/avatar_empty";
+			Texture texture = Resources.Load(path)as Texture;
+			m_portrait.SetTexture(texture);
 		}
 		
 		m_animation.TryPlayClip("1_whitealpha_in");

@@ -139,13 +139,13 @@ public class UnitSellDynamicListHandler : DynamicListHandler<Unit>
 
         foreach (KeyValuePair<string, Unit> pair in units)
         {
-            Unit temper = pair.Value;
+            Unit unit = pair.Value;
             //Don't put the details in this list unless its a selling list
-            if (temper != UnitSoloDisplay.unitdata || m_sell)
+            if (unit != UnitSoloDisplay.unitdata || m_sell)
             {
-                m_objectList.Add(temper);
+                m_objectList.Add(unit);
             }
-            if (!temper.isInSquad && !temper.is_locked)
+            if (!unit.isInSquad && !unit.is_locked)
             {
                 m_disableList.Add(false);
             }

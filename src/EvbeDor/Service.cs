@@ -118,10 +118,9 @@ namespace EvbeDor
 
                 if(s_serviceMap.ContainsKey(typeof(T)))
                 {
-                    System.Object tmp = s_serviceMap[typeof(T)];
                     // Destroy takes effect at the end of the frame, but the entry is removed now,
                     // so a Get in the same frame creates a new instance.
-                    Destroy(tmp as T);
+                    Destroy(s_serviceMap[typeof(T)] as T);
                     s_serviceMap.Remove(typeof(T));
                 }
             }
