@@ -231,10 +231,9 @@ public class ADUtilServiceManager : MonoBehaviour
 		HttpTask request = Service.Get<ServerService>().RegisterGalnovoLiveDeviceToken(deviceToken, 1, null);
 		// Suspends until the HTTP task finishes, so Response is complete when it is read below.
 		yield return request.UntilDone;
-		StatusCode responseType = request.Response.Status;
 		// Only the zero status is logged as done. Any other status ends the coroutine without a
 		// message.
-		if (responseType == 0)
+		if (request.Response.Status == StatusCode.SUCCESS)
 		{
 			D.Log("++++++device token registration done++++", false);
 			D.Log("UnityLogCat---->device token galnovo live registration done", false);

@@ -24,7 +24,7 @@ public class AnimatorTriggeredParticles : MonoBehaviour {
 	// Use this for initialization
 	void Awake ()
 	{
-		anim = gameObject.GetComponent<Animator>() as Animator;
+		anim = gameObject.GetComponent<Animator>();
 		
 		// Without an Animator the component removes itself, so Update never runs with a null
 		// animator.

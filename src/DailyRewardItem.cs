@@ -80,7 +80,7 @@ public class DailyRewardItem : MonoBehaviour
             // The path ends in the material ID. For example, ID 12 loads
             // "Textures/EvolveMatThumbnails/12".
             texture_path = "Textures/EvolveMatThumbnails/" + ((MEvolutionMaterial)m_objectData).ID.ToString();
-            texture = Resources.Load<Texture>(texture_path) as Texture;
+            texture = Resources.Load<Texture>(texture_path);
         }
 
         m_texture.SetTexture(texture);

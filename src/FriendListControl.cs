@@ -157,7 +157,7 @@ public class FriendListControl : MonoBehaviour
 	public void Sort ()
 	{
 		// Steps to the next order type and wraps back to LAST_LOGIN after the sixth.
-		sortType = (SocialPlayerOrderType)sortType + 1;
+		sortType = sortType + 1;
 		if ((int)sortType >= 6) {
 			sortType = SocialPlayerOrderType.LAST_LOGIN;
 		}

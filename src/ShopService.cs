@@ -659,7 +659,7 @@ public class ShopService : CSingleton
 				
 				// The same JSON is read twice, once for each top-level array. Permanent bundles
 				// load first, so event bundles end up ahead of them.
-				UpdatePermanentBundleResponse permanentData = (UpdatePermanentBundleResponse) JsonReader.Deserialize<UpdatePermanentBundleResponse>(decodedJsonResponse);
+				UpdatePermanentBundleResponse permanentData = JsonReader.Deserialize<UpdatePermanentBundleResponse>(decodedJsonResponse);
 				
 				if(permanentData.permanent_bundle != null)
 				{
@@ -669,7 +669,7 @@ public class ShopService : CSingleton
 					} //foreach(BundleObject bl in permanentData.permanent_bundle)
 				} //if(permanentData.permanent_bundle != null)
 				
-				UpdateEventBundleResponse eventData = (UpdateEventBundleResponse) JsonReader.Deserialize<UpdateEventBundleResponse>(decodedJsonResponse);
+				UpdateEventBundleResponse eventData = JsonReader.Deserialize<UpdateEventBundleResponse>(decodedJsonResponse);
 				
 				if(eventData.event_bundle != null)
 				{

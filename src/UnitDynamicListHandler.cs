@@ -264,8 +264,7 @@ public class UnitDynamicListHandler : DynamicListHandler<Unit>
 
         if (m_sortlabel != null)
         {
-            string text = Text.Get("BM_USL_SORT");
-            m_sortlabel.text = text + " " + ord;
+            m_sortlabel.text = Text.Get("BM_USL_SORT") + " " + ord;
         }
     }
 

@@ -231,8 +231,7 @@ public class UnitSellDynamicListHandler : DynamicListHandler<Unit>
         m_lastChoice = order;
         if (m_sortlabel != null)
         {
-            string text = Text.Get("BM_USL_SORT");
-            m_sortlabel.text = text + " " + sorttype;
+            m_sortlabel.text = Text.Get("BM_USL_SORT") + " " + sorttype;
         }
     }
 
