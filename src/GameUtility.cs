@@ -481,35 +481,35 @@ public class GameUtility
         // Units are seconds: a year is 365 days and a month is a twelfth of that (about 30.4
         // days). The largest unit that fits wins and the count is truncated, so 90000 s gives "1
         // DAY" and five weeks gives "1 MONTH".
-        if (totalSec / 31536000 > 0)    //1 year=31536000 seconds
+        if (totalSec / BH6Constants.YEAR_IN_SECONDS > 0)    //1 year=31536000 seconds
         {
-            long num = totalSec / 31536000;
+            long num = totalSec / BH6Constants.YEAR_IN_SECONDS;
             convertedText = num > 1 ? num + " " + Text.Get("YEARS") : num + " " + Text.Get("YEAR"); //x Years ago
         }
-        else if (totalSec / 2628000 > 0)    //1 month=2628000 seconds
+        else if (totalSec / BH6Constants.MONTH_IN_SECONDS > 0)    //1 month=2628000 seconds
         {
-            long num = totalSec / 2628000;
+            long num = totalSec / BH6Constants.MONTH_IN_SECONDS;
             convertedText = num > 1 ? num + " " + Text.Get("MONTHS") : num + " " + Text.Get("MONTH");  //x Months ago
         }
-        else if (totalSec / 604800 > 0) //1 week=604800 seconds
+        else if (totalSec / BH6Constants.WEEK_IN_SECONDS > 0) //1 week=604800 seconds
         {
-            long num = totalSec / 604800;
+            long num = totalSec / BH6Constants.WEEK_IN_SECONDS;
             convertedText = num > 1 ? num + " " + Text.Get("WEEKS") : num + " " + Text.Get("WEEK");  //x Weeks ago
         }
-        else if (totalSec / 86400 > 0)  //1 day=86400 seconds
+        else if (totalSec / BH6Constants.DAY_IN_SECONDS > 0)  //1 day=86400 seconds
         {
-            long num = totalSec / 86400;
+            long num = totalSec / BH6Constants.DAY_IN_SECONDS;
             convertedText = num > 1 ? num + " " + Text.Get("DAYS") : num + " " + Text.Get("DAY");  //x Days ago
         }
-        else if (totalSec / 3600 > 0)   //1 hour=3600 seconds
+        else if (totalSec / BH6Constants.HOUR_IN_SECONDS > 0)   //1 hour=3600 seconds
         {
-            long num = totalSec / 3600;
+            long num = totalSec / BH6Constants.HOUR_IN_SECONDS;
             convertedText = num > 1 ? num + " " + Text.Get("HOURS") : num + " " + Text.Get("HOUR");  //x Hours ago
         }
         else //1 minute=60 seconds
         {
             // Under an hour. Under 60 s shows 0, and there is no singular form.
-            convertedText = totalSec/60 + " " + Text.Get("MINS");    //x Minutes ago
+            convertedText = totalSec/BH6Constants.MINUTE_IN_SECONDS + " " + Text.Get("MINS");    //x Minutes ago
         }
 
         return convertedText;

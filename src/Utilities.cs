@@ -87,7 +87,7 @@ public class Utilities
         long seconds = diff;
         string str = String.Empty;
         
-        if (seconds < 60)
+        if (seconds < BH6Constants.MINUTE_IN_SECONDS)
         {
             if (seconds == 0)
             {
@@ -98,24 +98,24 @@ public class Utilities
                 str = seconds + " second" + (seconds <= 1 ? String.Empty : "s") + append;
             }
         }
-        else if (seconds < 60 * 60)
+        else if (seconds < BH6Constants.HOUR_IN_SECONDS)
         {
-            seconds /= 60;
+            seconds /= BH6Constants.MINUTE_IN_SECONDS;
             str = seconds + " minute" + (seconds <= 1 ? String.Empty : "s") + append;
         }
-        else if (seconds < 60 * 60 * 24)
+        else if (seconds < BH6Constants.DAY_IN_SECONDS)
         {
-            seconds /= 60 * 60;
+            seconds /= BH6Constants.HOUR_IN_SECONDS;
             str = seconds + " hour" + (seconds <= 1 ? String.Empty : "s") + append;
         }
-        else if (seconds < 60 * 60 * 24 * 7)
+        else if (seconds < BH6Constants.WEEK_IN_SECONDS)
         {
-            seconds /= 60 * 60 * 24;
+            seconds /= BH6Constants.DAY_IN_SECONDS;
             str = seconds + " day" + (seconds <= 1 ? String.Empty : "s") + append;
         }
         else if (seconds < 60 * 60 * 24 * 30)
         {
-            seconds /= 60 * 60 * 24 * 7;
+            seconds /= BH6Constants.WEEK_IN_SECONDS;
             str = seconds + " week" + (seconds <= 1 ? String.Empty : "s") + append;
         }
         else if (seconds < 60 * 60 * 24 * 30 * 6)
