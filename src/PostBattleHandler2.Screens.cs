@@ -29,7 +29,7 @@ public partial class PostBattleHandler2
 
         var player = GameUtility.GetGamePlayer();
         var level = m_battle.prevPlayerLevel;
-        float remaining = m_battle.prevPlayerLevel >= 200 ? 0 : m_battle.exp_gained;
+        float remaining = m_battle.prevPlayerLevel >= BH6Constants.PLAYER_MAX_LEVEL ? 0 : m_battle.exp_gained;
         while (remaining > 0 && slider_max > 0)
         {
             // The bar fills at one full level per second.
