@@ -112,7 +112,7 @@ public class LocalizationService : CSingleton
 
     private UIFont GetFontFromAsset(Asset asset, string key, string language)
     {
-        return (asset.Values[GetAssetKeyForLanauge(key, language)] as GameObject).GetComponent<UIFont>();
+        return (asset.Values[GetAssetKeyForLanguage(key, language)] as GameObject).GetComponent<UIFont>();
     }
 
     private UIAtlas GetAtlasFromPath(string folder, string path)
@@ -124,7 +124,7 @@ public class LocalizationService : CSingleton
 
     private UIAtlas GetAtlasFromAsset(Asset asset, string key, string language)
     {
-        return (asset.Values[GetAssetKeyForLanauge(key, language)] as GameObject).GetComponent<UIAtlas>();
+        return (asset.Values[GetAssetKeyForLanguage(key, language)] as GameObject).GetComponent<UIAtlas>();
     }
 
     #region Disk
@@ -151,7 +151,7 @@ public class LocalizationService : CSingleton
         }
     }
 
-    private string GetAssetKeyForLanauge(string assetKey, string language)
+    private string GetAssetKeyForLanguage(string assetKey, string language)
     {
         if (language == TextLanguage.TRADITIONALCHINESE.ToString())
         {
@@ -177,7 +177,7 @@ public class LocalizationService : CSingleton
         return string.Empty;
     }
 
-    private IEnumerator LoadLanagueBundleFromDisk(string language)
+    private IEnumerator LoadLanguageBundleFromDisk(string language)
     {
         string localPath = "Localization";
 
@@ -188,13 +188,13 @@ public class LocalizationService : CSingleton
         {
             foreach (string key in m_languageAtlasMap)
             {
-                keyList.Add(GetAssetKeyForLanauge(key, language));
+                keyList.Add(GetAssetKeyForLanguage(key, language));
             }
         }
 
         foreach (string key in m_languageFontMap[language])
         {
-            keyList.Add(GetAssetKeyForLanauge(key, language));
+            keyList.Add(GetAssetKeyForLanguage(key, language));
         }
 
         Asset asset = Service.Get<AssetService>().LoadFromBundle(localPath, language, false, keyList);
