@@ -195,10 +195,10 @@ public class AvatarDisplayController : MonoBehaviour {
         IsLeader = isLeader;
         
         
-        UISprite portraitTexture = transform.Find("unit").GetComponent<UISprite>() as UISprite;
+        UISprite portraitSprite = transform.Find("unit").GetComponent<UISprite>() as UISprite;
         // "D4" pads to four digits, so 7 becomes "0007". The atlas must contain a sprite with that
         // name.
-        portraitTexture.spriteName = unitId.ToString("D4");
+        portraitSprite.spriteName = unitId.ToString("D4");
         
         int myType = (int)type;
         if (portraitBorder != null)

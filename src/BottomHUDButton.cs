@@ -151,26 +151,26 @@ public class BottomHUDButton : MonoBehaviour
                 return;
             }
         }
-        // flag is set for build once the gacha tutorial is done, and for social once the tutorial
+        // checkDlc is set for build once the gacha tutorial is done, and for social once the tutorial
         // is complete. With a network, a true CheckForDLC then ends the press.
-        bool flag = false;
+        bool checkDlc = false;
         #region
         if (tab == HUDHandler.HUDTabs.BuildTab)
         {
             if (EvbeDor.Service.Get<TutorialService>().HasCompleteGachaTutorial())
             {
-                flag = true;
+                checkDlc = true;
             }
         }
         else if (tab == HUDHandler.HUDTabs.SocialTab)
         {
             if (EvbeDor.Service.Get<TutorialService>().TutorialComplete)
             {
-                flag = true;
+                checkDlc = true;
             }
         }
         #endregion
-        if (flag)
+        if (checkDlc)
         {
             if (!EvbeDorUtilities.IsNetworkNotAvailable() && GameUtility.CheckForDLC())
             {

@@ -341,14 +341,14 @@ public partial class PostBattleHandler2 : MonoBehaviour
 
         // Team capacity gained since the previous level. Example: cap 45 now and 40 before gives
         // "+5"; no change leaves the label empty.
-        int dt = GameUtility.GetGamePlayer().team_capacity_cap - lastlevel.team_capacity_cap;
-        if (dt == 0)
+        int capacityGain = GameUtility.GetGamePlayer().team_capacity_cap - lastlevel.team_capacity_cap;
+        if (capacityGain == 0)
         {
             m_levelup_2.text = string.Empty;
         }
         else
         {
-            m_levelup_2.text = "+" + (GameUtility.GetGamePlayer().team_capacity_cap - lastlevel.team_capacity_cap).ToString() + " " + Text.Get("QUEST_POSB_TEAM_PT");
+            m_levelup_2.text = "+" + capacityGain + " " + Text.Get("QUEST_POSB_TEAM_PT");
         }
 
         // A zero start is nudged to 0.001 so the slider value is never exactly zero.
@@ -485,8 +485,8 @@ public partial class PostBattleHandler2 : MonoBehaviour
             // With the second button hidden, x = 0 moves the remaining button to the centre.
             m_ally_yes.transform.localPosition = new Vector3(0, m_ally_yes.transform.localPosition.y, m_ally_yes.transform.localPosition.z);
             m_question.alpha = 0;
-            var noTrans = m_ally_yes.transform.Find("Label");
-            noTrans.GetComponent<UILabel>().text = Text.Get("QUEST_POSB_ALLY_OK");
+            var yesTrans = m_ally_yes.transform.Find("Label");
+            yesTrans.GetComponent<UILabel>().text = Text.Get("QUEST_POSB_ALLY_OK");
         }
         else
         {

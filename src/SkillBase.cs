@@ -394,10 +394,10 @@ public abstract class SkillBase : MonoBehaviour
 				MHero u_hero_m = Service.Get<QuestService>().GetHero((uint)u_hero);
 				if(u_hero_m != null)
 				{
-					UILabel heroAvaterRect = heroAvatarTransform.gameObject.GetComponent<UILabel>();
+					UILabel heroNameLabel = heroAvatarTransform.gameObject.GetComponent<UILabel>();
 					
-					if(heroAvaterRect != null)
-						heroAvaterRect.text = Text.Get(u_hero_m.Name);
+					if(heroNameLabel != null)
+						heroNameLabel.text = Text.Get(u_hero_m.Name);
 				}
 			}
 		}
@@ -880,15 +880,15 @@ public class SkillCastGeneric : SkillBase
 		if( playercard != null )
 		{
 			Transform portraitCastAnchor = puzzle._boardSprite.FindChild("portraitCastAnchor");
-			GameObject animSelect = playercard.unit.GetFullUnitPrefab();
+			GameObject unitPrefab = playercard.unit.GetFullUnitPrefab();
 
-			if(animSelect == null)
+			if(unitPrefab == null)
 			{
 				D.Error("Animation cannot be found for casting tween");
 			}
 			else
 			{
-				unitPortrait = (GameObject)Instantiate(animSelect, animSelect.transform.position, animSelect.transform.rotation);
+				unitPortrait = (GameObject)Instantiate(unitPrefab, unitPrefab.transform.position, unitPrefab.transform.rotation);
 				unitPortrait.SetActive(true);
 				
 				PrefabAnchorPoint anchorPoint = unitPortrait.GetComponent<PrefabAnchorPoint>();

@@ -77,19 +77,19 @@ public class SquadDynamicListHandler : DynamicListHandler<Unit>
     /// <summary>
     /// Lists only the units that are not in the current formation.
     /// </summary>
-    private void CreateDynamicSellList()
+    private void CreateDynamicSquadList()
     {
         Dictionary<string, Unit> units = GameUtility.GetGamePlayer().GetAllUnits();
         List<Unit> unitsinsquad = GameUtility.GetGamePlayer().GetSelectedFormation();
         foreach (KeyValuePair<string, Unit> pair in units)
         {
-            Unit temper = pair.Value;
+            Unit unit = pair.Value;
             int i = 0;
             while (i < unitsinsquad.Count)
             {
                 if (unitsinsquad[i] != null)
                 {
-                    if (temper.ID == unitsinsquad[i].ID)
+                    if (unit.ID == unitsinsquad[i].ID)
                     {
                         D.Warn("Found Unit: " + i);
                         break;
@@ -100,7 +100,7 @@ public class SquadDynamicListHandler : DynamicListHandler<Unit>
             // i reaches 5 only when all five slots were checked without a match.
             if (i == 5)
             {
-                m_objectList.Add(temper);
+                m_objectList.Add(unit);
                 m_disableList.Add(false);
             }
         }
@@ -124,7 +124,7 @@ public class SquadDynamicListHandler : DynamicListHandler<Unit>
     {
         m_objectList.Clear();
         ClearList();
-        CreateDynamicSellList();
+        CreateDynamicSquadList();
         SortListOrder(0);
 
         // Both branches put the null entry at index 0, after sorting, so the comparers never see
@@ -206,7 +206,7 @@ public class SquadDynamicListHandler : DynamicListHandler<Unit>
             RESET_POS();
         }
         m_objectList.Clear();
-        CreateDynamicSellList();
+        CreateDynamicSquadList();
         // Wraps the order index back to 0 after 6.
         m_lastChoice++;
         if (m_lastChoice == 7)

@@ -139,10 +139,10 @@ public class TutorialService : EvbeDor.CSingleton
 	{
 		// has completed the first battle/lesson?
 		bool bCanGacha = false;
-		foreach (MLevelStats temp_info in EvbeDor.Service.Get<QuestService>().CompletedLevels)
+		foreach (MLevelStats level in EvbeDor.Service.Get<QuestService>().CompletedLevels)
 		{
 			// complete the first battle
-			if (temp_info.LevelId == 5)
+			if (level.LevelId == 5)
 			{
 				bCanGacha = true;
 				break;

@@ -770,10 +770,10 @@ public class Unit : StateObject
 
 		var unitMeta = getMetaUnit();
 		var expMod = unitMeta.ExpMod;
-		var levelTable = GameLoader.Instance.MetaDataManager.GetMetaObject(level - 1, ("unit_xp")) as MUnitLevel;
-		if (levelTable != null)
+		var levelRow = GameLoader.Instance.MetaDataManager.GetMetaObject(level - 1, ("unit_xp")) as MUnitLevel;
+		if (levelRow != null)
 		{
-			return levelTable.GetXP(expMod);
+			return levelRow.GetXP(expMod);
 		}
 		
 		return 0;
@@ -785,10 +785,10 @@ public class Unit : StateObject
 	{
 		var unitMeta = getMetaUnit();
 		var expMod = unitMeta.ExpMod;
-		var levelTable = GameLoader.Instance.MetaDataManager.GetMetaObject(level, ("unit_xp")) as MUnitLevel;
-		if (levelTable != null)
+		var levelRow = GameLoader.Instance.MetaDataManager.GetMetaObject(level, ("unit_xp")) as MUnitLevel;
+		if (levelRow != null)
 		{
-			return levelTable.GetXP(expMod);
+			return levelRow.GetXP(expMod);
 		}
 		
 		return 0;

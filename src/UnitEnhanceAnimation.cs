@@ -86,7 +86,7 @@ public class UnitEnhanceAnimation : MonoBehaviour
 	private IEnumerator FadeOutAll()
 	{		
 		m_tasklist.Clear();
-		bool IsDone;
+		bool anyRunning;
 		
 		for(int count = 0;count<UnitSelectedList.selectedList.Count;count++)
 		{
@@ -97,14 +97,14 @@ public class UnitEnhanceAnimation : MonoBehaviour
 		// move together.
 		while(true)
 		{
-			IsDone = false;
+			anyRunning = false;
 			
 			foreach( var task in m_tasklist)
 			{
-				if( task.Running ) IsDone = true;
+				if( task.Running ) anyRunning = true;
 			}
 			
-			if(!IsDone)
+			if(!anyRunning)
 			{
 				this.StartTask(MoveAllUnits());
 				break;
@@ -116,7 +116,7 @@ public class UnitEnhanceAnimation : MonoBehaviour
 	
 	private IEnumerator MoveAllUnits()
 	{
-		bool IsDone=true;
+		bool anyRunning=true;
 		
 		m_tasklist.Clear();
 		
@@ -126,16 +126,16 @@ public class UnitEnhanceAnimation : MonoBehaviour
 			m_tasklist.Add(this.StartTask(MoveToTarget(m_objlist[count].transform,m_target.transform.position,m_movetime)));
 		}
 		
-		while(IsDone)
+		while(anyRunning)
 		{
-			IsDone=false;
+			anyRunning=false;
 			
 			foreach( var task in m_tasklist)
 			{
-				if( task.Running ) IsDone = true;
+				if( task.Running ) anyRunning = true;
 			}
 			
-			if (!IsDone)
+			if (!anyRunning)
 			{
 				Enhance();			
 				break;

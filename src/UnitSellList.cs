@@ -36,15 +36,15 @@ public class UnitSellList : UnitSelectedList
     /// </summary>
     public void ComputeSale()
     {
-        uint num = 0u;
+        uint total = 0u;
         foreach (Unit current in UnitSelectedList.selectedList)
         {
 
             int currentLevel = current.GetCurrentLevel();
             D.Log("Rarity Tier: " + current.getMetaUnit().RarityTier);
-            num += (uint)((currentLevel * 50) * current.getMetaUnit().RarityTier);
+            total += (uint)((currentLevel * 50) * current.getMetaUnit().RarityTier);
         }
-        this.m_sale = num;
+        this.m_sale = total;
         if (UnitSelectedList.selectedList.Count == 0)
         {
             this.m_sale = 0u;
@@ -56,7 +56,7 @@ public class UnitSellList : UnitSelectedList
         if (this.m_salePrice[1] != null)
         {
             string text = Text.Get("BM_USL_GOLD_DES");
-            this.m_salePrice[1].text = text + " " + num;
+            this.m_salePrice[1].text = text + " " + total;
         }
     }
 
@@ -71,7 +71,7 @@ public class UnitSellList : UnitSelectedList
         {
             // The ids are read before RemoveUnit so that analytics still has them.
             uint unit_id = current.unit_id;
-            uint iD = current.ID;
+            uint uid = current.ID;
             bool flag = GameUtility.GetGamePlayer().RemoveUnit(current);
             if (!flag)
             {
@@ -81,7 +81,7 @@ public class UnitSellList : UnitSelectedList
             else
             {
                 // Only units that were actually removed are tracked, each with a count of -1.
-                AnalyticsManager.trackUnit(unit_id, iD, EvbeDor.Analytics.TrackingConstants.AREA.UNITS, -1);
+                AnalyticsManager.trackUnit(unit_id, uid, EvbeDor.Analytics.TrackingConstants.AREA.UNITS, -1);
             }
         }
         // The selection is cleared only after the loop, because changing selectedList while
