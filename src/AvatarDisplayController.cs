@@ -63,7 +63,7 @@ public class AvatarDisplayController : MonoBehaviour {
     public static AvatarDisplayController InstantiateAvatar(Tile.TileType type) 
 	{
 		GameObject avatarGO = Instantiate(Resources.Load("Puzzle/avatar_container")) as GameObject;
-		AvatarDisplayController avatar = avatarGO.GetComponent<AvatarDisplayController>() as AvatarDisplayController;
+		AvatarDisplayController avatar = avatarGO.GetComponent<AvatarDisplayController>();
 		avatar.portraitType = type;
 
 		return avatar;
@@ -72,7 +72,7 @@ public class AvatarDisplayController : MonoBehaviour {
 	public static AvatarDisplayController InstantiateAvatar(int unitId, Tile.TileType type, bool isLeader = false) 
 	{
 		GameObject avatarGO = Instantiate(Resources.Load("Puzzle/avatar_container")) as GameObject;
-		AvatarDisplayController avatar = avatarGO.GetComponent<AvatarDisplayController>() as AvatarDisplayController;
+		AvatarDisplayController avatar = avatarGO.GetComponent<AvatarDisplayController>();
 		// Instantiate runs Awake on an active prefab before returning, so the child sprite
 		// references already exist here.
 		avatar.SetPortrait(unitId, type, isLeader);
@@ -83,7 +83,7 @@ public class AvatarDisplayController : MonoBehaviour {
 	public static AvatarDisplayController InstantiateAvatar(Unit unit, Tile.TileType type, bool isLeader = false) 
 	{
         GameObject avatarGO = Instantiate(Resources.Load("Puzzle/avatar_container")) as GameObject;
-		AvatarDisplayController avatar = avatarGO.GetComponent<AvatarDisplayController>() as AvatarDisplayController;
+		AvatarDisplayController avatar = avatarGO.GetComponent<AvatarDisplayController>();
        
         
 		avatar.SetPortrait(unit, type, isLeader);
@@ -97,14 +97,14 @@ public class AvatarDisplayController : MonoBehaviour {
 	/// </summary>
 	void Awake () {
 
-		portraitBG = transform.Find("bg").GetComponent<UISprite>() as UISprite;
-		portraitBorder = transform.Find("skill_bg").GetComponent<UISprite>() as UISprite;
-		portraitBorderOverlay = transform.Find("skill_fg").GetComponent<UIFilledSprite>() as UIFilledSprite;
-		portraitIcon = transform.Find("icon").GetComponent<UISprite>() as UISprite;
-		portraitGlow = transform.Find("bg_glow").GetComponent<UISprite>() as UISprite;
+		portraitBG = transform.Find("bg").GetComponent<UISprite>();
+		portraitBorder = transform.Find("skill_bg").GetComponent<UISprite>();
+		portraitBorderOverlay = transform.Find("skill_fg").GetComponent<UIFilledSprite>();
+		portraitIcon = transform.Find("icon").GetComponent<UISprite>();
+		portraitGlow = transform.Find("bg_glow").GetComponent<UISprite>();
 		portraitGlow.color = new Color(1f, 1f, 1f, 0f);
 
-        avatarCastingAnimation = this.transform.Find("avatarCasting").GetComponent<UISpriteAnimation>() as UISpriteAnimation;
+        avatarCastingAnimation = this.transform.Find("avatarCasting").GetComponent<UISpriteAnimation>();
 
 
 	}
@@ -119,7 +119,7 @@ public class AvatarDisplayController : MonoBehaviour {
 		// re-read every frame.
 		if (playerCard == null) {
 			if (transform.parent != null)
-				playerCard = transform.parent.GetComponent<PlayerCard>() as PlayerCard;
+				playerCard = transform.parent.GetComponent<PlayerCard>();
 			if (playerCard != null)
 				skill = GetNonLeaderSkillBase();
 		} else {
@@ -195,7 +195,7 @@ public class AvatarDisplayController : MonoBehaviour {
         IsLeader = isLeader;
         
         
-        UISprite portraitSprite = transform.Find("unit").GetComponent<UISprite>() as UISprite;
+        UISprite portraitSprite = transform.Find("unit").GetComponent<UISprite>();
         // "D4" pads to four digits, so 7 becomes "0007". The atlas must contain a sprite with that
         // name.
         portraitSprite.spriteName = unitId.ToString("D4");
@@ -229,7 +229,7 @@ public class AvatarDisplayController : MonoBehaviour {
 	/// </summary>
 	public void SetSkill() {
 		if (transform.parent != null) {
-			playerCard = transform.parent.GetComponent<PlayerCard>() as PlayerCard;
+			playerCard = transform.parent.GetComponent<PlayerCard>();
 			if (playerCard != null) {
 				skill = GetNonLeaderSkillBase();
 				if (skill != null)
@@ -279,7 +279,7 @@ public class AvatarDisplayController : MonoBehaviour {
 	/// data are skipped, and the result is null when none match.
 	/// </summary>
 	private SkillBase GetNonLeaderSkillBase() {
-		SkillBase[] allSkills = playerCard.GetComponents<SkillBase>() as SkillBase[];
+		SkillBase[] allSkills = playerCard.GetComponents<SkillBase>();
 		SkillBase skill = null;
 
 		foreach (SkillBase s in allSkills) {
@@ -329,7 +329,7 @@ public class AvatarDisplayController : MonoBehaviour {
 		Texture circleThumbnail = unit.getMetaUnit().GetCircleThumbnail();
 		if (circleThumbnail)
 		{
-			MeshRenderer mesh = this.GetComponentInChildren<MeshRenderer>() as MeshRenderer;
+			MeshRenderer mesh = this.GetComponentInChildren<MeshRenderer>();
 			if (mesh != null)
 			{
 				// Renderer.materials returns per-renderer copies. Assigning them back keeps tint

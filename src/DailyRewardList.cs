@@ -84,7 +84,7 @@ public class DailyRewardList : DynamicList
                     // For evolution materials RewardAmount is the material ID. For example, 12
                     // loads "Textures/EvolveMatThumbnails/12" and metadata object 12.
                     texture_path = "Textures/EvolveMatThumbnails/" + data.RewardAmount.ToString();
-                    texture = Resources.Load<Texture>(texture_path) as Texture;
+                    texture = Resources.Load<Texture>(texture_path);
                     meta_data = GameUtility.GetMetaManager().GetMetaObject((long)data.RewardAmount, "evo_material_list");
                     if (meta_data != null && m_rewardname != null)
                     {

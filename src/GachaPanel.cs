@@ -83,9 +83,9 @@ public class GachaPanel : UIDragPanelContents
 					if (this.m_diffX < 0f)
 					{
 						this.m_swipeDirection = SwipeDirection.SwipeDirectionLeft;
-						if (this.m_diffX < (float)(-(float)this.m_dragTreshold))
+						if (this.m_diffX < -(float)this.m_dragTreshold)
 						{
-							this.m_diffX = (float)(-(float)this.m_dragTreshold);
+							this.m_diffX = -(float)this.m_dragTreshold;
 						}
 					}
 					else
@@ -99,7 +99,7 @@ public class GachaPanel : UIDragPanelContents
 				}
 				else
 				{
-					if (this.m_diffX <= (float)(-(float)this.m_dragTreshold))
+					if (this.m_diffX <= -(float)this.m_dragTreshold)
 					{
 						new_x = this.FindNextX((int)this.draggablePanel.transform.localPosition.x, SwipeDirection.SwipeDirectionLeft);
 					}

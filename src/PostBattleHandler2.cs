@@ -387,7 +387,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
             var rewardUnit = line.GetComponent<PostBattleUnit>();
             // prevUnitEXP is indexed by i, which counts only non-null units. It must therefore
             // list one entry per filled slot, in formation order.
-            rewardUnit.SetData(unit, m_battle.prevUnitEXP[i], (int)m_battle.unit_exp_gained);
+            rewardUnit.SetData(unit, m_battle.prevUnitEXP[i], m_battle.unit_exp_gained);
             m_units_levelup.Add(rewardUnit);
             ++i;
         }
@@ -589,7 +589,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
     private IEnumerator CoinUp()
     {
         var progress = 0.0f;
-        var target = (uint)m_battle.coins_gained;
+        var target = m_battle.coins_gained;
         while (progress < target)
         {
             progress += Time.deltaTime * target;
@@ -740,7 +740,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
         // added.
         if (GameUtility.GetGamePlayer().IsFriend(QuestStatus.m_currentaID.playerKey))
         {
-            GameUtility.GetGamePlayer().AddSocialCurrency((uint)5);
+            GameUtility.GetGamePlayer().AddSocialCurrency(5);
         }
         else
         {
@@ -753,7 +753,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
                 return;
             }
             GameUtility.GetGamePlayer().AddFriend(QuestStatus.m_currentaID);
-            GameUtility.GetGamePlayer().AddSocialCurrency((uint)10);
+            GameUtility.GetGamePlayer().AddSocialCurrency(10);
         }
 
         // During the tutorial, only nodes 1 to 5 are tracked; any other node sends nothing.
@@ -785,7 +785,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
     private void OnNoClicked()
     {
         // Declining adds 5 social currency, then leaves the same way as Yes.
-        GameUtility.GetGamePlayer().AddSocialCurrency((uint)5);
+        GameUtility.GetGamePlayer().AddSocialCurrency(5);
 
         if (!Service.Get<TutorialService>().TutorialComplete)
         {

@@ -570,7 +570,7 @@ public abstract class StatusEffectBase : MonoBehaviour
 
         if (enemyAssignee != null)
         {
-            checkedTargetType = (Tile.TileType)enemyAssignee._color;
+            checkedTargetType = enemyAssignee._color;
         }
         else if (playerCardAssignee != null)
         {

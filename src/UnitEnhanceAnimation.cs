@@ -74,7 +74,7 @@ public class UnitEnhanceAnimation : MonoBehaviour
 			m_alphalist.Add(ch);
 		}
 		
-		for (int x=(int)list.Count;x<5;x++)
+		for (int x=list.Count;x<5;x++)
 		{
 			m_slots[x].SetActive(false);
 		}

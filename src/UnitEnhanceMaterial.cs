@@ -31,7 +31,7 @@ public class UnitEnhanceMaterial :MonoBehaviour {
 			return;
 		}
 
-		m_unitData = (Unit)unitdata; 
+		m_unitData = unitdata; 
 		m_portrait.SetTexture( m_unitData.GetIconThumbnailTexture() ); 
 
 		// start the animation
