@@ -126,14 +126,11 @@ public class BottomHUDButton : MonoBehaviour
             return;
         }
 
-        string currentScene = EvbeDor.Service.Get<SceneService>().CurrentScene;
-
         if (EvbeDor.Service.Get<HUDService>().IsLocked())
         {
             return;
         }
 
-        bool isContinueHandle = true;
         #region
 
         // Only the build and social tabs stop here, when their GameUtility check returns true.
@@ -210,11 +207,11 @@ public class BottomHUDButton : MonoBehaviour
                 // refreshed.
                 if (hudHandler.m_current_tab == HUDHandler.HUDTabs.QuestTab)
                 {
-                    ShopScene currentScene1 = GetShopOnTopestPopup();
+                    ShopScene shop = GetShopOnTopestPopup();
 
-                    if (currentScene1 != null)
+                    if (shop != null)
                     {
-                        currentScene1.OnShopBackButtonClicked();
+                        shop.OnShopBackButtonClicked();
                     }
                     return;
                 }

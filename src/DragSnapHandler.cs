@@ -159,7 +159,7 @@ public class DragSnapHandler : IgnoreTimeScale
 
 
 
-        int number = 0; int tempCount = m_moveCount;
+        int number = 0;
         if (m_dragTime >= m_fastDragTime)//Normal Draging
         {
             if (offset.x <= -m_moveDragDis)

@@ -33,8 +33,7 @@ public class FrameRate : MonoBehaviour
         if(m_timeLeft <= 0.0) {
             // Mean of the per-frame values. For example, 25 frames summing to 1500 give 60.
             float fps = m_accum / m_frames;
-            string format = String.Format("{0:F2} FPS",fps);
-            m_frameRate.text = format;
+            m_frameRate.text = String.Format("{0:F2} FPS",fps);
             
             // Below 10 is red, 10 up to 24 is yellow, and 24 and above is green.
             if (fps < 10)

@@ -41,9 +41,6 @@ public class KinectTextureScrolling : MonoBehaviour
 		{
 			Rect rect = m_texture.uvRect;
 			
-			float curX = rect.x;
-			float curY = rect.y;		
-			
 			passtimeX += Time.deltaTime;
 			passtimeY += Time.deltaTime;
 			

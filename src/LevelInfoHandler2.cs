@@ -75,10 +75,8 @@ public class LevelInfoHandler2 : MonoBehaviour
     {
         if (m_launchShop)
         {
-            var _iapservice = Service.Get<IAPService>();
-            _iapservice.launchLocation = "level_info";
-            var _popupservice =  Service.Get<PopupService>();
-            _popupservice.ShowShopPopup(ShopState.ShopStateIAPOnly, HUDHandler.HUDTabs.QuestTab);
+            Service.Get<IAPService>().launchLocation = "level_info";
+            Service.Get<PopupService>().ShowShopPopup(ShopState.ShopStateIAPOnly, HUDHandler.HUDTabs.QuestTab);
             // The flag is cleared so the shop opens once per failed stamina check, not on every
             // later OnIAPListOpen event.
             m_launchShop = false;
@@ -102,8 +100,7 @@ public class LevelInfoHandler2 : MonoBehaviour
         m_tab.mainTexture = Resources.Load("Textures/Quest/box_tap_left") as Texture;
 
         //Initialize Service
-        var _questService = Service.Get<QuestService>();
-        m_service = _questService;
+        m_service = Service.Get<QuestService>();
 
         //Initialize popup content
         Init((uint)QuestStatus.m_currentlID);
@@ -121,8 +118,7 @@ public class LevelInfoHandler2 : MonoBehaviour
     /// </summary>
     public void Init(uint locationID)
     {
-        var _questService = Service.Get<QuestService>();
-        var _level = _questService.GetLevelById(locationID);
+        var _level = Service.Get<QuestService>().GetLevelById(locationID);
         m_cost.text = _level.CostStamina.ToString();
         
         Init(_level);
@@ -258,7 +254,6 @@ public class LevelInfoHandler2 : MonoBehaviour
 
         _loot_list.Sort(MMasterLoot.CompareLoots);
 
-        var _unit_loader = Service.Get<UnitAssetService>();
         var _m_service = Service.Get<QuestService>();
 
         var _count = 0;
@@ -326,12 +321,9 @@ public class LevelInfoHandler2 : MonoBehaviour
 
     private IEnumerator PopulateRewardList(MLevelStats level)
     {
-        var _unit_loader = Service.Get<UnitAssetService>();
         var _evolist = level.GetEvoMatReward();
         var _unitlist = level.GetRewardUnits();
         
-        var _pt = new ParallelTasks(this);
-
         var _moblist = BattleData.GetMobs(level.ID);
 
         // The template stays hidden and only its clones are shown. Reward order is evolve
@@ -606,8 +598,7 @@ public class LevelInfoHandler2 : MonoBehaviour
     /// </summary>
     private void OnUnitDetailCallback(params object[] param)
     {
-        var _hudservice = Service.Get<HUDService>();
-        _hudservice.OpenHUD(true, HUDService.HUDType.Bottom);
+        Service.Get<HUDService>().OpenHUD(true, HUDService.HUDType.Bottom);
     }
     #endregion
 }

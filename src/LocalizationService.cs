@@ -106,8 +106,7 @@ public class LocalizationService : CSingleton
     private UIFont GetFontFromPath(string folder, string path)
     {
         GameObject go = Service.Get<AssetService>().LoadFromResource(folder, path) as GameObject;
-        UIFont font = go.GetComponent<UIFont>();
-        return font;
+        return go.GetComponent<UIFont>();
     }
 
     private UIFont GetFontFromAsset(Asset asset, string key, string language)
@@ -118,8 +117,7 @@ public class LocalizationService : CSingleton
     private UIAtlas GetAtlasFromPath(string folder, string path)
     {
         GameObject go = Service.Get<AssetService>().LoadFromResource(folder, path) as GameObject;
-        UIAtlas atlas = go.GetComponent<UIAtlas>();
-        return atlas;
+        return go.GetComponent<UIAtlas>();
     }
 
     private UIAtlas GetAtlasFromAsset(Asset asset, string key, string language)

@@ -404,28 +404,25 @@ public partial class PostBattleHandler2 : MonoBehaviour
 
         m_achievements1.text = Text.Get("STAR_GRADING_99");
         // The "*" in each goal text is replaced by that goal's requirement.
-        string star2 = Text.Get("STAR_GRADING_" + metalevelstat.Star2Type).Replace("*", star_2_req.ToString());
-        m_achievements2.text = star2;
+        m_achievements2.text = Text.Get("STAR_GRADING_" + metalevelstat.Star2Type).Replace("*", star_2_req.ToString());
 
-        string star3 = Text.Get("STAR_GRADING_" + metalevelstat.Star3Type).Replace("*", star_3_req.ToString());
-        m_achievements3.text = star3;
+        m_achievements3.text = Text.Get("STAR_GRADING_" + metalevelstat.Star3Type).Replace("*", star_3_req.ToString());
 
         // Show Daruma Material
 
         var i = 1;
         foreach (var item in m_unit_stack)
         {
-            MUnit muni = null;
-            muni = (MUnit)GameLoader.Instance.MetaDataManager.GetMetaObject(item.Key, "unit_stats");
+            MUnit meta = (MUnit)GameLoader.Instance.MetaDataManager.GetMetaObject(item.Key, "unit_stats");
 
-            if (muni == null)
+            if (meta == null)
             {
                 continue;
             }
             var trans = m_gain_group.transform.FindChild("Animated_Panel_" + i);
             var go = trans.gameObject;
             go.SetActive(true);
-            trans.Find("control_1/colored").GetComponent<UITexture>().mainTexture = muni.GetIconThumbnailTexture();
+            trans.Find("control_1/colored").GetComponent<UITexture>().mainTexture = meta.GetIconThumbnailTexture();
             trans.Find("control_count/Count").GetComponent<UILabel>().text = item.Value.ToString();
             trans.GetComponent<RewardData>().m_unitID = item.Key;
             m_daruma_list.Add(go);

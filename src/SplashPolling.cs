@@ -89,13 +89,13 @@ public class SplashPolling : MonoBehaviour
 		// Progress and tips only advance while the bar is fully opaque.
 		if (m_alpha >= 1f)
 		{
-			float num = m_progress.sliderValue;
-			if (num < m_targetProgress)
+			float value = m_progress.sliderValue;
+			if (value < m_targetProgress)
 			{
 				// Rises at one unit per second and never moves down. Use ForceProgress to lower it
 				// or jump.
-				num += Time.deltaTime;
-				m_progress.sliderValue = num;
+				value += Time.deltaTime;
+				m_progress.sliderValue = value;
 			}
 			m_hint_time += Time.deltaTime;
 			if (m_hint_time > HINT_DELAY)
@@ -131,12 +131,9 @@ public class SplashPolling : MonoBehaviour
 		}
 		if (m_hintLength != 0)
 		{
-			string key = "LOADING_TIP_";
-			int min = 1;
-			int max = m_hintLength;
-			int num = Random.Range(min, max);
+			int tipNumber = Random.Range(1, m_hintLength);
 			// D2 zero-pads the number. For example, 7 becomes LOADING_TIP_07.
-			string text = Text.Get(string.Format("{0}{1:D2}", key, num));
+			string text = Text.Get(string.Format("{0}{1:D2}", "LOADING_TIP_", tipNumber));
 			// An empty lookup keeps the previous tip.
 			if (!string.IsNullOrEmpty(text))
 			{

@@ -81,8 +81,7 @@ public class Unit : StateObject
 
 		// The int overload of Random.Range excludes its maximum, so this picks 1 to 5, which is
 		// eClassTypeI to eClassTypeV. eClassTypeVI is never rolled.
-		var intA = (int)UnityEngine.Random.Range(1, 6);
-		class_type = (enumClassType) intA;
+		class_type = (enumClassType)UnityEngine.Random.Range(1, 6);
 		
 		class_type_rank = 1;
 		
@@ -128,8 +127,7 @@ public class Unit : StateObject
 		
 		if (class_type == enumClassType.eClassTypeEmpty)
 		{
-			var intA = (int)UnityEngine.Random.Range(1, 6);
-			class_type = (enumClassType) intA;
+			class_type = (enumClassType)UnityEngine.Random.Range(1, 6);
 			class_type_rank = 1;
 		}
 		

@@ -30,8 +30,7 @@ public class UnitEvolveMaterial : MonoBehaviour
 		}
 		else
 		{
-			var strs = "Textures/UnitThumbNails/avatar_empty";
-			Texture img = Resources.Load(strs)as Texture;
+			Texture img = Resources.Load("Textures/UnitThumbNails/avatar_empty")as Texture;
 			m_texture.SetTexture(img);
 			// A null entry hides the count. DisplayMaterialData shows it again.
 			m_itemcount.gameObject.SetActive(false);

@@ -93,8 +93,7 @@ public class UnitSellControlLayer : UnitControlLayer
         if (UnitSelectedList.rareUnit)
         {
             PopupService popupService = EvbeDor.Service.Get<PopupService>();
-            string data = Text.Get("BUTTON_OK");
-            popupService.ShowGeneralPopup(Text.Get("BM_USL_ATT_TITLE"), Text.Get("BM_USL_ATT_DES") + "\n" + Text.Get("BM_USL_ATT_DESB"), ErrorType.OtherErrors, data, action =>
+            popupService.ShowGeneralPopup(Text.Get("BM_USL_ATT_TITLE"), Text.Get("BM_USL_ATT_DES") + "\n" + Text.Get("BM_USL_ATT_DESB"), ErrorType.OtherErrors, Text.Get("BUTTON_OK"), action =>
             {
                 EvbeDor.Service.Get<PopupService>().CloseTopestPopup(false);
                 // The popup is closed before selling so that the done layer is shown on top.

@@ -55,8 +55,7 @@ public class UnitSellList : UnitSelectedList
         }
         if (this.m_salePrice[1] != null)
         {
-            string text = Text.Get("BM_USL_GOLD_DES");
-            this.m_salePrice[1].text = text + " " + total;
+            this.m_salePrice[1].text = Text.Get("BM_USL_GOLD_DES") + " " + total;
         }
     }
 
@@ -72,8 +71,7 @@ public class UnitSellList : UnitSelectedList
             // The ids are read before RemoveUnit so that analytics still has them.
             uint unit_id = current.unit_id;
             uint uid = current.ID;
-            bool flag = GameUtility.GetGamePlayer().RemoveUnit(current);
-            if (!flag)
+            if (!GameUtility.GetGamePlayer().RemoveUnit(current))
             {
                 D.Warn("Unable to sell units");
                 this.m_sale -= (uint)((current.GetCurrentLevel() * 50) * current.getMetaUnit().RarityTier);

@@ -159,7 +159,6 @@ namespace EvbeDor
                 {
                     yield return new WaitForSeconds(MIN_TIME - m_requestTime);
                 }
-				bool restartGame = false;
 
                 if (unChangeTime < TIMEOUT)
                 {
