@@ -255,7 +255,7 @@ public static class AnalyticsManager
         bool passed = true;
         // The age gate boundary: 12 gives "no_pass" and 13 gives "pass". The raw age goes out in
         // "type".
-        if(age < 13)
+        if(age < BH6Constants.AGE_GATE)
             passed = false;
 
         Dictionary<string, System.Object> GameAction = new Dictionary<string, System.Object>();

@@ -332,7 +332,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
         slider_max = lastlevel.xp_to_next_level;
 
         // fixed: if player hit maxlevel, use sample bar to imitate full exp
-        if (m_battle.prevPlayerLevel >= 200)
+        if (m_battle.prevPlayerLevel >= BH6Constants.PLAYER_MAX_LEVEL)
         {
             slider_max = 1;
             progress = 1;

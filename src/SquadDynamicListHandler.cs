@@ -98,7 +98,7 @@ public class SquadDynamicListHandler : DynamicListHandler<Unit>
                 i++;
             }
             // i reaches 5 only when all five slots were checked without a match.
-            if (i == 5)
+            if (i == SquadSetup.TEAM_SIZE)
             {
                 m_objectList.Add(unit);
                 m_disableList.Add(false);
