@@ -345,6 +345,9 @@ public class GameUtility
             obj.SetActive(false);
         }
     }
+    /// <summary>
+    /// Turns back on the FX that DisableAllFx turned off, skipping any destroyed since.
+    /// </summary>
     public static void OnEnableAllFx()
     {
         foreach (GameObject obj in m_disabledFx)
@@ -353,19 +356,6 @@ public class GameUtility
                 obj.SetActive(true);
         }
         m_disabledFx.Clear();
-
-        GameObject[] listobj = GameObject.FindGameObjectsWithTag("RobotFX");
-
-        foreach (GameObject obj in listobj)
-        {
-            obj.SetActive(true);
-        }
-
-        listobj = GameObject.FindGameObjectsWithTag("RobotEyeFX");
-        foreach (GameObject obj in listobj)
-        {
-            obj.SetActive(true);
-        }
     }
 
     /// <summary>
