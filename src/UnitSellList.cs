@@ -40,9 +40,8 @@ public class UnitSellList : UnitSelectedList
         foreach (Unit current in UnitSelectedList.selectedList)
         {
 
-            int currentLevel = current.GetCurrentLevel();
             D.Log("Rarity Tier: " + current.getMetaUnit().RarityTier);
-            total += (uint)((currentLevel * 50) * current.getMetaUnit().RarityTier);
+            total += UnitPrice(current);
         }
         this.m_sale = total;
         if (UnitSelectedList.selectedList.Count == 0)
@@ -57,6 +56,11 @@ public class UnitSellList : UnitSelectedList
         {
             this.m_salePrice[1].text = Text.Get("BM_USL_GOLD_DES") + " " + total;
         }
+    }
+
+    private static uint UnitPrice(Unit unit)
+    {
+        return (uint)((unit.GetCurrentLevel() * 50) * unit.getMetaUnit().RarityTier);
     }
 
     /// <summary>
@@ -74,7 +78,7 @@ public class UnitSellList : UnitSelectedList
             if (!GameUtility.GetGamePlayer().RemoveUnit(current))
             {
                 D.Warn("Unable to sell units");
-                this.m_sale -= (uint)((current.GetCurrentLevel() * 50) * current.getMetaUnit().RarityTier);
+                this.m_sale -= UnitPrice(current);
             }
             else
             {
