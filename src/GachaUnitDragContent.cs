@@ -24,10 +24,10 @@ public class GachaUnitDragContent : DragContent
 			this.m_draggablePanel = NGUITools.FindInParents<DraggablePanel>(base.gameObject);
 			D.Log("m_draggablePanel: " + this.m_draggablePanel, false);
 		}
+		// FindNextX needs m_unitSize above zero, with or without a texture.
+		this.m_unitSize = this.m_draggablePanel.GetComponent<GachaUnitDynamicListHandler>().m_unitSize;
 		if (this.m_texture != null)
 		{
-			// m_unitSize is only read when a texture exists, and FindNextX needs it above zero.
-			this.m_unitSize = this.m_draggablePanel.GetComponent<GachaUnitDynamicListHandler>().m_unitSize;
 			this.m_texture.transform.localScale = new Vector3((float)this.m_unitSize, (float)this.m_unitSize, 1f);
 		}
 		// The threshold is half a unit: 110 for a unit size of 220.

@@ -47,4 +47,26 @@ public class GachaTests : ScreenTest
 		Assert.Equal(50, p.social_currency);
 		Assert.Equal(units + 3, p.GetAllUnits().Count);
 	}
+
+	// A showcase unit dragged sideways and let go springs the list to a unit's slot.
+	[Fact]
+	public void ADraggedShowcaseUnitSpringsTheListToAUnitsSlot()
+	{
+		StartScreens();
+		GameObject list = new GameObject("UnitList");
+		list.SetActive(false);
+		Set(list.AddComponent<GachaUnitScrollDraggableMenu>(), "m_panel", list.AddComponent<UIPanel>());
+		list.AddComponent<GachaUnitDynamicListHandler>();
+		GameObject unit = new GameObject("Unit");
+		unit.transform.parent = list.transform;
+		unit.AddComponent<GachaUnitDragContent>();
+		list.SetActive(true);
+		EngineLoop.Step(Frame);
+
+		unit.SendMessage("OnPress", true);
+		unit.SendMessage("OnDrag", new Vector2(-300f, 0f));
+		// Let go on another thread, so that a release that never returns fails the test.
+		Assert.True(System.Threading.Tasks.Task.Run(() => unit.SendMessage("OnPress", false)).Wait(5000), "the release returned");
+		Until(() => list.transform.localPosition.x == -220f);
+	}
 }
