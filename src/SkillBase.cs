@@ -921,12 +921,11 @@ public class SkillCastGeneric : SkillBase
 		
 			PlayCastingBackground(playercard.Type);
 			PlayAvatarAnimIn(playercard.Type);
-			
-			// 2.2 s covers the 1.6 s avatar animation before the skill applies. If the unit has no
-			// PlayerCard, this delay never starts, so OnCastAnimationEnd and ApplySkill are not
-			// reached.
-			StartCoroutine(delay(2.2f));
 		}
+		
+		// 2.2 s covers the 1.6 s avatar animation before the skill applies; a caster without a
+		// PlayerCard waits the same before OnCastAnimationEnd lifts the interrupt.
+		StartCoroutine(delay(2.2f));
 	}
 
 	protected virtual void OnCastAnimationEnd()
