@@ -331,12 +331,12 @@ public class SceneService : CSingleton {
 				foreach (WaveData wave in data.waves) {
 					foreach (MobUnit mob in wave.mobUnits) {
 						// for boss group
-						if (mob.IsMobGroup) {
+						if (mob.IsBossGroup) {
 							EvbeDor.MetaTable<MBossGroup> mbossTable = 
 								new EvbeDor.MetaTable<MBossGroup>(Service.Get<BinReader>());
 
 							MBossGroup bossGroup = mbossTable.Rows.Find(
-								x => x.id == mob.mobGroupId
+								x => x.id == mob.bossGroupId
 							);
 							
 							foreach (MobUnit bossUnitInsideBossGroup in bossGroup.Mobs) {
@@ -346,12 +346,12 @@ public class SceneService : CSingleton {
 							}
 						}
 						// for mob group
-						else if (mob.IsBossGroup) {
+						else if (mob.IsMobGroup) {
 							EvbeDor.MetaTable<MMobGroup> mmobTable = 
 								new EvbeDor.MetaTable<MMobGroup>(Service.Get<BinReader>());
 
 							MMobGroup mobGroup = mmobTable.Rows.Find(
-								x => x.id == mob.bossGroupId
+								x => x.id == mob.mobGroupId
 							);
 
 							foreach (MobUnit mobUnitInsideMobGroup in mobGroup.Mobs) {
@@ -374,8 +374,8 @@ public class SceneService : CSingleton {
 				// preload unit (unit character) assets
 				foreach (MobUnit unit in data.waves[0].mobUnits) {
 					// Needs at least one wave, or indexing waves[0] throws. Only first-wave units
-					// are loaded here, and ids already collected into mobs are skipped.
-					if (!mobs.ContainsKey(unit.mobId)) {
+					// whose ids were collected into mobs are loaded; group entries are not.
+					if (mobs.ContainsKey(unit.mobId)) {
 						// preload unit asset
 						unitAssetService.Load(unit);
 					}

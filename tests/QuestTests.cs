@@ -259,7 +259,9 @@ public class QuestTests : GameTest
 	[Fact]
 	public void ChoosingTheAllySpendsTheLevelsEnergyAndPreparesItsBattle()
 	{
+		SceneTests.BuildFade();
 		StartGame();
+		Player.ChangeFormation(Player.curr_formation_id, new List<int> { (int)Player.AddUnit(94u).ID });
 		Quest.RefreshZone();
 		QuestStatus.m_currentlID = 1;
 		int energy = Player.GetEnergy();
@@ -272,7 +274,17 @@ public class QuestTests : GameTest
 		Assert.Equal(1u, battle.qid);
 		Assert.Same(ally.leader, battle.friendLeader);
 		Assert.Single(battle.waves);
-		Assert.Equal("BattleScene", Service.Get<SceneService>().SceneAfterTransition);
+		SceneService scenes = Service.Get<SceneService>();
+		Assert.Equal("BattleScene", scenes.SceneAfterTransition);
+
+		// The transition scene hands on to the battle, which loads the first wave's enemy (101).
+		EngineLoop.levelLoading += delegate(string level)
+		{
+			if (level == scenes.TransitionScene)
+				new GameObject("TransitionScene").AddComponent<LoadNextScene>();
+		};
+		Assert.True(EngineLoop.StepUntil(() => scenes.CurrentScene == "BattleScene" && !GameStatus.LoadingScene, Frame, 300));
+		Assert.True(EngineLoop.StepUntil(() => Debug.history.Contains("Log: Loading prefab 101"), Frame, 100));
 	}
 
 	[Fact]
