@@ -200,12 +200,14 @@ public class PostBattleHandler : MonoBehaviour
         {
             m_stargroup.SetActive(true);
 
-            this.StartTask(LaunchSequence1());
             InitTopBanner();
             InitScreen2();
             InitScreen3();
             InitScreen4();
             InitScreen5();
+            // Started last: without a level-up it opens screen 2 at once, whose fade needs
+            // InitScreen2's zeroed alphas.
+            this.StartTask(LaunchSequence1());
         }
     }
 

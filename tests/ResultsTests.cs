@@ -166,19 +166,38 @@ public class ResultsTests : GameTest
 		}
 	}
 
+	// The first result screen, on a win without a player level-up, opens on its summary page,
+	// whose stars and texts fade in.
+	[Fact]
+	public void TheFirstResultScreenFadesInTheSummaryOfAWinWithoutALevelUp()
+	{
+		Squad(22, 13);
+		Player.GetBattleForQuest(2).BattleCompleted(3, 4);
+		QuestStatus.m_currentaID = new SocialPlayer();
+		try
+		{
+			GameObject root = new GameObject("PostBattle");
+			root.SetActive(false);
+			PostBattleHandler screen = ResultPrefab<PostBattleHandler>(root);
+			foreach (string gains in new string[] { "m_unit_captured_node", "m_material_node" })
+				Node<UITexture>(Node<Transform>(Get<GameObject>(screen, gains).transform, "1"), "Daruma");
+			root.SetActive(true);
+			Assert.True(Get<GameObject>(screen, "m_screen2").activeSelf);
+			Assert.True(EngineLoop.StepUntil(() => Get<UISprite>(screen, "m_summary_star3").alpha == 1f && Get<UILabel>(screen, "m_summary_text3").alpha == 1f, Frame, 300));
+		}
+		finally
+		{
+			QuestStatus.m_currentaID = null;
+		}
+	}
+
 	// The result popup as its prefab holds it: one object for each [SerializeField] field.
 	PostBattleHandler2 ResultScreen()
 	{
 		GameObject root = new GameObject("BattleEnd");
 		root.SetActive(false);
-		PostBattleHandler2 screen = root.AddComponent<PostBattleHandler2>();
-		Fill(screen);
+		PostBattleHandler2 screen = ResultPrefab<PostBattleHandler2>(root);
 		Foreground(Get<UISlider>(screen, "m_level_slider"));
-		PostBattleUnit row = Get<GameObject>(screen, "m_squadunit_node").AddComponent<PostBattleUnit>();
-		Fill(row);
-		Foreground(Get<UISlider>(row, "m_expBar"));
-		foreach (string button in new string[] { "m_ally_yes", "m_ally_no" })
-			Node<UILabel>(Get<GameObject>(screen, button).transform, "Label");
 		Transform gains = Get<GameObject>(screen, "m_gain_group").transform;
 		for (int i = 1; i <= 15; i++)
 		{
@@ -188,6 +207,19 @@ public class ResultsTests : GameTest
 			Node<UITexture>(Node<Transform>(panel, "control_Daruma"), "Daruma");
 		}
 		root.SetActive(true);
+		return screen;
+	}
+
+	// What both result screens hold: the objects of their fields, a unit row and the ally's buttons.
+	static T ResultPrefab<T>(GameObject root) where T : Component
+	{
+		T screen = root.AddComponent<T>();
+		Fill(screen);
+		PostBattleUnit row = Get<GameObject>(screen, "m_squadunit_node").AddComponent<PostBattleUnit>();
+		Fill(row);
+		Foreground(Get<UISlider>(row, "m_expBar"));
+		foreach (string button in new string[] { "m_ally_yes", "m_ally_no" })
+			Node<UILabel>(Get<GameObject>(screen, button).transform, "Label");
 		return screen;
 	}
 
