@@ -733,11 +733,11 @@ public partial class PostBattleHandler2 : MonoBehaviour
     // Button Clicked
     private void OnYesClicked()
     {
-        // An existing friend adds 5 social currency. A new friend adds 10, once the friend is
-        // added.
+        // An existing friend adds 10 social currency. A new friend adds 5, once the friend is
+        // added, as screen 3 shows.
         if (GameUtility.GetGamePlayer().IsFriend(QuestStatus.m_currentaID.playerKey))
         {
-            GameUtility.GetGamePlayer().AddSocialCurrency(5);
+            GameUtility.GetGamePlayer().AddSocialCurrency(10);
         }
         else
         {
@@ -750,7 +750,7 @@ public partial class PostBattleHandler2 : MonoBehaviour
                 return;
             }
             GameUtility.GetGamePlayer().AddFriend(QuestStatus.m_currentaID);
-            GameUtility.GetGamePlayer().AddSocialCurrency(10);
+            GameUtility.GetGamePlayer().AddSocialCurrency(5);
         }
 
         // During the tutorial, only nodes 1 to 5 are tracked; any other node sends nothing.

@@ -159,6 +159,15 @@ public class ResultsTests : GameTest
 			Assert.True(EngineLoop.StepUntil(() => Get<int>(screen, "m_screenpage") == 2, Frame, 300));
 			Assert.True(Get<GameObject>(screen, "m_star1").activeSelf && Get<GameObject>(screen, "m_star2").activeSelf);
 			Assert.False(Get<GameObject>(screen, "m_star3").activeSelf);
+
+			// The ally is a stranger: its Yes pays the 5 points that screen 3 shows.
+			Assert.Equal("+5", Get<UILabel>(screen, "m_ally_points_var").text);
+			int social = Player.social_currency;
+			UIButtonMessage yes = Get<GameObject>(screen, "m_ally_yes").AddComponent<UIButtonMessage>();
+			yes.target = screen.gameObject;
+			yes.functionName = "OnYesClicked";
+			yes.SendMessage("OnClick");
+			Assert.Equal(social + 5, Player.social_currency);
 		}
 		finally
 		{
