@@ -55,10 +55,10 @@ public class PostBattleUnit : MonoBehaviour
 
         m_level.text = current_level.ToString();
         m_level_title1.gameObject.SetActive(false);
-        // Example: prevExp 1250 with 1000 returned for the previous level and slider_max 600 gives
-        // progress 250 and a bar at about 0.42.
+        // The bar spans the current level's gap between thresholds. Example: prevExp 1250 with
+        // thresholds 1000 and 1600 gives progress 250 of 600, a bar at about 0.42.
         progress = (int)m_prevExp - (int)m_unit.GetLevelXP(current_level - 1);
-        slider_max = m_unit.GetXPForLevel(current_level + 1);
+        slider_max = m_unit.GetXPForLevel(current_level) - m_unit.GetXPForLevel(current_level - 1);
         m_expBar.sliderValue = progress / slider_max;
 
         m_unitName.text = Text.Get(unit.getMetaUnit().UnitName);
@@ -138,9 +138,9 @@ public class PostBattleUnit : MonoBehaviour
                     // Overflow past the threshold is dropped; the next level starts from an empty
                     // bar.
                     progress = 0;
-                    // The next bar spans the gap between two level thresholds; a zero gap marks
-                    // max level.
-                    slider_max = m_unit.GetXPForLevel(level) - m_unit.GetXPForLevel(level - 1);
+                    // The next bar spans the gap of the level just shown (level - 1); a zero gap
+                    // marks max level.
+                    slider_max = m_unit.GetXPForLevel(level - 1) - m_unit.GetXPForLevel(level - 2);
 
                     if (slider_max == 0)
                     {

@@ -126,7 +126,8 @@ public class ResultsTests : GameTest
 	[Fact]
 	public void TheResultScreenShowsWhatTheBattleEarned()
 	{
-		Squad(22, 13);
+		// The first unit is 10 short of level 2 (at 100).
+		Squad(22, 13)[0].exp = 90;
 		// Level 2: 30 experience (no level), 200 coins, a Spark and a material; star two for 5 red gems.
 		BattleData data = Player.GetBattleForQuest(2);
 		BattleAchievementTracker.Instance.GemBurstRed = 5;
@@ -153,6 +154,13 @@ public class ResultsTests : GameTest
 			Assert.Equal("+30", Get<UILabel>(screen, "m_exp_var").text);
 			Assert.Equal("+200", Get<UILabel>(screen, "m_coin_var").text);
 			Assert.Equal(0.3f, Get<UISlider>(screen, "m_level_slider").sliderValue, 2);
+			// Each row's bar spans its level's gap: 20 of level 2's 200, and 30 of level 1's 100.
+			UISlider crossed = Get<UISlider>(rows[0], "m_expBar"), filled = Get<UISlider>(rows[1], "m_expBar");
+			Assert.True(EngineLoop.StepUntil(() => filled.sliderValue >= 0.3f, Frame, 300));
+			EngineLoop.Step(30, Frame);
+			Assert.Equal("2", Get<UILabel>(rows[0], "m_level").text);
+			Assert.InRange(crossed.sliderValue, 0.085f, 0.115f);
+			Assert.InRange(filled.sliderValue, 0.3f, 0.32f);
 
 			Set(screen, "m_screenpage", 1);
 			Call(screen, "OnScreenClick");
