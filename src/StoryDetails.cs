@@ -311,6 +311,9 @@ public class StoryDetails : MonoBehaviour {
 			else if (reward.Key.Equals("hero_power", StringComparison.Ordinal)) {
 				player.AddHeroPower(int.Parse(reward.Value));
 			}
+			else if (reward.Key.Equals("energy", StringComparison.Ordinal)) {
+				player.AddEnergy(int.Parse(reward.Value));
+			}
 			else if (reward.Key.Equals("coins", StringComparison.Ordinal)) {
 				// Coins go through uint.Parse, so a negative coin value throws here.
 				player.AddCoins(uint.Parse(reward.Value));

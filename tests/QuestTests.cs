@@ -360,6 +360,7 @@ public class QuestTests : GameTest
 		Clear(1, false, false);
 		Clear(2, false, false);
 		Quest.CheckNewMissionLog();
+		Quest.GetStory(2).reward_item_id += ";energy:5";
 		StoryInfoPopupHandler log = StoryLog();
 		Assert.True(log.m_main.activeSelf);
 		Assert.False(log.m_details.activeSelf);
@@ -369,9 +370,9 @@ public class QuestTests : GameTest
 		Assert.True(log.m_details.activeSelf);
 		Assert.Equal("Sparks in the Dark", story.m_chapterLabel.text);
 		Assert.Equal("The drones guarding the old factory are stronger than they look.", story.m_storyLabel.text);
-		// Evolve material, hero power, social points.
-		Assert.Equal(new[] { "2", "1", "20" }, story.m_rewardObjectList.FindAll(s => s.activeSelf).ConvertAll(s => s.transform.Find("Label").GetComponent<UILabel>().text));
-		int power = Player.hero_power, social = Player.social_currency;
+		// Evolve material, hero power, social points, energy.
+		Assert.Equal(new[] { "2", "1", "20", "5" }, story.m_rewardObjectList.FindAll(s => s.activeSelf).ConvertAll(s => s.transform.Find("Label").GetComponent<UILabel>().text));
+		int power = Player.hero_power, social = Player.social_currency, energy = Player.GetEnergy();
 
 		story.m_claimButton.SendMessage("OnClick");
 		story.m_closeButton.SendMessage("OnClick");
@@ -382,6 +383,7 @@ public class QuestTests : GameTest
 		Assert.True(story.m_rewardClaimedLabel.gameObject.activeSelf);
 		Assert.Equal(power + 1, Player.hero_power);
 		Assert.Equal(social + 20, Player.social_currency);
+		Assert.Equal(energy + 5, Player.GetEnergy());
 		Assert.Equal(2, Player.GetEvolutionItemFromInventory(1).amount);
 	}
 
