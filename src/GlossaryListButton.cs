@@ -26,7 +26,7 @@ public class GlossaryListButton : MonoBehaviour
     public void Init (Glossary glossary)
     {
         m_glossary = glossary;
-        m_buttonLabel.text = Text.Get("GLOSSARY_CATEGORY_" + ((int)m_glossary).ToString("d4"));
+        m_buttonLabel.text = Text.Get("GLOSSARY_TITLE_" + ((int)m_glossary).ToString("d4"));
     }
 
     /// <summary>
